@@ -1,0 +1,205 @@
+using System;
+using System.ServiceModel;
+
+namespace DaldeZo.Network.WCF
+{
+    internal class Channel<T> : IDisposable
+    {
+        #region Field
+
+        private ChannelState _channelState = ChannelState.None;
+
+        #endregion
+
+        #region Property]
+
+        /// <summary>
+        /// 获取或设置通讯超时
+        /// </summary>
+        public TimeSpan CommunicationTimeout { get; set; } = TimeSpan.FromSeconds(10);
+
+        /// <summary>
+        /// 获取或设置连接超时
+        /// </summary>
+        public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(10);
+
+        /// <summary>
+        /// 获取或设置MaxBufferPoolSize
+        /// </summary>
+        public long MaxBufferPoolSize { get; set; } = 1 << 30;
+
+        /// <summary>
+        /// 获取或设置MaxReceivedMessageSize
+        /// </summary>
+        public long MaxReceivedMessageSize { get; set; } = 1 << 30;
+
+        public IClientChannel Channel1 { get; private set; }
+        public T Proxy => _proxy;
+
+        public ChannelState ChannelState
+        {
+            get => _channelState;
+            private set
+            {
+                if (_channelState == value) return;
+                _channelState = value;
+                ChannelStateChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public bool IsDisposed { get; private set; }
+
+        #endregion
+
+        #region Event
+
+        public event EventHandler<System.ServiceModel.Channels.Binding> ConfigBinding;
+
+        public event EventHandler ChannelStateChanged;
+
+        #endregion
+
+        #region Method
+
+        public Channel(string uri)
+        {
+            _uri = uri;
+        }
+
+        public void Open()
+        {
+            if (ChannelState == ChannelState.Opened) return;
+
+            if (IsDisposed) return;
+
+            System.ServiceModel.Channels.Binding binding = GetBinding(_uri);
+
+            OnConfigBinding(binding);
+
+            //根据地址和绑定方式创建信道工厂
+            _factory = new ChannelFactory<T>(binding, new EndpointAddress(_uri));
+            //创建信道
+            _proxy = _factory.CreateChannel();
+
+            Channel1 = _proxy as IClientChannel;
+
+            if (Channel1 != null)
+            {
+                RegisterChannelEvents(Channel1);
+                Channel1.Open();
+            }
+        }
+
+        public void Close()
+        {
+            if (IsDisposed) return;
+
+            Channel1?.Abort();
+            _factory?.Abort();
+        }
+
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (IsDisposed) return;
+
+            IsDisposed = true;
+            Close();
+        }
+        #endregion
+
+        #region Private Method
+        private System.ServiceModel.Channels.Binding GetBinding(string uri)
+        {
+            if (uri.StartsWith("net.pipe", StringComparison.OrdinalIgnoreCase))
+            {
+                return new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
+                {
+                    MaxBufferPoolSize = this.MaxBufferPoolSize,
+                    MaxReceivedMessageSize = this.MaxReceivedMessageSize,
+                    OpenTimeout = this.ConnectTimeout,
+                    CloseTimeout = this.CommunicationTimeout,
+                    SendTimeout = this.CommunicationTimeout,
+                    ReceiveTimeout = this.CommunicationTimeout
+                };
+
+            }
+            else if (uri.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+            {
+                return new BasicHttpBinding(BasicHttpSecurityMode.None)
+                {
+                    MaxBufferPoolSize = this.MaxBufferPoolSize,
+                    MaxReceivedMessageSize = this.MaxReceivedMessageSize,
+                    OpenTimeout = this.ConnectTimeout,
+                    CloseTimeout = this.CommunicationTimeout,
+                    SendTimeout = this.CommunicationTimeout,
+                    ReceiveTimeout = this.CommunicationTimeout
+                };
+
+            }
+            else if (uri.StartsWith("net.tcp", StringComparison.OrdinalIgnoreCase))
+            {
+                return new NetTcpBinding(SecurityMode.None)
+                {
+                    MaxBufferPoolSize = this.MaxBufferPoolSize,
+                    MaxReceivedMessageSize = this.MaxReceivedMessageSize,
+                    OpenTimeout = this.ConnectTimeout,
+                    CloseTimeout = this.CommunicationTimeout,
+                    SendTimeout = this.CommunicationTimeout,
+                    ReceiveTimeout = this.CommunicationTimeout
+                };
+            }
+
+            throw new NotSupportedException($"{uri} Not Support");
+        }
+
+        private void RegisterChannelEvents(IClientChannel channel)
+        {
+            channel.Opening += ChannelEventCallback;
+            channel.Opened += ChannelEventCallback;
+            channel.Closing += ChannelEventCallback;
+            channel.Closed += ChannelEventCallback;
+            channel.Faulted += ChannelEventCallback;
+
+            channel.Faulted += ChannelFaultedCallback;
+        }
+
+        private void UnRegisterChannelEvents(IClientChannel channel)
+        {
+            channel.Opening -= ChannelEventCallback;
+            channel.Opened -= ChannelEventCallback;
+            channel.Closing -= ChannelEventCallback;
+            channel.Closed -= ChannelEventCallback;
+            channel.Faulted -= ChannelEventCallback;
+
+            channel.Faulted -= ChannelFaultedCallback;
+        }
+
+        private void ChannelEventCallback(object sender, EventArgs e)
+        {
+            ChannelState = Channel1 == null ? ChannelState.None : (ChannelState)Channel1.State;
+        }
+
+        private void ChannelFaultedCallback(object sender, EventArgs e)
+        {
+            UnRegisterChannelEvents((IClientChannel)sender);
+        }
+
+        private void OnConfigBinding(System.ServiceModel.Channels.Binding e)
+        {
+            ConfigBinding?.Invoke(this, e);
+        }
+
+        #endregion
+
+        private T _proxy;
+        private readonly string _uri;
+        private ChannelFactory<T> _factory;
+    }
+}

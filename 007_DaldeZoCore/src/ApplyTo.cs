@@ -1,0 +1,12 @@
+namespace DaldeZo.Core
+{
+    /// <summary>
+    /// Scope a parameter change is applied to.
+    /// </summary>
+    public enum ApplyTo
+    {
+        None = 0,
+        Current = 1,
+        MaterialLib = 2,
+    }
+}

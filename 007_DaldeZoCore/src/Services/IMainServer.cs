@@ -1,0 +1,14 @@
+using SysaLix.Service;
+using DaldeZo.Core.MessageBus.ServerSide;
+using DaldeZo.Common.MessageBus;
+
+namespace DaldeZo.Core.Services
+{
+    /// <summary>
+    /// KeepAlive is the only member this interface adds to IRoleInterface.
+    /// </summary>
+    public interface IMainServer:IRoleInterface
+    {
+        void KeepAlive();
+    }
+}

@@ -1,0 +1,3 @@
+namespace DaldeZo.Network.WCF
+{
+}

@@ -1,0 +1,9 @@
+namespace SysaLix.EasyCanvas
+{
+  public class LayerEventArgs : EventArgs<CanvasLayer>
+  {
+    public LayerEventArgs(CanvasLayer data) : base(data)
+    {
+    }
+  }
+}

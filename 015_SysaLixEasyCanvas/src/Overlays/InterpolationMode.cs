@@ -1,0 +1,23 @@
+using SysaLix.EasyCanvas;
+
+namespace SysaLix.EasyCanvas.Overlays
+{
+    /// <summary>
+    /// 插值模式
+    /// </summary>
+    public enum InterpolationMode
+    {
+        /// <summary>
+        /// 自动
+        /// </summary>
+        Auto,
+        /// <summary>
+        /// 线性插值
+        /// </summary>
+        Linear,
+        /// <summary>
+        /// 最近邻值插入
+        /// </summary>
+        NearestNeighbor
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Concurrent;
+
+namespace SysaLix.Imaging
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class TestObject
+    {
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Reflection;
+
+namespace SysaLix.Service
+{
+    /// <summary>
+    /// Fluent options for built-in discovery. Each setter returns this so calls can be chained.
+    /// </summary>
+    public class BuiltinDiscovererConfig
+    {
+        /// <summary>
+        /// Stays null until one of the filter methods is called. Each call replaces the previous
+        /// filter, so the last call wins.
+        /// </summary>
+        internal IServiceFilter Filter { get; private set; }
+
+        public bool ExportedTypesOnly { get; private set; }
+
+        public BuiltinDiscovererConfig()
+        {
+        }
+
+        public BuiltinDiscovererConfig CallingAssemblyOnly()
+        {
+            this.Filter = new CallingAssemblyOnlyFilter();
+            return this;
+        }
+
+        public BuiltinDiscovererConfig SetExportedTypesOnly()
+        {
+            ExportedTypesOnly = true;
+            return this;
+        }
+
+        public BuiltinDiscovererConfig ExecutingAssemblyOnly()
+        {
+            this.Filter = new ExecutingAssemblyOnlyFilter();
+            return this;
+        }
+
+        public BuiltinDiscovererConfig UseCustomFilter(Func<Assembly, Type, ServiceProviderAttribute, bool> func)
+        {
+            this.Filter = new CustomServiceFilter(func);
+            return this;
+        }
+
+        public BuiltinDiscovererConfig UseCustomFilter(IServiceFilter filter)
+        {
+            this.Filter = filter;
+            return this;
+        }
+    }
+}

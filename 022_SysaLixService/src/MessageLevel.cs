@@ -1,0 +1,14 @@
+namespace SysaLix.Service
+{
+    /// <summary>
+    /// Values ascend from Trace = 0 to Fatal = 4.
+    /// </summary>
+    public enum MessageLevel
+    {
+        Trace,
+        Info,
+        Warning,
+        Error,
+        Fatal,
+    }
+}

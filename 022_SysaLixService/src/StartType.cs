@@ -1,0 +1,12 @@
+namespace SysaLix.Service
+{
+    /// <summary>
+    /// Auto is 0, so default(StartType) is Auto.
+    /// </summary>
+    public enum StartType
+    {
+        Auto, //自动
+        Manual,//手动
+        Disable,//禁用
+    }
+}
