@@ -1,5 +1,4 @@
 using SysaLix;
-using SysaLix.Imaging.GDI;
 
 namespace SysaLix.Briterio
 {

@@ -1,4 +1,4 @@
-namespace SysaLix.Service
+namespace SysaLix.Service.Design
 {
     /// <summary>
     /// NotConfigured is 0, so it is the default value.

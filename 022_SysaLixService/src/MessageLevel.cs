@@ -10,5 +10,12 @@ namespace SysaLix.Service
         Warning,
         Error,
         Fatal,
+
+        // Names other parts use for the levels above.
+        Debug = Trace,
+        Normal = Info,
+        Important = Info,
+        Warn = Warning,
+        Fault = Error,
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SysaLix.Common;
 
-namespace SysaLix.Service
+namespace SysaLix.Service.Runtime
 {
     /// <summary>
     /// Orders the dependencies of a service so that each one comes before the services that use it.

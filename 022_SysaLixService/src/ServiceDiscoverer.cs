@@ -7,7 +7,7 @@ using System.Text;
 
 
 
-namespace SysaLix.Service
+namespace SysaLix.Service.Discoverers
 {
     public class ServiceDiscoverer : IServiceDiscoverer
     {

@@ -1,4 +1,5 @@
 using SysaLix.Common;
+using SysaLix.Service.Runtime;
 using System;
 using System.Collections.Generic;
 

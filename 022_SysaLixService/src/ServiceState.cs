@@ -10,5 +10,14 @@ namespace SysaLix.Service
         Running,
         StopPending,
         Error,
+
+        // Names other parts use for the states above.
+        Stop = Stopped,
+        Starting = StartPending,
+        Started = Running,
+        Stopping = StopPending,
+        RUN = Running,
+        Ready = Running,
+        Working = Running,
     }
 }

@@ -8,5 +8,9 @@ namespace SysaLix.Service
         Auto, //自动
         Manual,//手动
         Disable,//禁用
+
+        // Names other parts use for the types above.
+        Automatic = Auto,
+        Disabled = Disable,
     }
 }

@@ -1,0 +1,12 @@
+namespace SysaLix
+{
+    public interface IDeepCopy
+    {
+        object DeepCopy();
+    }
+
+    public interface IShallowCopy
+    {
+        object ShallowCopy();
+    }
+}
