@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SysaLix.Common;
+using SysaLix.Service;
+using Xunit;
+
+namespace Tests.Foundation
+{
+    [ServiceProvider("Tests.Counter", "Counter", "counts while it runs")]
+    public class CounterProvider : ServiceProvider
+    {
+        public override IActionResult<IServiceComponent> CreateInstance(ContainerItem containerItem)
+            => new ActionResult<IServiceComponent>(new CounterService());
+    }
+
+    public class CounterConfig : ConfigDataBase
+    {
+        public int Step { get; set; } = 1;
+    }
+
+    public class CounterService : ServiceComponentBase, IConfigurable
+    {
+        public CounterConfig Config { get; } = new CounterConfig();
+        public int Count;
+
+        public IConfigData GetConfigData() => Config;
+        public IActionResult ApplyConfigData() => ActionResult.OK;
+        public override IRoleInterface GetInterface(Type interfaceType) => null;
+
+        public override IActionResult DoWork(ServiceContext context, CancellationToken cancellationToken)
+        {
+            context.ReportStatus(ServiceState.Running);
+            while (!cancellationToken.WaitHandle.WaitOne(10))
+                Interlocked.Add(ref Count, Config.Step);
+            return ActionResult.OK;
+        }
+    }
+
+    public class ServiceHostTests
+    {
+        private static ServiceManager Build(string dir) => new ServiceHostBuilder()
+            .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == typeof(CounterProvider).Assembly))
+            .UseLocalMetaStorage(Path.Combine(dir, "Services"))
+            .UseLocalDataStorage(Path.Combine(dir, "Data"))
+            .Build();
+
+        [Fact]
+        public void ServiceIsCreatedStartedStoppedAndRestoredWithItsConfig()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N"));
+            var manager = Build(dir);
+            Assert.NotNull(manager.Registry.GetProvider("Tests.Counter"));
+
+            var created = manager.CreateService("Tests.Counter", "counter", "a test service");
+            Assert.True(created.Success, created.Message);
+            var item = manager.Container.Items.Single();
+            ((CounterService)item.ServiceInstance).Config.Step = 5;
+            Assert.True(item.SaveConfig().Success);
+
+            Assert.True(item.Start().Success);
+            Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running, 5000));
+            Assert.True(item.Stop().Success);
+            Assert.Equal(ServiceState.Stopped, item.Status);
+            Assert.True(((CounterService)item.ServiceInstance).Count > 0);
+
+            var next = Build(dir);
+            Assert.True(next.Restore().Success);
+            var restored = next.Container.Items.Single();
+            Assert.Equal("counter", restored.Name);
+            Assert.Equal(5, ((CounterService)restored.ServiceInstance).Config.Step);
+            try
+            {
+                Assert.True(next.AutoStart().Success);
+                Assert.True(SpinWait.SpinUntil(() => restored.Status == ServiceState.Running, 5000));
+            }
+            finally
+            {
+                next.StopAll();
+            }
+            Assert.Equal(ServiceState.Stopped, restored.Status);
+        }
+
+        [Fact]
+        public void UnknownProviderAndDisabledServiceAreRefused()
+        {
+            var manager = Build(Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N")));
+            Assert.False(manager.CreateService("no.such.provider", "x", "").Success);
+
+            manager.CreateService("Tests.Counter", "counter", "");
+            var item = manager.Container.Items.Single();
+            item.MetaData.StartType = StartType.Disable;
+            Assert.Equal(-2, item.Start().Code);
+        }
+    }
+}
