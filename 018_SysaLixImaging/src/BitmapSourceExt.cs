@@ -84,9 +84,8 @@ namespace SysaLix.Imaging
         /// <param name="offsetX">相对源图像的x偏移量</param>
         public static void CopyLinePixelsTo(this IBitmapSource src, IntPtr dst, int srcLineIndex, int offsetX)
         {
-            // The rectangle width stays src.Width even when offsetX is nonzero, so offsetX + Width
-            // must not pass the source's right edge.
-            src.CopyPixelsTo(new Rect(offsetX, srcLineIndex, src.Width, 1), new CopyDst(dst, src.Width * src.BytesPerPixel));
+            // Copies from offsetX to the right edge of the row, so dst[0] is the pixel at offsetX.
+            src.CopyPixelsTo(new Rect(offsetX, srcLineIndex, src.Width - offsetX, 1), new CopyDst(dst, src.Width * src.BytesPerPixel));
         }
         #endregion
 

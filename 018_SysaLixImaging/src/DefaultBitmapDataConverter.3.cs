@@ -25,7 +25,7 @@ namespace SysaLix.Imaging
       // This span is built once and reused, because every row is copied into the same scratch
       // memory. It starts at offset 0, so CopyLinePixelsTo must put the pixel at srcRect.X first
       // in the buffer.
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         // This copy must come before the conversion loop. Until it runs, srcSpan still holds the
         // previous row.
@@ -38,7 +38,7 @@ namespace SysaLix.Imaging
         // uses dstFormat.BytesPerPixel, so dstFormat must describe Gray_16S (2 bytes), or the
         // offset and the span's element size disagree. Nothing checks this span against the target
         // buffer, so each target row must hold srcRect.Width pixels from target.X.
-        var dstSpan = new Span<PixelFormats.Gray_16S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_16S>(scan0Dst, srcRect.Width);
 
         for (var x=0; x< srcRect.Width; ++x) {
           // The Convert overload is picked at compile time from the two span element types, so
@@ -58,13 +58,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_32F>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_32F>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -82,13 +82,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 24 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.RGB_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<RGB_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -106,13 +106,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 48 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.RGB_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<RGB_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -130,13 +130,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 24 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGR_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGR_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -153,13 +153,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 48 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGR_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGR_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -177,13 +177,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.ARGB_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<ARGB_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -201,13 +201,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 64 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.ARGB_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<ARGB_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -224,13 +224,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGRA_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGRA_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -247,13 +247,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32S>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 64 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGRA_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGRA_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -273,13 +273,13 @@ namespace SysaLix.Imaging
 
       // The source must really be Gray_32F. The scratch bytes are reinterpreted as that type
       // without any check against source.PixelFormat.
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 8 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -296,13 +296,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 8 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_8S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_8S>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -320,13 +320,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 16 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -344,13 +344,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 16 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_16S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_16S>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -368,13 +368,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_32S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_32S>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -391,13 +391,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 24 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.RGB_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<RGB_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -415,13 +415,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 48 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.RGB_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<RGB_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -438,13 +438,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 24 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGR_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGR_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -462,13 +462,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 48 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGR_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGR_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -486,13 +486,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.ARGB_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<ARGB_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -510,13 +510,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 64 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.ARGB_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<ARGB_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -534,13 +534,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 32 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGRA_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGRA_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -558,13 +558,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<Gray_32F>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 64 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.BGRA_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<BGRA_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -584,13 +584,13 @@ namespace SysaLix.Imaging
 
       // The source must really be RGB_8U. The scratch bytes are read as 3-byte elements regardless
       // of source.PixelFormat.
-      var srcSpan = new Span<PixelFormats.RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 8 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_8U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_8U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -607,13 +607,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 8 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_8S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_8S>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -631,13 +631,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 16 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_16U>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_16U>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);
@@ -654,13 +654,13 @@ namespace SysaLix.Imaging
       var buffer = new CopyDst(p, len);
       int dstBpp = dstFormat.BytesPerPixel;
 
-      var srcSpan = new Span<PixelFormats.RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
+      var srcSpan = new Span<RGB_8U>(buffer.Scan0.ToPointer(), srcRect.Width);
       for (var y = 0; y < srcRect.Height; y++) {
         source.CopyLinePixelsTo(buffer.Scan0, srcRect.Y + y, srcRect.X);
 
         // destination pointer row = Scan0 + stride * (dstY + y) + dstX * 16 / 8
         var scan0Dst = (byte*)target.Scan0.ToPointer() + ((long)target.Stride * (target.Y + y)) + target.X * dstBpp;
-        var dstSpan = new Span<PixelFormats.Gray_16S>(scan0Dst, srcRect.Width);
+        var dstSpan = new Span<Gray_16S>(scan0Dst, srcRect.Width);
 
         for (var x = 0; x < srcRect.Width; ++x) {
           Converters.DefaultPixelConverter.Instance.Convert(ref srcSpan[x], ref dstSpan[x]);

@@ -5,6 +5,8 @@ using FormatOperations = SysaLix.Imaging.GDI.FormatOperations;
 
 namespace SysaLix.Imaging.GDI
 {
+    using Color = System.Drawing.Color;
+
     /// <summary>
     /// Each call locks the bitmap just for the copy and unlocks it when done.
     /// </summary>

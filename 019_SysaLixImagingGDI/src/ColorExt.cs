@@ -2,6 +2,8 @@ using System.Drawing;
 
 namespace SysaLix.Imaging.GDI
 {
+    using Color = System.Drawing.Color;
+
     /// <summary>
     /// Copies channels by name, so layouts with different channel orders convert correctly.
     /// </summary>

@@ -4,6 +4,8 @@ using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
 namespace SysaLix.Imaging.GDI
 {
+    using Color = System.Drawing.Color;
+
     /// <summary>
     /// Locks the whole bitmap for read/write from construction until Dispose.
     /// </summary>

@@ -13,7 +13,7 @@ namespace SysaLix.Imaging.OpenCvSharp
             BayerOption bayerOption = BayerOption.None)
         {
             BitmapData dst;
-            switch (bitmapData.PixelFormat)
+            switch ((KnownFormat)bitmapData.PixelFormat)
             {
                 case KnownFormat.Gray:
                     dst = new BitmapData(bitmapData.Width, bitmapData.Height, PixelFormatInfo.BGR_8U);

@@ -3,6 +3,8 @@ using OpenCvSharp;
 
 namespace SysaLix.Imaging.OpenCvSharp
 {
+    using Point = global::OpenCvSharp.Point;
+
     public static class CvDrawing
     {
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using SysaLix.Imaging.Diagnostics;
+using SysaLix.Imaging.GDI.Diagnostics;
 using OpenCvSharp;
 
 namespace SysaLix.Imaging.OpenCvSharp

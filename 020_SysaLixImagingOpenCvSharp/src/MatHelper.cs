@@ -45,7 +45,7 @@ namespace SysaLix.Imaging.OpenCvSharp
         public static Mat AsMat(this IBitmapData data)
         {
             var matType = GetMatType(data.PixelFormat);
-            return new Mat(data.Height, data.Width, matType,
+            return Mat.FromPixelData(data.Height, data.Width, matType,
                 data.Scan0, data.Stride);
         }
 

@@ -2,6 +2,8 @@ using OpenCvSharp;
 
 namespace SysaLix.Imaging.OpenCvSharp
 {
+    using Point = global::OpenCvSharp.Point;
+
     public struct OpenCvPoly
     {
         /// <summary>

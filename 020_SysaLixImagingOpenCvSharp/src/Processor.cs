@@ -304,7 +304,7 @@ namespace SysaLix.Imaging.OpenCvSharp
             // empty table fails here when the first element is read.
             fixed (void* p = &table[0])
             {
-                using Mat lut = new Mat(1, table.Length, MatHelper.GetMatType(src.PixelFormat), new IntPtr(p));
+                using Mat lut = Mat.FromPixelData(1, table.Length, MatHelper.GetMatType(src.PixelFormat), new IntPtr(p));
                 // OpenCV expects 256 entries for an 8-bit source, so the table length must fit the
                 // source depth.
                 Cv2.LUT(srcMat, lut, dstMat);
@@ -331,7 +331,7 @@ namespace SysaLix.Imaging.OpenCvSharp
             using var dstMat = dst.AsMat();
             fixed (void* p = &table[0])
             {
-                using Mat lut = new Mat(1, table.Length, MatHelper.GetMatType(src.PixelFormat), new IntPtr(p));
+                using Mat lut = Mat.FromPixelData(1, table.Length, MatHelper.GetMatType(src.PixelFormat), new IntPtr(p));
                 Cv2.LUT(srcMat, lut, dstMat);
             }
 

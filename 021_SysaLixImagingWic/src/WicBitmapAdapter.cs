@@ -1,4 +1,5 @@
 using SysaLix.Imaging.Diagnostics;
+using SysaLix.Imaging.GDI.Diagnostics;
 using System.Diagnostics;
 using Vortice.WIC;
 

@@ -60,10 +60,10 @@ namespace Tests.Foundation
             Assert.True(item.SaveConfig().Success);
 
             Assert.True(item.Start().Success);
-            Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running, 5000));
+            var service = (CounterService)item.ServiceInstance;
+            Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running && service.Count > 0, 5000));
             Assert.True(item.Stop().Success);
             Assert.Equal(ServiceState.Stopped, item.Status);
-            Assert.True(((CounterService)item.ServiceInstance).Count > 0);
 
             var next = Build(dir);
             Assert.True(next.Restore().Success);

@@ -18,7 +18,7 @@ namespace SysaLix.Imaging.Diagnostics
         /// <summary>
         /// Negative inputs fall into the byte branch and print as, for example, "-5B".
         /// </summary>
-        public static string BytesToReadable(long bytes)
+        public static string BytesToReadable(this long bytes)
         {
             string str;
             if (bytes < OneGB)

@@ -33,9 +33,8 @@ namespace SysaLix.Imaging.Utility
                 // Hue runs from 0 at the top row toward 1 at the bottom.
                 var color = HSBHelper.HSBtoRGB((float)y / Height, 1, 1);
 
-                // The span is taken with no row position, so every row is filled into the same
-                // place in target.
-                target.GetSpan<BGRA_8U>(thisRect.Width).Fill(color);
+                // Each source row goes to its own row of target, counted from target.Y.
+                target.GetSpan<BGRA_8U>(0, y - thisRect.T, thisRect.Width).Fill(color);
             }
         }
 
