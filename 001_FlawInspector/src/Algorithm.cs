@@ -7,6 +7,7 @@ using SysaLix.Imaging;
 using System.Runtime.ExceptionServices;
 using SysaLix.Common;
 using Utility;
+using Point = System.Drawing.Point;
 
 namespace FlawInspector
 {
@@ -91,7 +92,7 @@ namespace FlawInspector
         /// 检查最后判定
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        public static void Inspect(IBitmapData grayCad, IBitmapData grayCadMask, IBitmapData sampleGray, SuspectedFlaw[] suspected, InspectParams @params, Point posInCad, int ignoreRadius, int maxLineWidth, out Flaw[] flaws, int[] subOffset, bool disableBrokenShortAtHole, bool enableDrillDetect, int[] drillInfo, int drillCount, int[] extendParamArray, bool enableDistortionCorrection)
+        public static void Inspect(IBitmapData grayCad, IBitmapData grayCadMask, IBitmapData sampleGray, SuspectedFlaw[] suspected, InspectParams @params, Point posInCad, int ignoreRadius, int maxLineWidth, out Flaw[] flaws, int[] subOffset, bool disableBrokenShortAtHole, bool enableDrillDetect, int[] drillInfo, int drillCount, int[] blockParams, bool useDistortionCorrection)
         {
             if (sampleGray.PixelFormat != PixelFormatInfo.Gray_8U)
                 throw new ArgumentException("Inspect Sample图像必须Gray8U");
@@ -110,11 +111,11 @@ namespace FlawInspector
             var lines = @params.GetLineParamsArray(out int lineCount);
             var paramsArr = @params.GetParamsArray();
             // Enabled correction maps to 0 and disabled to 2, as the native inspect expects.
-            int applyDistortion = enableDistortionCorrection ? 0 : 2;
+            int applyDistortion = useDistortionCorrection ? 0 : 2;
             // Seven ints per result; the 100 extra records leave room for flaws beyond the
             // suspected ones.
             int[] resFlawsArr = new int[(suspected.Length + 100) * 7];
-            int flawCount = DllInvoke.inspect(grayCad.Scan0, grayCadMask.Scan0, grayCad.Width, grayCad.Stride, grayCad.Height, sampleGray.Scan0, sampleGray.Width, sampleGray.Stride, sampleGray.Height, posInCad.X, posInCad.Y, paramsArr, paramsArr.Length, suspectHitTypeArr, suspected.Length, ignoreRadius, maxLineWidth, resFlawsArr, resFlawsArr.Length, subOffset, disableBrokenShortAtHole, lines, lineCount, new int[] { posInCad.X, posInCad.Y }, drillInfo, drillCount, enableDrillDetect ? 1 : 0, extendParamArray, applyDistortion);
+            int flawCount = DllInvoke.inspect(grayCad.Scan0, grayCadMask.Scan0, grayCad.Width, grayCad.Stride, grayCad.Height, sampleGray.Scan0, sampleGray.Width, sampleGray.Stride, sampleGray.Height, posInCad.X, posInCad.Y, paramsArr, paramsArr.Length, suspectHitTypeArr, suspected.Length, ignoreRadius, maxLineWidth, resFlawsArr, resFlawsArr.Length, subOffset, disableBrokenShortAtHole, lines, lineCount, new int[] { posInCad.X, posInCad.Y }, drillInfo, drillCount, enableDrillDetect ? 1 : 0, blockParams, applyDistortion);
             flaws = new Flaw[flawCount];
             for (int i = 0; i < flawCount; i++)
             {
@@ -141,7 +142,7 @@ namespace FlawInspector
         [HandleProcessCorruptedStateExceptions]
         public static void GetBlockFromCad(OutBox sampleOutBox, Rectangle sampleBlockRoi, 
             IBitmapData grayCad, OutBox cadOutBox,
-            Poly[] checkRoIs, Poly[] maskAreas, int maxOffset, ref BitmapData blockCad, ref BitmapData blockMaskCad, ref BitmapData blockSampleMask, out PointF cadBlockCenter, out float cadBlockAngle)
+            Poly[] checkRoIs, Poly[] maskAreas, int maxOffset, ref BitmapData blockCad, ref BitmapData blockMaskCad, ref BitmapData blockSampleMask, ref PointF cadBlockCenter, ref float cadBlockAngle)
         {
             cadBlockCenter = new PointF();
             cadBlockAngle = 0;

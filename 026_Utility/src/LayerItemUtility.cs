@@ -9,7 +9,7 @@ using SysaLix.Imaging.GDI;
 
 namespace Utility
 {
-    class LayerItemUtility
+    static class LayerItemUtility
     {
         public static bool UseCUDA { get; set; } = false;
         /// <summary>
@@ -17,7 +17,7 @@ namespace Utility
         /// divided by scale, e.g. X 400 at scale 4 gives 100.
         /// </summary>
         public static ActionResultValue<CoefMatchResult> CoefMatch(
-            LayerItem layerItem,
+            this LayerItem layerItem,
             ColorExtractContext colorExtractContext,
             int scale,
             float sizeDiffRatio)
@@ -56,7 +56,7 @@ namespace Utility
         }
 
         public static ActionResultValue<BoardMatchResult[]> BoardMatchWithRotation(
-             LayerItem layerItem,
+             this LayerItem layerItem,
             ColorExtractContext colorExtractContext,
             int promotePrecise,
             PointF offsetXY,
@@ -248,7 +248,7 @@ namespace Utility
         }
 
         public static ActionResultValue<BoardMatchResult> BoardMatches(
-            LayerItem layerItem,
+            this LayerItem layerItem,
             ColorExtractContext colorExtractContext,
             PointF offsetXY,
             CancellationToken cancellationToken,

@@ -4,13 +4,14 @@ using System.Drawing.Imaging;
 using SysaLix.Common;
 using SysaLix.Imaging;
 using BitmapData = System.Drawing.Imaging.BitmapData;
+using Point = System.Drawing.Point;
 
 namespace Utility
 {
     /// <summary>
     /// 小工具封装
     /// </summary>
-    public static class Tools
+    public static partial class Tools
     {
 
         /// <summary>
@@ -135,7 +136,7 @@ namespace Utility
         /// <summary>
         /// 垂直倾斜修图，会修改边缘并填充填充色
         /// </summary>
-        public static void skewVerticalDIB(IntPtr DIBSrc, int WidthSrc, int nStrideSrc, int HeightSrc, int StartRowSrc, int RowNum, float LiftPix, IntPtr DIBDst, int WidthDst, int nStrideDst, int HeightDst, int StartRowDst, bool UseCuda)
+        public static void skewVerticalDIB(IntPtr DIBSrc, int WidthSrc, int nStrideSrc, int HeightSrc, int StartRowSrc, int RowNum, float LiftPix, IntPtr DIBDst, int WidthDst, int nStrideDst, int HeightDst, int StartRowDst = 0, bool UseCuda = false)
         {
             DllInvoke.skewVerticalDIBDll(DIBSrc, WidthSrc, nStrideSrc, HeightSrc, StartRowSrc, RowNum, LiftPix, DIBDst, WidthDst, nStrideDst, HeightDst, StartRowDst, UseCuda);
         }
@@ -210,7 +211,7 @@ namespace Utility
         /// <summary>
         /// 截取子图，可以指定旋转角度，不需要旋转的话Angle=0.0f即可
         /// </summary>
-        public static IBitmapData getSubGray(IBitmapData bitmapData, Rectangle ROI, float Angle = 0.0f)
+        public static IBitmapData getSubGray(this IBitmapData bitmapData, Rectangle ROI, float Angle = 0.0f)
         {
             SysaLix.Imaging.BitmapData subData = new SysaLix.Imaging.BitmapData(ROI.Width, ROI.Height, bitmapData.PixelFormat, true);
             // Same split as the Bitmap overload: a straight copy from the top-left corner, or a
@@ -894,7 +895,7 @@ namespace Utility
         /// <summary>
         /// 扫图像，获取图像中的最亮值与最暗值
         /// </summary>
-        public static ActionResultValue GetBrightDark(IBitmapData sampleImage, out int darkness, out int brightness)
+        public static ActionResultValue GetBrightDark(this IBitmapData sampleImage, out int darkness, out int brightness)
         {
             darkness = brightness = 0;
             try
