@@ -1,4 +1,7 @@
 using System;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
 
 namespace DaldeZo.Network.WCF
@@ -87,6 +90,7 @@ namespace DaldeZo.Network.WCF
             {
                 RegisterChannelEvents(Channel1);
                 Channel1.Open();
+                _proxy = (T)new FaultReportingProxy(this, _proxy).GetTransparentProxy();
             }
         }
 
@@ -152,7 +156,9 @@ namespace DaldeZo.Network.WCF
                     OpenTimeout = this.ConnectTimeout,
                     CloseTimeout = this.CommunicationTimeout,
                     SendTimeout = this.CommunicationTimeout,
-                    ReceiveTimeout = this.CommunicationTimeout
+                    ReceiveTimeout = this.CommunicationTimeout,
+                    // Large arrays (thumbnails) fit within MaxReceivedMessageSize only with raised quotas.
+                    ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max
                 };
             }
 
@@ -201,5 +207,40 @@ namespace DaldeZo.Network.WCF
         private T _proxy;
         private readonly string _uri;
         private ChannelFactory<T> _factory;
+
+        /// <summary>
+        /// Mono's client channel stays Opened when a call fails on a lost connection, where .NET's
+        /// faults. Calls go through this proxy, which reports such a failure as Faulted, so that
+        /// Client rebuilds the channel on its next use.
+        /// </summary>
+        private sealed class FaultReportingProxy : RealProxy
+        {
+            private readonly Channel<T> _owner;
+            private readonly T _inner;
+
+            public FaultReportingProxy(Channel<T> owner, T inner) : base(typeof(T))
+            {
+                _owner = owner;
+                _inner = inner;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var args = call.Args;
+                try
+                {
+                    var result = call.MethodBase.Invoke(_inner, args);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    var error = ex.InnerException;
+                    if (error is TimeoutException || error is CommunicationException && !(error is FaultException))
+                        _owner.ChannelState = ChannelState.Faulted;
+                    return new ReturnMessage(error, call);
+                }
+            }
+        }
     }
 }

@@ -123,7 +123,9 @@ namespace DaldeZo.Network.WCF
                     OpenTimeout = this.ConnectTimeout,
                     CloseTimeout = this.CommunicationTimeout,
                     SendTimeout = this.CommunicationTimeout,
-                    ReceiveTimeout = this.CommunicationTimeout
+                    ReceiveTimeout = this.CommunicationTimeout,
+                    // Large arrays (thumbnails) fit within MaxReceivedMessageSize only with raised quotas.
+                    ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max
                 };
             }
 

@@ -15,8 +15,9 @@ public class MessagePipe : IDisposable
         new ConcurrentDictionary<long, WaitReplyHandle>();
 
     /// <summary>
-    /// Returns true only when a waiter existed and took the reply. The entry is removed and
-    /// disposed either way, so each session id receives at most one reply.
+    /// Returns true only when a waiter existed and took the reply. The entry is removed either way,
+    /// so each session id receives at most one reply. The handle is left to its waiter, who
+    /// disposes it: a reply may arrive before the waiter has started to Wait.
     /// </summary>
     public bool Push(IReplyMessage message)
     {
@@ -32,10 +33,7 @@ public class MessagePipe : IDisposable
             {
                 find = false;
             }
-            if (_waitHandles.TryRemove(message.SessionId, out var sessionHandle))
-            {
-                sessionHandle.Dispose();
-            }
+            _waitHandles.TryRemove(message.SessionId, out _);
         }
 
         return find;

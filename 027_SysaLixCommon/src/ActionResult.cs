@@ -1,14 +1,19 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace SysaLix.Common
 {
+    [DataContract]
     public class ActionResult : IActionResult
     {
         public static ActionResult OK { get; } = new ActionResult();
 
-        public bool Success { get; }
-        public int Code { get; }
-        public string Message { get; }
+        [DataMember]
+        public bool Success { get; private set; }
+        [DataMember]
+        public int Code { get; private set; }
+        [DataMember]
+        public string Message { get; private set; }
         public Exception Exception { get; }
 
         protected ActionResult()
@@ -43,9 +48,11 @@ namespace SysaLix.Common
 
     }
 
+    [DataContract]
     public class ActionResult<T> : ActionResult, IActionResult<T>
     {
-        public T Data { get; }
+        [DataMember]
+        public T Data { get; private set; }
 
         public ActionResult(T serviceInstance)
         {

@@ -49,6 +49,14 @@ namespace DaldeZo.Network.MessageBus
         /// <summary>
         /// 远程客户端或服务器
         /// </summary>
-        Portal
+        Portal,
+
+        /// <summary>
+        /// The names the image-grab server registers under: the front (upper) and back (lower)
+        /// camera, the same values as ImageGrabFront and ImageGrabBack.
+        /// </summary>
+        Camera_Up = ImageGrabFront,
+
+        Camera_Down = ImageGrabBack
     }
 }

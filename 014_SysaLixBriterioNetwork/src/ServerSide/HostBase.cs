@@ -26,7 +26,7 @@ namespace SysaLix.Briterio.Network.ServerSide
 
         /// <summary>
         /// Called on the background loop for each handshaken connection. Returning false
-        /// disconnects that connection.
+        /// disconnects that connection; returning true raises ClientConnected with the client.
         /// </summary>
         protected abstract bool OnCreateClient(Server2ClientConnection connection, out TClient client);
 
@@ -56,6 +56,10 @@ namespace SysaLix.Briterio.Network.ServerSide
                 if (!OnCreateClient(connection, out var client))
                 {
                     connection.Disconnect();
+                }
+                else
+                {
+                    OnClientConnected(client);
                 }
             }
         }
