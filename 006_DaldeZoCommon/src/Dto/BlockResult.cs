@@ -53,8 +53,21 @@ namespace DaldeZo.Common.Dto
         }
 
         /// <summary>
+        /// The id is "Row-Camera-Col" of the grid block.
+        /// </summary>
+        public string GetNewId()
+        {
+            return GridData.GetNewId();
+        }
+
+        /// <summary>
         /// 标记 是否出错过
         /// </summary>
         public bool HasError { get; set; }
+
+        /// <summary>
+        /// 出错信息
+        /// </summary>
+        public string ErrorMessage { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System.Drawing;
 using SysaLix.Briterio.Utility;
 using SysaLix.Imaging;
+using Point = System.Drawing.Point;
 
 namespace DaldeZo.Common.Material
 {

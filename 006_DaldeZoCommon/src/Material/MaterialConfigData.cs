@@ -40,6 +40,10 @@ namespace DaldeZo.Common.Material
         /// </summary>
         public bool UseBoardSide { get; set; }
         /// <summary>
+        /// 识别失败时是否使用备用识别
+        /// </summary>
+        public bool UseFallbackDetection { get; set; }
+        /// <summary>
         /// 原点坐标
         /// </summary>
         public PointF OriginPoint { get; set; }
