@@ -7,7 +7,6 @@ using System;
 using System.Drawing;
 using System.Text;
 using SysaLix.EasyCanvas.Objects;
-using SysaLix.Imaging.Imaging.FrequencyDomain;
 
 namespace SysaLix.Imaging.EasyCanvas
 {
@@ -84,7 +83,7 @@ namespace SysaLix.Imaging.EasyCanvas
             }
         }
         public static void LoadImage(this ImageDisplay imageDisplay, RenderTarget renderTarget,
-            IBitmapSource image, IBitmapDataConverter converter, bool disposeInputImage)
+            IBitmapSource image, IBitmapDataConverter converter, bool disposeInputImage = false)
         {
             try
             {

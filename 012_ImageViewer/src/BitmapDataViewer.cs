@@ -60,17 +60,25 @@ namespace ImageViewer
             // Without an argument the form opens empty and waits for the open menu.
             if (args.Length < 1) return;
 
-            // The extension is lowercased, so ".BMP" and ".bmp" load the same way.
-            switch (Path.GetExtension(args[0]).ToLower())
+            // The extension is lowercased, so ".BMP" and ".bmp" load the same way. A file that
+            // cannot be read is reported and the form opens empty.
+            try
             {
-                case ".bmp":
-                    var original = FileHelper.LoadBitmapFile(args[0], true);
-                    InitBitmap(original);
-                    break;
-                case ".raw":
-                    var raw = FileHelper.LoadLBTRawFile(args[0]);
-                    InitBitmap(raw);
-                    break;
+                switch (Path.GetExtension(args[0]).ToLower())
+                {
+                    case ".bmp":
+                        var original = FileHelper.LoadBitmapFile(args[0], true);
+                        InitBitmap(original);
+                        break;
+                    case ".raw":
+                        var raw = FileHelper.LoadLBTRawFile(args[0]);
+                        InitBitmap(raw);
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("打开文件出现错误：" + ex.Message, "操作失败", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         #endregion
@@ -348,22 +356,31 @@ namespace ImageViewer
             using var ofd = new OpenFileDialog();
             if (ofd.ShowDialog() == DialogResult.OK && !string.IsNullOrWhiteSpace(ofd.FileName))
             {
-                switch (Path.GetExtension(ofd.FileName)?.ToLower())
+                try
                 {
-                    case ".bmp":
-                        // The previous image is released before the replacement is loaded and
-                        // pushed to the canvas.
-                        _bitmapData?.Dispose();
-                        _bitmapData = FileHelper.LoadBitmapFile(ofd.FileName, true);
-                        InitBitmap(_bitmapData);
-                        InitControl();
-                        break;
-                    case ".raw":
-                        _bitmapData?.Dispose();
-                        _bitmapData = FileHelper.LoadLBTRawFile(ofd.FileName);
-                        InitBitmap(_bitmapData);
-                        InitControl();
-                        break;
+                    switch (Path.GetExtension(ofd.FileName)?.ToLower())
+                    {
+                        case ".bmp":
+                            // The previous image is released once the replacement has loaded, so a
+                            // file that cannot be read is reported and leaves the shown image in place.
+                            var bmp = FileHelper.LoadBitmapFile(ofd.FileName, true);
+                            _bitmapData?.Dispose();
+                            _bitmapData = bmp;
+                            InitBitmap(_bitmapData);
+                            InitControl();
+                            break;
+                        case ".raw":
+                            var raw = FileHelper.LoadLBTRawFile(ofd.FileName);
+                            _bitmapData?.Dispose();
+                            _bitmapData = raw;
+                            InitBitmap(_bitmapData);
+                            InitControl();
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("打开文件出现错误：" + ex.Message, "操作失败", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }

@@ -76,8 +76,9 @@ namespace SysaLix.Imaging.GDI
                     // how the saved file shows colors.
                     if (bmp.PixelFormat == PixelFormat.Format8bppIndexed)
                         bmp.SetGray8ColorPalette();
-                    bmp.Save(file, format);
                 }
+                // Saved once the adapter has unlocked the bitmap; a locked bitmap saves no pixels.
+                bmp.Save(file, format);
             }
         }
 

@@ -8,7 +8,7 @@ namespace SysaLix.EasyCanvas.Objects
     /// <summary>
     /// 椭圆
     /// </summary>
-    public class EllipseObject : RoiObject, IRotatable
+    public class EllipseObject : RoiObject, IRotatable, IMoveable, IChangeSize
     {
         /// <summary>
         /// 新椭圆

@@ -267,7 +267,7 @@ namespace SysaLix.EasyCanvas.Overlays
                 using (var scale = new SharpDX.Direct2D1.Effects.Scale(device))
                 {
                     scale.SetInput(0, bmp,true);
-                    scale.InterpolationMode = mode;
+                    scale.InterpolationMode = (ScaleInterpolationMode)System.Enum.Parse(typeof(ScaleInterpolationMode), mode.ToString());
                     scale.Sharpness = HighQualityCubicSharpness;
                     // The effect is drawn at the origin without destRect, so the region offset
                     // comes only from the content transform.

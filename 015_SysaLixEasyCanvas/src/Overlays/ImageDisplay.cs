@@ -41,7 +41,7 @@ namespace SysaLix.EasyCanvas.Overlays
 
             // Draws with the origin transform only, so the rectangle is built by scaling
             // DisplayRange by hand; at scale 4, a range of (0,0,100,50) becomes (0,0,400,200).
-            e.TransformAction.Invoke(TransformType.None, () =>
+            e.TransformAction(TransformType.None, render =>
             {
                 var transform = e.ViewPort.OriginTransform;
                 e.RenderTarget.Transform = transform;

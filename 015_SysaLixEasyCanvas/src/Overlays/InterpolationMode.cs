@@ -18,6 +18,10 @@ namespace SysaLix.EasyCanvas.Overlays
         /// <summary>
         /// 最近邻值插入
         /// </summary>
-        NearestNeighbor
+        NearestNeighbor,
+        /// <summary>
+        /// 高质量三次插值（缩小时）
+        /// </summary>
+        HighQualityCubic
     }
 }
