@@ -9,8 +9,8 @@ namespace DaldeZo.Core;
 public static class ColorExtractTool
 {
     /// <summary>
-    /// Builds a colour key from the parameters and extracts a new layer image the same size and
-    /// format as the input; the input is not modified.
+    /// Builds a colour key from the parameters and extracts a new 8-bit gray layer image the same
+    /// size as the input; the input is not modified.
     /// </summary>
     public static IBitmapData Extract(this IBitmapData data, ColorExtractParam colorData)
     {
@@ -49,7 +49,7 @@ public static class ColorExtractTool
         }
 
         // The caller owns the returned image and must dispose it.
-        var bitmapData = new BitmapData(data.Width, data.Height, data.PixelFormat, true);
+        var bitmapData = new BitmapData(data.Width, data.Height, PixelFormatInfo.Gray_8U, true);
         Tools.getLayerFromDIB(data, bitmapData, paramColorData.V1, paramColorData.V2, paramColorData.V3,
             paramColorData.Err1, paramColorData.Err2, paramColorData.Err3, false);
 

@@ -29,7 +29,7 @@ public class DetectionData
     /// <summary>
     /// Defaults to no forced rotation.
     /// </summary>
-    public SpecifiedRotation SpecifiedRotation { get; set; } =Utility.SpecifiedRotation.None;
+    public SpecifiedRotation SpecifiedRotation { get; set; } =Utility.SpecifiedRotation.Auto;
     public int SampleBoardBrightness { get; set; }
     public int SampleBoardDarkness { get; set; }
     public int BoardBrightness { get; set; }

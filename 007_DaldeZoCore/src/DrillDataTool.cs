@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
-using OdbLoader;
 
 namespace DaldeZo.Core;
 

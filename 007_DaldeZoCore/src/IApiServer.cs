@@ -6,6 +6,8 @@ using SysaLix.Common;
 using DaldeZo.Common.Model;
 using DaldeZo.Common.Material;
 using DaldeZo.Common.Protocols;
+using SysaLix.Service;
+using C2S = DaldeZo.Common.Protocols.C2S;
 using Utility;
 
 namespace DaldeZo.Core

@@ -20,7 +20,7 @@ public class MaterialDebugData
 
     public string BoardSideId { get; set; }
     public string CoefScales { get; set; }
-    public UseBoardSide UseBoardSide { get; set; } = UseBoardSide.ExposureSurface;
+    public UseBoardSide UseBoardSide { get; set; } = UseBoardSide.MaterialDefined;
     /// <summary>
     /// Scale factors of 1 mean no scaling along either axis.
     /// </summary>

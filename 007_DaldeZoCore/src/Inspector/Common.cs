@@ -152,5 +152,21 @@ namespace DaldeZo.Core.Inspector
         public int EdgeExtendContrast { get; set; }
         public bool DisableBrokenShortAtHole { get; set; } = true;
         public bool EnableDrillDetect { get; set; } = true;
+
+        /// <summary>
+        /// Sample binarisation thresholds; an empty one (IsEmpty) is filled from a default
+        /// ColorExtractParam by the inspection.
+        /// </summary>
+        public ThreshParam ThreshParam { get; set; }
+
+        /// <summary>
+        /// Block limits passed on to the flaw inspector (its blockParams, in the order the
+        /// inspection lists them).
+        /// </summary>
+        public int CornerLeniencyRatio { get; set; }
+        public int IsolateSurfaceJudgeDis { get; set; }
+        public int ThinLineCAD { get; set; }
+        public int ThinLineMin { get; set; }
+        public bool EnableDistortionCorrection { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using SysaLix.Service;
 using DaldeZo.Core.MessageBus.ServerSide;
-using DaldeZo.Common.MessageBus;
 
 namespace DaldeZo.Core.Services
 {

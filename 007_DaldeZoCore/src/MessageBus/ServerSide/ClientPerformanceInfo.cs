@@ -1,5 +1,5 @@
 using DaldeZo.Common.Monitor;
-using DaldeZo.Common.MessageBus.Messages;
+using DaldeZo.Network.MessageBus.Messages;
 
 namespace DaldeZo.Core.MessageBus.ServerSide
 {
