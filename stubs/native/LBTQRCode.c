@@ -16,32 +16,13 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "otsu.h"
 
 typedef unsigned char u8;
 
 typedef struct { int x0, y0, x1, y1, parent; long dark; } blob;
 
 static int root(blob *b, int i) { while (b[i].parent != i) i = b[i].parent = b[b[i].parent].parent; return i; }
-
-static int otsu_level(const u8 *g, int w, int stride, int h)
-{
-    double hist[256] = { 0 }, total = 0, sum = 0, wB = 0, sumB = 0, best = -1;
-    int t = 127;
-    for (int y = 0; y < h; y++)
-        for (int x = 0; x < w; x++) hist[g[(long)y * stride + x]]++;
-    for (int i = 0; i < 256; i++) { total += hist[i]; sum += i * hist[i]; }
-    for (int i = 0; i < 256; i++)
-    {
-        wB += hist[i];
-        if (wB == 0) continue;
-        double wF = total - wB;
-        if (wF == 0) break;
-        sumB += i * hist[i];
-        double d = sumB / wB - (sum - sumB) / wF, between = wB * wF * d * d;
-        if (between > best) { best = between; t = i; }
-    }
-    return t;
-}
 
 /* The most common length of dark runs along the rows (1 to 64), 0 when nothing is dark. */
 static int module_size(const u8 *g, int w, int stride, int h, int level)
@@ -67,7 +48,7 @@ static int find_codes(const u8 *g, int w, int stride, int h, char *buff, int len
 {
     if (!g || w < 1 || h < 1 || !buff || len < 1) return 0;
     buff[0] = 0;
-    int level = otsu_level(g, w, stride, h), m = module_size(g, w, stride, h, level);
+    int level = otsu_level(g, stride, 0, 0, w, h), m = module_size(g, w, stride, h, level);
     if (m < 1) return 0;
 
     /* 8-connected dark blobs. */
