@@ -69,5 +69,26 @@ namespace Tests.Core
                 Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) return hub.NodeClients.Count == 0; }, 5000));
             }
         }
+    
+        [Fact]
+        public void A_second_hub_on_a_port_in_use_does_not_start_and_the_port_is_free_again_after_a_stop()
+        {
+            var port = FreePort();
+            using (var hub = new CentralServer("127.0.0.1", port, DefaultSerializer.Instance))
+            {
+                Assert.True(hub.Start());
+                using (var second = new CentralServer("127.0.0.1", port, DefaultSerializer.Instance))
+                    Assert.False(second.Start());
+
+                using (var node = new ServerProxyClient(DefaultSerializer.Instance) { NodeName = "节点", Address = "127.0.0.1", Port = port })
+                {
+                    Assert.True(node.Connect(NodeType.Inspector));
+                    Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) return hub.NodeClients.Count == 1; }, 10000));
+                    Assert.True(hub.Stop());
+                }
+            }
+            using (var again = new CentralServer("127.0.0.1", port, DefaultSerializer.Instance))
+                Assert.True(again.Start());
+        }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace HPSocket.Tcp
@@ -32,6 +33,9 @@ namespace HPSocket.Tcp
         public event ServerCloseEventHandler OnClose;
         public event ServerShutdownEventHandler OnShutdown;
 
+        [DllImport("libc", SetLastError = true)]
+        private static extern int setsockopt(int socket, int level, int name, ref int value, int length);
+
         public bool Start()
         {
             lock (_stateLock)
@@ -43,7 +47,13 @@ namespace HPSocket.Tcp
                 {
                     var address = PackConnection.Resolve(Address);
                     listener = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    listener.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                    // Mono's ReuseAddress also sets SO_REUSEPORT, which lets a second server listen on the same
+                    // port; SO_REUSEADDR alone only lets a stopped server's port (TIME_WAIT) be bound again at once.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        int one = 1;
+                        setsockopt((int)listener.Handle, 1 /* SOL_SOCKET */, 2 /* SO_REUSEADDR */, ref one, sizeof(int));
+                    }
                     listener.Bind(new IPEndPoint(address, Port));
                     listener.Listen(128);
                 }
