@@ -119,7 +119,7 @@ namespace FlawInspector
             flaws = new Flaw[flawCount];
             for (int i = 0; i < flawCount; i++)
             {
-                flaws[i].Type = (FlawType)resFlawsArr[i * 7];
+                flaws[i].Type = (DaldeZo.Common.Dto.FlawType)resFlawsArr[i * 7];
                 // Flaw value arrives in hundredths, so 250 becomes 2.5.
                 flaws[i].FlawValue = resFlawsArr[i * 7 + 1] / 100.0f;
                 flaws[i].BlockCadX = resFlawsArr[i * 7 + 2];

@@ -18,7 +18,7 @@ namespace FlawInspector
         public float SampleY { get; set; }
         public float GlobalX { get; set; }
         public float GlobalY { get; set; }
-        public FlawType Type { get; set; }
+        public DaldeZo.Common.Dto.FlawType Type { get; set; }
         public float FlawValue { get; set; }
         /// <summary>
         /// Index of the suspected flaw group this result came from.

@@ -108,13 +108,20 @@ namespace SysaLix.Imaging.GDI
         }
 
         /// <summary>
+        /// libgdiplus (Mono) reads a caller's 24-bit buffer as 32-bit pixels, so there a 24-bit image is
+        /// copied into a bitmap of its own instead of shared.
+        /// </summary>
+        private static readonly bool ReadsCallers24BitAs32Bit = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
         /// The bitmap shares the source memory, so the source must outlive it and writes go both
-        /// ways.
+        /// ways (except for a 24-bit image under Mono, see above).
         /// </summary>
         public static unsafe Bitmap AsBitmap(this IBitmapData source)
         {
             // GDI+ requires each row stride to be a multiple of 4 bytes.
             if (!source.IsAligned()) throw new ImageException("Stride is not 4 byte aligned.");
+            if (ReadsCallers24BitAs32Bit && source.GetGDIFormat() == PixelFormat.Format24bppRgb) return source.ToBitmap();
             var bitmap = new Bitmap(source.Width, source.Height, source.Stride, source.GetGDIFormat(), source.Scan0);
             try
             {
@@ -136,6 +143,7 @@ namespace SysaLix.Imaging.GDI
         public static unsafe Bitmap AsBitmap(this IBitmapData source, Rectangle rect)
         {
             if (!source.IsAligned()) throw new ImageException("Stride is not 4 byte aligned.");
+            if (ReadsCallers24BitAs32Bit && source.GetGDIFormat() == PixelFormat.Format24bppRgb) return source.ToBitmap(rect);
             var scan0 = new IntPtr(source.GetPixelPointer(rect.X, rect.Y));
             var bitmap = new Bitmap(rect.Width, rect.Height, source.Stride, source.GetGDIFormat(), scan0);
             try

@@ -104,6 +104,17 @@ namespace Tests.Imaging
         }
 
         [Fact]
+        public void SharesA24BitImageAsGdiBitmapWithItsPixels()
+        {
+            using var image = Pattern(7, 3, PixelFormatInfo.BGR_8U);
+            image.SetPixel(6, 2, new BGR_8U(10, 20, 30));
+            using var bitmap = image.AsBitmap();
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 30, 20, 10), bitmap.GetPixel(6, 2));
+            using var back = bitmap.CloneData();
+            Assert.Equal(image.ToBytes(), back.ToBytes());
+        }
+
+        [Fact]
         public void RunsOpenCvOperations()
         {
             using var image = Pattern(8, 4, PixelFormatInfo.Gray_8U);

@@ -6,6 +6,7 @@ using SysaLix.Imaging;
 using Utility;
 using Xunit;
 using static Tests.Utility.TestImages;
+using FlawType = DaldeZo.Common.Dto.FlawType;
 using Point = System.Drawing.Point;
 
 namespace Tests.Utility

@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace DaldeZo.Common.Dto
 {
     /// <summary>
-    /// 缺陷类型. The values are the ones the flaw inspector reports (FlawInspector.FlawType), so the
-    /// two convert by a cast. Each type carries its group and the unit of its value.
+    /// 缺陷类型, as the flaw inspector reports it (FlawInspector.Flaw.Type; its numbers are those of
+    /// FlawInspector.FlawType). Each type carries its group and the unit of its value.
     /// </summary>
     public enum FlawType
     {
