@@ -81,16 +81,27 @@ namespace DaldeZo.Network.WCF
 
             //根据地址和绑定方式创建信道工厂
             _factory = new ChannelFactory<T>(binding, new EndpointAddress(_uri));
-            //创建信道
-            _proxy = _factory.CreateChannel();
-
-            Channel1 = _proxy as IClientChannel;
-
-            if (Channel1 != null)
+            try
             {
-                RegisterChannelEvents(Channel1);
-                Channel1.Open();
-                _proxy = (T)new FaultReportingProxy(this, _proxy).GetTransparentProxy();
+                //创建信道
+                _proxy = _factory.CreateChannel();
+
+                Channel1 = _proxy as IClientChannel;
+
+                if (Channel1 != null)
+                {
+                    RegisterChannelEvents(Channel1);
+                    Channel1.Open();
+                    _proxy = (T)new FaultReportingProxy(this, _proxy).GetTransparentProxy();
+                }
+            }
+            catch
+            {
+                // Mono connects while creating the channel; a server that is not there leaves the
+                // channel without a state. It is reported as Faulted, as .NET faults a channel
+                // that fails to open, so that the next check opens a new one.
+                ChannelState = ChannelState.Faulted;
+                throw;
             }
         }
 

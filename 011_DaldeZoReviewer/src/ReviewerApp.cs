@@ -34,14 +34,14 @@ namespace DaldeZo.Reviewer
         private ReviewerApp()
         {
             // Relative to the working directory, like the service folders below.
-            Storage = new JsonFileStorage("Data\\Storage", ".json");
+            Storage = new JsonFileStorage(Path.Combine("Data", "Storage"), ".json");
             var ass = Assembly.GetExecutingAssembly();
             // Discovery is limited to the executing assembly, so only service providers compiled
             // into this program are found.
             ServiceManager = new ServiceHostBuilder()
                  .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == ass))
                 .UseLocalMetaStorage(Path.Combine(Environment.CurrentDirectory, "Services"))
-                .UseLocalDataStorage(Path.Combine(Environment.CurrentDirectory, "Data\\Services"))
+                .UseLocalDataStorage(Path.Combine(Environment.CurrentDirectory, "Data", "Services"))
                 .Build();
             ComponentManager = new ComponentManager(ServiceManager.Container, Storage);
 

@@ -27,6 +27,11 @@ namespace SysaLix.EasyCanvas
       return new PointF(point.X * scale, point.Y * scale);
     }
 
+    public static RectangleF ScaleF(this Rectangle rect, float scale)
+    {
+      return new RectangleF(rect.X * scale, rect.Y * scale, rect.Width * scale, rect.Height * scale);
+    }
+
     public static SizeF Scale(this SizeF size, float scale)
     {
       return new SizeF(size.Width * scale, size.Height * scale);

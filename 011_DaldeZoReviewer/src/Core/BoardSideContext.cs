@@ -414,7 +414,7 @@ internal sealed class BoardSideContext : IDisposable
             return ActionResultValue.CreateFault(-1, "NoMaterialLib");
         var actionRet = materialLib4.LoadCadThumbnail(DetectionData.MaterialName, DetectionData.LayerName);
         if (!actionRet.Success)
-            return actionRet;
+            return new ActionResultValue(actionRet);
         image = actionRet.Data;
         return ActionResultValue.OK;
     }
