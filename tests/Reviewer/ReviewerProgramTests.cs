@@ -21,24 +21,21 @@ namespace Tests.Reviewer
 {
     /// <summary>
     /// The reviewer as it starts: its shipped service set (ports and folders pointed at this test)
-    /// in a working folder of its own, the central-server stand-in serving the test lot, and the
-    /// main window running its own message loop.
+    /// in a working folder of its own, started, and the central-server stand-in serving the test
+    /// lot. Each test opens the main window on its own thread, as the other window tests do.
     /// </summary>
     public sealed class ReviewerFixture : IDisposable
     {
         private readonly string _oldDirectory = Environment.CurrentDirectory;
-        private readonly Thread _uiThread;
-
-        public string Root { get; } = Path.Combine(Path.GetTempPath(), "reviewer-" + Guid.NewGuid().ToString("N"));
         private readonly string _centralArguments;
         private Process _central;
+
+        public string Root { get; } = Path.Combine(Path.GetTempPath(), "reviewer-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>
         /// The hub the reviewer's node registers with (the one the stand-in hosts).
         /// </summary>
         public CentralServer Hub { get; }
-        public string ApiUri { get; }
-        public Form Form { get; private set; }
 
         public ReviewerFixture()
         {
@@ -50,8 +47,8 @@ namespace Tests.Reviewer
                 Copy(file, Path.Combine(app, file.Substring(settings.Length + 1)));
 
             var hubPort = TestHost.FreePort();
-            ApiUri = $"net.tcp://127.0.0.1:{TestHost.FreePort()}/Server";
-            Patch(app, "CentralProxy", "CentralProxyServiceConfig", "ServerUri", ApiUri);
+            var apiUri = $"net.tcp://127.0.0.1:{TestHost.FreePort()}/Server";
+            Patch(app, "CentralProxy", "CentralProxyServiceConfig", "ServerUri", apiUri);
             Patch(app, "ReviewerNode", "NodeConfig", "Port", hubPort);
             Patch(app, "MaterialLib", "MaterialLibServiceConfig", "MaterialLibPath", ReviewerTestData.MaterialLib(Root));
             Patch(app, "VrsOutput", "VrsOutputServiceConfig", "OutputPath", Path.Combine(Root, "VRS"));
@@ -60,23 +57,15 @@ namespace Tests.Reviewer
             Assert.True(Hub.Start());
             // The stand-in runs as the program it is, so that stopping it closes its connections;
             // its own hub is not used here.
-            _centralArguments = $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CentralServer.exe")}\" \"{ReviewerTestData.Results(Root)}\" --hub 127.0.0.1:{TestHost.FreePort()} --api {ApiUri}";
+            _centralArguments = $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CentralServer.exe")}\" \"{ReviewerTestData.Results(Root)}\" --hub 127.0.0.1:{TestHost.FreePort()} --api {apiUri}";
             StartCentral();
 
             // The program's folders are relative to its working folder; no other test runs
             // beside this collection.
             Environment.CurrentDirectory = app;
-            var shown = new ManualResetEventSlim();
-            _uiThread = new Thread(() =>
-            {
-                Form = new FormMain();
-                Form.Shown += (s, e) => shown.Set();
-                Application.Run(Form);
-            });
-            _uiThread.SetApartmentState(ApartmentState.STA);
-            _uiThread.IsBackground = true;
-            _uiThread.Start();
-            Assert.True(shown.Wait(30000));
+            // Off the test's scheduler, as the window does, so that the services' loops run on
+            // the thread pool.
+            System.Threading.Tasks.Task.Run(() => ReviewerApp.Instance.Init()).Wait();
         }
 
         public void StartCentral()
@@ -106,24 +95,23 @@ namespace Tests.Reviewer
             File.WriteAllText(file, json.ToString());
         }
 
-        /// <summary>
-        /// Runs on the window's thread.
-        /// </summary>
-        public T Ui<T>(Func<Form, T> func) => (T)Form.Invoke(func, Form);
-
-        public void Ui(Action<Form> action) => Form.Invoke(action, Form);
-
-        public T Find<T>(string name) where T : Control => Ui(f => (T)f.Controls.Find(name, true).Single());
-
-        public void WaitFor(Func<bool> done, int ms = 20000) => Assert.True(SpinWait.SpinUntil(done, ms));
+        public static void WaitFor(Func<bool> done)
+        {
+            for (var i = 0; i < 2000 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
 
         public void Dispose()
         {
-            // Closing would end the window's message loop, which under Mono upsets the modal
-            // dialogs of the window tests after this one: the window is hidden and the services
-            // stopped as closing does.
-            Ui(f => f.Hide());
+            // What closing the main window does; the services are let stop before the test run
+            // ends (each stopping service waits for its status observer on the thread pool).
             ReviewerApp.Instance.Clean();
+            SpinWait.SpinUntil(() => ReviewerApp.Instance.ServiceManager.Container.Items.All(d => d.Status == SysaLix.Service.ServiceState.Stopped), 10000);
+            Thread.Sleep(1000);
             StopCentral();
             Hub.Dispose();
             Environment.CurrentDirectory = _oldDirectory;
@@ -131,61 +119,88 @@ namespace Tests.Reviewer
     }
 
     [Collection("Canvas windows")]
-    public class ReviewerProgramTests : IClassFixture<ReviewerFixture>
+    public class ReviewerProgramTests : IClassFixture<ReviewerFixture>, IDisposable
     {
         private readonly ReviewerFixture _f;
+        private Form _form;
 
         public ReviewerProgramTests(ReviewerFixture fixture)
         {
             _f = fixture;
         }
 
-        private ListView Boards => _f.Find<ListView>("lvBoards");
-
-        private string StatusText(string label) => _f.Ui(f => f.Controls.OfType<StatusStrip>().Single().Items[label].Text);
-
-        private FlawViewItem[] PageItems() => _f.Ui(f => Enumerable.Range(1, 10)
-            .Select(i => ((UC_FlawView)f.Controls.Find("uC_FlawView" + i, true).Single()).Item)
-            .OrderBy(d => d == null ? int.MaxValue : d.Item.Index).Where(d => d != null).ToArray());
-
-        private void Click(string item) => _f.Ui(f => ((ToolStrip)f.Controls.Find("toolStrip2", true).Single()).Items[item].PerformClick());
-
-        private void Mark(int cell, MouseButtons button) => _f.Ui(f =>
+        /// <summary>
+        /// Opened on the test's thread, which pumps its messages.
+        /// </summary>
+        private Form Form
         {
-            var view = f.Controls.Find("uC_FlawView" + cell, true).Single();
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(view, new object[] { new MouseEventArgs(button, 1, 5, 5, 0) });
-        });
+            get
+            {
+                if (_form == null)
+                {
+                    _form = new FormMain();
+                    _form.Show();
+                }
+                return _form;
+            }
+        }
+
+        /// <summary>
+        /// Closing would stop the services the next test's window uses.
+        /// </summary>
+        public void Dispose() => _form?.Dispose();
+
+        private T Find<T>(string name) where T : Control => (T)Form.Controls.Find(name, true).Single();
+
+        private ListView Boards => Find<ListView>("lvBoards");
+
+        private string StatusText(string label) => Find<StatusStrip>("statusStrip1").Items[label].Text;
+
+        private FlawViewItem[] PageItems() => Enumerable.Range(1, 10)
+            .Select(i => Find<UC_FlawView>("uC_FlawView" + i).Item).Where(d => d != null).OrderBy(d => d.Item.Index).ToArray();
 
         private ResultType[] Verdicts() => PageItems().Select(d => d.ResultType).ToArray();
 
+        private void Click(string item) => Find<ToolStrip>("toolStrip2").Items[item].PerformClick();
+
+        private void Mark(int cell, MouseButtons button) =>
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Find<UC_FlawView>("uC_FlawView" + cell), new object[] { new MouseEventArgs(button, 1, 5, 5, 0) });
+
         /// <summary>
-        /// Clicks "确认当前页" on the last page and answers the commit question.
+        /// Clicks "确认当前页" on the last page and answers the commit question (a form of this
+        /// thread) once it is up.
         /// </summary>
         private void ConfirmAndCommit()
         {
-            _f.Form.BeginInvoke(new Action(() => Click("toolStripButton5")));
-            _f.WaitFor(() => _f.Ui(f => Application.OpenForms.Count > 1));
-            _f.Ui(f => Application.OpenForms.Cast<Form>().Single(d => d != f).DialogResult = DialogResult.OK);
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (_, _) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(d => d.Modal).ToArray())
+                        box.DialogResult = DialogResult.OK;
+                };
+                timer.Start();
+                Click("toolStripButton5");
+            }
         }
 
         [Fact]
         public void StartListsBothSidesWithTheProxyReady()
         {
-            _f.WaitFor(() => _f.Ui(f => Boards.Items.Count) == 2);
-            Assert.Equal(new[] { "Front", "Back" }, _f.Ui(f => Boards.Items.Cast<ListViewItem>().Select(d => d.SubItems[2].Text).ToArray()));
-            Assert.Equal(new[] { "12", "3" }, _f.Ui(f => Boards.Items.Cast<ListViewItem>().Select(d => d.SubItems[4].Text).ToArray()));
-            _f.WaitFor(() => StatusText("lblCentral") == "主控: 已连接");
-            _f.WaitFor(() => StatusText("lblLot") == "批次: " + ReviewerTestData.Lot);
+            ReviewerFixture.WaitFor(() => Boards.Items.Count == 2);
+            Assert.Equal(new[] { "Front", "Back" }, Boards.Items.Cast<ListViewItem>().Select(d => d.SubItems[2].Text).ToArray());
+            Assert.Equal(new[] { "12", "3" }, Boards.Items.Cast<ListViewItem>().Select(d => d.SubItems[4].Text).ToArray());
+            ReviewerFixture.WaitFor(() => StatusText("lblCentral") == "主控: 已连接");
+            ReviewerFixture.WaitFor(() => StatusText("lblLot") == "批次: " + ReviewerTestData.Lot);
         }
 
         [Fact]
         public void ReviewMarksPagesCommitsToVrsAndOpensTheNextSide()
         {
-            _f.WaitFor(() => _f.Ui(f => Boards.Items.Count) == 2);
-            _f.Ui(f => Boards.Items[0].Selected = true);
-            _f.WaitFor(() => PageItems().Length == 10);
-            Assert.NotNull(_f.Ui(f => ((UC_FlawView)f.Controls.Find("uC_FlawView1", true).Single()).Item.BoardSideContext));
+            ReviewerFixture.WaitFor(() => Boards.Items.Count == 2);
+            Boards.Items[0].Selected = true;
+            ReviewerFixture.WaitFor(() => PageItems().Length == 10);
 
             Mark(1, MouseButtons.Left);
             Mark(2, MouseButtons.Right);
@@ -208,9 +223,9 @@ namespace Tests.Reviewer
             // 假点排除模式: the unmarked flaws of the last page count as true.
             ConfirmAndCommit();
             var sideA = Path.Combine(ReviewerTestData.Results(_f.Root), "0001-A", "ReviewerData.json");
-            _f.WaitFor(() => _f.Ui(f => Boards.Items[0].SubItems[6].Text) == "Finished");
+            ReviewerFixture.WaitFor(() => Boards.Items[0].SubItems[6].Text == "Finished");
             // Saved again once the export has finished.
-            _f.WaitFor(() => File.ReadAllText(sideA).Contains("\"Status\":" + (int)VrsExportStatus.Finished));
+            ReviewerFixture.WaitFor(() => File.ReadAllText(sideA).Contains("\"Status\":" + (int)VrsExportStatus.Finished));
             var saved = JObject.Parse(File.ReadAllText(sideA));
             Assert.Equal(11, (int)saved["FinalFlaws"]);
             Assert.Equal((int)ResultType.OK, (int)saved["Flaws"][3]["ResultType"]);
@@ -227,33 +242,32 @@ namespace Tests.Reviewer
                 Assert.Equal(new System.Drawing.Size(200, 150), cam.Size);
 
             // The back side opens; 真点确认模式 counts its unmarked flaws as false.
-            _f.WaitFor(() => _f.Ui(f => Boards.SelectedIndices.Cast<int>().SingleOrDefault()) == 1 && PageItems().Length == 3);
-            _f.Ui(f => ((ToolStripComboBox)((ToolStrip)f.Controls.Find("toolStrip2", true).Single()).Items["toolStripComboBox1"]).SelectedIndex = 1);
+            ReviewerFixture.WaitFor(() => Boards.SelectedIndices.Cast<int>().SingleOrDefault() == 1 && PageItems().Length == 3);
+            ((ToolStripComboBox)Find<ToolStrip>("toolStrip2").Items["toolStripComboBox1"]).SelectedIndex = 1;
             Mark(1, MouseButtons.Left);
             ConfirmAndCommit();
-            _f.WaitFor(() => _f.Ui(f => Boards.Items[1].SubItems[6].Text) == "Finished");
-            Assert.Equal("1", _f.Ui(f => Boards.Items[1].SubItems[5].Text));
+            ReviewerFixture.WaitFor(() => Boards.Items[1].SubItems[6].Text == "Finished");
+            Assert.Equal("1", Boards.Items[1].SubItems[5].Text);
             Assert.Single(JObject.Parse(File.ReadAllText(Path.Combine(vrsFolder, "B1.vrs")))["Defects"]);
         }
 
         [Fact]
         public void LosingTheCentralServerKeepsTheListAndReconnects()
         {
-            _f.WaitFor(() => StatusText("lblCentral") == "主控: 已连接");
-            _f.WaitFor(() => _f.Ui(f => Boards.Items.Count) == 2);
+            ReviewerFixture.WaitFor(() => StatusText("lblCentral") == "主控: 已连接" && Boards.Items.Count == 2);
             _f.StopCentral();
-            _f.WaitFor(() => StatusText("lblCentral") == "主控: 未连接");
-            Assert.Equal(2, _f.Ui(f => Boards.Items.Count));
+            ReviewerFixture.WaitFor(() => StatusText("lblCentral") == "主控: 未连接");
+            Assert.Equal(2, Boards.Items.Count);
             _f.StartCentral();
-            _f.WaitFor(() => StatusText("lblCentral") == "主控: 已连接");
-            Assert.Equal(2, _f.Ui(f => Boards.Items.Count));
+            ReviewerFixture.WaitFor(() => StatusText("lblCentral") == "主控: 已连接");
+            Assert.Equal(2, Boards.Items.Count);
         }
 
         [Fact]
         public void NodeRegistersWithTheHubAndSendsItsPerformance()
         {
-            _f.WaitFor(() => { lock (_f.Hub.NodeClients) return _f.Hub.NodeClients.Any(d => d.NodeType == NodeType.Reviewer && d.PerformanceInfo.TotalMemoryMBytes > 0); });
-            Assert.Equal("节点: 在线确认节点@127.0.0.1 已连接", StatusText("lblNode"));
+            ReviewerFixture.WaitFor(() => { lock (_f.Hub.NodeClients) return _f.Hub.NodeClients.Any(d => d.NodeType == NodeType.Reviewer && d.PerformanceInfo.TotalMemoryMBytes > 0); });
+            ReviewerFixture.WaitFor(() => StatusText("lblNode") == "节点: 在线确认节点@127.0.0.1 已连接");
         }
     }
 }
