@@ -14,7 +14,6 @@ using DaldeZo.Core.Blocks;
 using DaldeZo.Core.Inspector;
 using DaldeZo.Core.Services;
 using DaldeZo.Device;
-using DaldeZo.InspectorServer.Common;
 using SysaLix.Briterio.Threading;
 using SysaLix.Imaging;
 using SysaLix.Log;

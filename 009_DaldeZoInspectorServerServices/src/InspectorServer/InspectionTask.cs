@@ -150,7 +150,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                     {
                         // Two pull threads are used when the config does not set a count.
                         var popTasks =
-                            TaskHelper.RunTasks(TaskInfo.Config.PopImageThreads ?? 2, GetImageServerBlock);
+                            TaskHelper.RunTasks(TaskInfo.Config.PopImageThreads ?? 2, GetImageServerBlock, true);
                         TaskHelper.WaitAll(popTasks);
                         // Must be set only after all pull threads have ended. Otherwise
                         // GetIsFinished could report done while blocks are still arriving.

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using static DaldeZo.InspectorServer.Services.InspectorServer;
+using DaldeZo.InspectorServer.Services.InspectorServer;
 
 namespace DaldeZo.InspectorServer.Services.MaterialLib
 {

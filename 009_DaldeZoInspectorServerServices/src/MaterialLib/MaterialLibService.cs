@@ -124,9 +124,7 @@ namespace DaldeZo.InspectorServer.Services.MaterialLib
             if (!rawRes.Success) return new ActionResult<MaterialContext>(rawRes);
             var sideFilpDef = new int[0];
             var sideFilpCount = 0;
-            // The folder name comes from the item's ToString rather than from Name as in the other
-            // loaders, so the two must resolve to the same folder for the drill list to be found.
-            var numListFileName = Path.Combine(Config.MaterialLibPath, string.Format("{0}", materialName), materialName.Layer ?? "", @"DrillList.bin");
+            var numListFileName = Path.Combine(Config.MaterialLibPath, string.Format("{0}", materialName.Name), materialName.Layer ?? "", @"DrillList.bin");
             // A missing drill list is not an error; the context then gets an empty array and a
             // count of zero.
             if (File.Exists(numListFileName))

@@ -51,7 +51,7 @@ namespace DaldeZo.InspectorServer
 
         private InspectorServerApp()
         {
-            Storage = new JsonFileStorage("Data\\Storage");
+            Storage = new JsonFileStorage(Path.Combine(Environment.CurrentDirectory, "Data\\Storage"));
 
             ServiceManager = new ServiceHostBuilder().UseBuiltinDiscoverer(null).
                 UseLocalMetaStorage(Path.Combine(Environment.CurrentDirectory, "Services")).
