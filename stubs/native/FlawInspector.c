@@ -9,7 +9,8 @@
  * - findSuspectedFlaws places the binarised sample in the CAD block where most pixels agree
  *   (within the search range around the middle), then reports each group of pixels where the
  *   two differ (inside the masks) as one suspected flaw: position in the CAD block and in the
- *   sample, reliability (how densely the group fills its box) and its index.
+ *   sample, reliability (how densely the group fills its box) and the object it belongs to (0:
+ *   unknown; the stand-in tells no objects apart, and 009 reads the value as an ObjectType).
  * - inspect looks again at each suspected flaw's neighbourhood: extra copper is a residue (残铜)
  *   when it touches no CAD copper and a bump (铜面凸铜) when it does; missing copper is a pinhole
  *   (线路针孔) when sample copper surrounds it and a gap (铜面缺口) when not. The flaw value is its
@@ -348,7 +349,7 @@ int findSuspectedFlaws(const u8 *cad, const u8 *cadMask, int wC, int sC, int hC,
         o[2] = fx;
         o[3] = fy;
         o[4] = (int)(100 * q->area / (boxArea > 0 ? boxArea : 1));
-        o[5] = out;
+        o[5] = 0;
         out++;
     }
     free(order);

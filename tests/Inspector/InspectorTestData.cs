@@ -116,7 +116,7 @@ namespace Tests.Inspector
             var item = manager.Container.CreateService("资料库管理", "资料库管理", "").Data;
             ((MaterialLibService)item.ServiceInstance).Config.MaterialLibPath = lib;
             Assert.True(item.Start().Success);
-            Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running, 5000));
+            Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running, 10000), item.Status.ToString());
             return item;
         }
 

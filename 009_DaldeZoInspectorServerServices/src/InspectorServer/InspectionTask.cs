@@ -206,8 +206,8 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                     if (!actionResult.Success)
                     {
                         _serviceContext.OutputMessage($"PopImagesError->{actionResult.Message}");
-                        // A failed pop is retried at once with no delay or limit. Only
-                        // cancellation or an exception ends the loop.
+                        // Only cancellation or an exception ends the loop.
+                        Thread.Sleep(200);
                         continue;
                     }
 
@@ -259,9 +259,8 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                             if (string.IsNullOrWhiteSpace(block.ImageFilePath) || !File.Exists(block.ImageFilePath))
                             {
                                 result.SetError("ImageFilePath Error");
-                                // This continue skips the inspector, so this block never reaches
-                                // BlockProcessed, and _blocksProcessed can then never match the
-                                // pulled count.
+                                // The block skips the inspector and goes straight to its result.
+                                BlockProcessed(_inspector, blockContext);
                                 continue;
                             }
 
