@@ -85,7 +85,7 @@ namespace SysaLix.IKapBoard
             // This relative path resolves against the current working directory. The logger is
             // created once per instance, so reopening keeps writing to the file named at the first
             // open.
-            DirectoryInfo logDirectory = Directory.CreateDirectory($@"Logs\Camera{Index}");
+            DirectoryInfo logDirectory = Directory.CreateDirectory(Path.Combine("Logs", $"Camera{Index}"));
             if (_logger == null) _logger = Logger.StartNew(Path.Combine(logDirectory.FullName, $"{DateTime.Now:yyyyMMddHHmmss}.log"));
 
             _handle = IKapBoard.IKapOpen((uint)_deviceType, _info.Index);
@@ -177,11 +177,6 @@ namespace SysaLix.IKapBoard
             code = IKapBoard.IKapSetInfo(_handle, (uint)IKAPBOARD.IKP_FRAME_COUNT, bufferCount);
             if (code != SuccessCode) return GetResult(code);
 
-            for (int i = 0; i < bufferCount; i++)
-            {
-                _frameBuffers.Add(new FrameBuffer(_logger, _handle, i, width, height, (ImageType)imageType, imageDepth));
-            }
-
             if (setting.UseExternalBuffer)
             {
                 // Every address is checked before any is written, so a bad array sets none of them
@@ -195,6 +190,13 @@ namespace SysaLix.IKapBoard
                     code = IKapBoard.IKapSetBufferAddress(_handle, i, setting.BufferAddress[i]);
                     if (code != SuccessCode) return GetResult(code);
                 }
+            }
+
+            // Each FrameBuffer reads its address once, so the buffers are made after any external
+            // address is set.
+            for (int i = 0; i < bufferCount; i++)
+            {
+                _frameBuffers.Add(new FrameBuffer(_logger, _handle, i, width, height, (ImageType)imageType, imageDepth));
             }
 
             code = IKapBoard.IKapSetInfo(_handle, (uint)IKAPBOARD.IKP_FRAME_BUFFER_ADDRESS, -1);
@@ -632,6 +634,8 @@ namespace SysaLix.IKapBoard
             // Close runs after the logger is disposed, and it only unregisters callbacks and
             // releases the handle.
             Close();
+            // The finalizer would dispose the logger a second time.
+            GC.SuppressFinalize(this);
         }
 
         ~CaptureBoard()

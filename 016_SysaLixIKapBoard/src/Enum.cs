@@ -34,6 +34,11 @@ namespace SysaLix.IKapBoard
     public enum InputEdge : uint
     {
         FALLING_EDGE = (uint)ClassLibrary.CallBackEvents.IKEvent_INPUT_FALLING_EDGE,
-        RISING_EDGE = (uint)ClassLibrary.CallBackEvents.IKEVENT_INPUT_RISING_EDGE
+        RISING_EDGE = (uint)ClassLibrary.CallBackEvents.IKEVENT_INPUT_RISING_EDGE,
+
+        /// <summary>
+        /// The image-grab server's default trigger-end edge; the same as CaptureBoard's default.
+        /// </summary>
+        CC1 = RISING_EDGE
     }
 }

@@ -555,6 +555,14 @@ public enum IntegrationTriggerSource
 
     /// Integration使用软件触发模式
     IKP_INTEGRATION_TRIGGER_SOURCE_VAL_SOFTWARE,
+
+    /// <summary>
+    /// The image-grab server's line-trigger sources: internal, or the shaft encoder that
+    /// CameraConfiguration takes by default.
+    /// </summary>
+    Internal = IKP_INTEGRATION_TRIGGER_SOURCE_VAL_INTERNAL,
+
+    External = IKP_INTEGRATION_TRIGGER_SOURCE_VAL_SHAFT_ENCODER1,
 }
 
 internal enum LVALFilter
@@ -759,4 +767,9 @@ public enum TriggerFrameActiveMode
     OFF,
 
     ON,
+
+    /// <summary>The image-grab server's names for the same two values.</summary>
+    Logic0 = OFF,
+
+    Logic1 = ON,
 }

@@ -78,7 +78,14 @@ namespace SysaLix.IKapBoard.ClassLibrary
         /// <summary>
         /// Default used by CameraConfiguration.
         /// </summary>
-        IKP_BOARD_TRIGGER_MODE_VAL_OUTTER = 1
+        IKP_BOARD_TRIGGER_MODE_VAL_OUTTER = 1,
+
+        /// <summary>
+        /// The names the image-grab server's work modes use: free run is the inner trigger, the
+        /// encoder-triggered mode the outer one.
+        /// </summary>
+        FreeRun = IKP_BOARD_TRIGGER_MODE_VAL_INNER,
+        OpticalEncoder = IKP_BOARD_TRIGGER_MODE_VAL_OUTTER
     }
 
     /// <summary>Node type of BoardTriggerSource.</summary>
