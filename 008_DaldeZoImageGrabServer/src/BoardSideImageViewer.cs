@@ -174,7 +174,7 @@ internal partial class BoardSideImageViewer : Form
 
         try
         {
-            _imageDisplay.LoadImage(_canvas.RenderTarget, originalData);
+            _imageDisplay.LoadImage(_canvas.RenderTarget, originalData, false);
         }
         finally
         {

@@ -2,7 +2,6 @@ using DaldeZo.Common;
 using DaldeZo.Core.Services;
 using DaldeZo.ImageGrabServer.Services;
 using DaldeZo.ImageGrabServer.Services.BoardManager;
-using DaldeZo.Network.Services;
 using SysaLix.Briterio;
 using SysaLix.Briterio.Diagnostics;
 using SysaLix.Briterio.IO;

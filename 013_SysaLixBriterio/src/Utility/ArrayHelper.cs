@@ -19,5 +19,14 @@ namespace SysaLix.Briterio.Utility
             array.Fill(initValue);
             return array;
         }
+
+        /// <summary>
+        /// Disposes every element of the array; null elements are skipped.
+        /// </summary>
+        public static void DisposeAll<T>(this T[] array) where T : IDisposable
+        {
+            foreach (var item in array)
+                item?.Dispose();
+        }
     }
 }

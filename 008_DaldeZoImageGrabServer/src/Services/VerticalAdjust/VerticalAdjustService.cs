@@ -25,7 +25,7 @@ namespace DaldeZo.ImageGrabServer.Services.VerticalAdjust
     /// Binds the first CameraArrayCount linear cameras from the container and grabs one frame per
     /// camera on demand, each through its own CameraViewer.
     /// </summary>
-    internal sealed class VerticalAdjustService : ServiceComponentBase, IConfigurable , IControlPanel
+    internal sealed class VerticalAdjustService : ServiceComponentBase, IConfigurable , IControlPanel, IRoleInterface
     {
         private ServiceContext _context;
         public ContainerItem ContainerItem { get; }
@@ -109,7 +109,7 @@ namespace DaldeZo.ImageGrabServer.Services.VerticalAdjust
                 // Each task writes only its own index, so the shared array needs no lock.
                 _cameraContexts[index] = new CameraViewer(camera, Config.ImageWidth, Config.ImageHeight, PixelFormatInfo.BGR_8U, Config.IntegrationTriggerFrequency);
                 return _cameraContexts[index].Start();
-            }, throwOnFirstException: false);
+            });
             // The first check catches a failure from waiting on the tasks. The Find below catches
             // a camera whose Start returned a failed result.
             ActionResultValue ar = TaskHelper.SafeWaitAll(ts);
@@ -240,7 +240,7 @@ namespace DaldeZo.ImageGrabServer.Services.VerticalAdjust
                     if (!_camera.FetchFrame(out ILinerCameraFrame frame, 500)) continue;
                     using (frame)
                     {
-                        if (frame.WaitEnd())
+                        if (frame.WaitEnd(1000))
                         {
                             // WaitOne(0) consumes the trigger without blocking, so each trigger
                             // copies exactly one frame.
