@@ -213,7 +213,8 @@ namespace SysaLix.Service
                 // be reset.
                 _cts?.Dispose();
                 _cts = new CancellationTokenSource();
-                _workingTask = Task.Run(() =>
+                // DoWork runs until cancelled: it gets a thread of its own, not one of the pool's.
+                _workingTask = Task.Factory.StartNew(() =>
                 {
                     try
                     {
@@ -239,7 +240,7 @@ namespace SysaLix.Service
                         //停止观察器。
                         _observer.Stop();
                     }
-                });
+                }, TaskCreationOptions.LongRunning);
 
                 // OK means the work was queued, not that the service is running.
                 return ActionResult.OK;

@@ -136,7 +136,8 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                 _context.OutputMessage($"检测失败->{result.Message}", MessageLevel.Warning);
                 task.Dispose();
             }
-            return result;
+            // A typed result (the material's) goes back to the caller as a plain one.
+            return new ActionResult(result);
         }
 
         public ActionResult PopResult(Guid taskId, out BlockResult blockResult, out bool isFinished)
@@ -186,7 +187,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
             try
             {
                 var material = _materialLib.GetMaterialContext(command.MaterialNameItem);
-                if (!material.Success) return material;
+                if (!material.Success) return new ActionResult(material);
                 var cadRaw = material.Data.CadRaw;
                 var rect = Rectangle.Intersect(command.Rectangle, new Rectangle(0, 0, cadRaw.Width, cadRaw.Height));
                 if (rect.IsEmpty) return new ActionResult(-1, "区域不在资料图像内");

@@ -29,7 +29,7 @@ namespace SysaLix.Service.ObserverPatterns
             if (_task?.IsCompleted == false)
                 return;
             _cts = new CancellationTokenSource();
-            _task = Task.Run(() =>
+            _task = Task.Factory.StartNew(() =>
             {
                 IsRunning = true;
                 while (!_cts.IsCancellationRequested)
@@ -50,7 +50,7 @@ namespace SysaLix.Service.ObserverPatterns
                 _cts.Dispose();
                 _cts = null;
                 IsRunning = false;
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>
