@@ -640,7 +640,9 @@ namespace SysaLix.IKapBoard
 
         ~CaptureBoard()
         {
-            Dispose();
+            // Only the handle: at exit the logger's writer thread no longer runs, and waiting for
+            // it in Dispose would keep the program from ending.
+            Close();
         }
 
         #endregion

@@ -46,7 +46,7 @@ namespace Tests.ImageGrab
         public string Images => Path.Combine(Dir, "Images");
         public string ImageServerUri => $"net.tcp://127.0.0.1:{ImagePort}/ImageServer";
 
-        public GrabServer(bool useBic = true)
+        public GrabServer(bool useBic = true, bool kapCamera = false)
         {
             CopyFolder(Path.Combine(Shipped, "Services"), Path.Combine(Dir, "Services"));
             CopyFolder(Path.Combine(Shipped, "Data"), Path.Combine(Dir, "Data"));
@@ -65,6 +65,17 @@ namespace Tests.ImageGrab
             Edit("ImageServer", "ImageServerConfig", c => c["Uri"] = ImageServerUri);
             Edit("ImageGrabNode", "NodeConfig", c => c["Port"] = HubPort);
             Edit("VerticalAdjust", "VerticalAdjustConfig", c => c["ImageWidth"] = Width);
+            if (kapCamera)
+            {
+                // The file camera's place taken by the IKap camera on the capture-board stand-in,
+                // grabbing frames of 2500 lines (half a second each), each ended by the trigger-end signal.
+                File.Delete(Path.Combine(Dir, "Services", "FileCamera0.meta"));
+                File.WriteAllText(Path.Combine(Dir, "Services", "KapCamera0.meta"),
+                    "{\"Id\":\"KapCamera0\",\"ProviderId\":\"埃科线阵相机\",\"ProviderName\":\"埃科线阵相机\",\"Name\":\"埃科线阵相机0\",\"Remark\":\"\",\"StartType\":0,\"Dependencies\":[]}");
+                Directory.CreateDirectory(Path.Combine(Dir, "Data", "Services", "KapCamera0"));
+                File.WriteAllText(Path.Combine(Dir, "Data", "Services", "KapCamera0", "KapLinearCameraConfig.json"), "{\"BoardIndex\":0,\"IsMaster\":true}");
+                Edit("CameraArrayService", "CameraArrayConfig", c => c["ImageHeight"] = 2500);
+            }
 
             Manager = new ServiceHostBuilder()
                 .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) =>
@@ -278,6 +289,26 @@ namespace Tests.ImageGrab
         }
 
         [Fact]
+        public void Ikap_camera_frames_on_the_capture_board_stand_in_become_board_folders()
+        {
+            using var server = new GrabServer(useBic: false, kapCamera: true);
+            server.Start();
+            var events = server.Grab(2);
+            foreach (var e in events)
+            {
+                var folder = Path.Combine(server.Images, e.Id);
+                Assert.Equal(new[] { "0-0-0.jpg", "0-0-1.jpg", "0-0-2.jpg", "1-0-0.jpg", "1-0-1.jpg", "1-0-2.jpg", "info.json", "thumbnail.jpg" },
+                    Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(d => d));
+                Assert.Equal(2500, (int)JObject.Parse(File.ReadAllText(Path.Combine(folder, "info.json")))["FullHeight"]);
+                // The stand-in's pattern: channel c is (x + y + 16 frame + 64 c) modulo 256.
+                var a = GrabServer.Pixel(Path.Combine(folder, "0-0-1.jpg"), 100, 200);
+                var b = GrabServer.Pixel(Path.Combine(folder, "0-0-1.jpg"), 110, 200);
+                GrabServer.Near(Color.FromArgb((a.B + 128) & 255, (a.B + 64) & 255, a.B), a);
+                if (a.B < 230) Assert.InRange(b.B - a.B, 6, 14);
+            }
+        }
+
+        [Fact]
         public void Board_manager_lists_gives_thumbnails_finds_by_time_and_clears()
         {
             using var server = new GrabServer();
@@ -295,7 +326,7 @@ namespace Tests.ImageGrab
                 Assert.Equal(new Size(GrabServer.Width / 10, GrabServer.Height / 10), new Size(thumb.Width, thumb.Height));
             Assert.Null(manager.GetThumb("0_2000-01-01 00_00_00.000"));
 
-            Assert.True(manager.QueryBoardId(first.StartTime.AddMilliseconds(10), first.EndTime.AddMilliseconds(-10), out var id).Success);
+            Assert.True(manager.QueryBoardId(first.StartTime, first.EndTime, out var id).Success);
             Assert.Equal(first.Id, id);
             Assert.False(manager.QueryBoardId(DateTime.Now.AddDays(1), DateTime.Now.AddDays(2), out _).Success);
 

@@ -12,7 +12,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
 {
     /// <summary>
     /// 相机阵列服务：取容器中前 CameraArrayCount 个线阵相机（按 Index 排序），把各相机的帧拼接成
-    /// 条带。所有相机在超时时间内都没有新帧时，当前板子结束。
+    /// 条带。收到触发结束信号后来了更新的帧，或所有相机在超时时间内都没有新帧时，当前板子结束。
     /// </summary>
     internal sealed class CameraArrayService : ServiceComponentBase, IConfigurable, ICameraArrayService
     {
@@ -134,8 +134,11 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
                         fetched = true;
                         using (frame)
                         {
-                            frame.WaitEnd(timeout);
+                            // 触发结束信号之后的帧属于下一块板
+                            if (_board != null && _board.IsTriggerEnd && frame.FrameIndex > _board.TriggerEndFrameIndex)
+                                EndBoard(ready, false);
                             if (_board == null) BeginBoard(frame.TimeStamp);
+                            frame.WaitEnd(timeout);
                             AddFrame(_board.LargeFrames[i], frame, ready[i]);
                         }
                     }

@@ -173,8 +173,7 @@ namespace DaldeZo.ImageGrabServer.Services.FileCamera
                                         }
                                     }
                                 }
-                                // Passes the index of the last slice, e.g. 2 for three slices.
-                                TriggerEndEvent?.Invoke(this, rects.Length - 1);
+                                TriggerEndEvent?.Invoke(this, frameIndex);
                                 monitor.IsTransferEnd = true;
                                 OnFrameEnd(frameIndex);
                             }

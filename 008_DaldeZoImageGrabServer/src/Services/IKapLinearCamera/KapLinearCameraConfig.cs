@@ -16,7 +16,7 @@ internal class KapLinearCameraConfig : ConfigDataBase
     [DisplayName("采集卡索引号")] public int BoardIndex { get; set; } = -1;
 
     [DisplayName("配置文件路径")]
-    [TypeConverter(typeof(FileNameEditor))]
+    [Editor(typeof(FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public string ConfigFilePath { get; set; }
 
 
