@@ -1,7 +1,20 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using DaldeZo.ImageGrabServer;
+using DaldeZo.ImageGrabServer.Controls;
+using DaldeZo.ImageGrabServer.Services.IKapLinearCamera;
+using DaldeZo.ImageGrabServer.Services.VerticalAdjust;
+using SysaLix.EasyCanvas;
+using SysaLix.EasyCanvas.WindowsForms;
+using SysaLix.Imaging;
+using SysaLix.Imaging.Files;
+using SysaLix.Imaging.GDI;
+using SysaLix.Service.WindowsForms;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -238,6 +251,8 @@ namespace Tests.ImageGrab
         }
     }
 
+    // The screens among them: one window test at a time with the others (see CanvasLibraryTests).
+    [Collection("Canvas windows")]
     public class ImageGrabServerTests : IClassFixture<GrabbedBoards>
     {
         private readonly GrabbedBoards _boards;
@@ -412,6 +427,177 @@ namespace Tests.ImageGrab
                     b.Dispose();
                 }
             }).Wait(10000));
+        }
+
+        private static T Field<T>(object form, string name) =>
+            (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+        private static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        private static void WaitFor(Func<bool> done, int timeout = 5000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < timeout)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// Saves through the viewer's save button, answering its file dialog with the path.
+        /// </summary>
+        private static void SaveAs(Form viewer, string path)
+        {
+            var save = Field<ToolStripButton>(viewer, "保存SToolStripButton");
+            using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                foreach (var dialog in Application.OpenForms.Cast<Form>().Where(d => d.Modal).ToArray())
+                {
+                    var controls = new List<Control>();
+                    void Collect(Control c)
+                    {
+                        controls.Add(c);
+                        foreach (Control child in c.Controls) Collect(child);
+                    }
+                    Collect(dialog);
+                    controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                    dialog.AcceptButton.PerformClick();
+                }
+            };
+            timer.Start();
+            save.PerformClick();
+            WaitFor(() => save.Enabled && File.Exists(path), 20000);
+        }
+
+        [Fact]
+        public void Board_side_viewer_shows_a_grabbed_board_reads_out_pixels_and_saves_it()
+        {
+            var manager = _boards.Server.Component<IBoardManagerService>("BoardManagerService").ContextManager;
+            var board = manager.GetBoards().First();
+            // What BoardSideImageViewer(app, board) does with app.BoardManager; the app itself stands
+            // behind the licence check.
+            using var viewer = new BoardSideImageViewer();
+            var thumb = manager.GetThumb(board.Id);
+            var type = typeof(BoardSideImageViewer);
+            void Set(string name, object value) => type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, value);
+            Set("_filePath", manager.GetThumbFilePath(board.Id));
+            Set("_bitmapData", thumb);
+            Set("_fullRect", thumb.GetRectangle());
+            Set("_size", thumb.GetRectangle().Size);
+            Set("_isKnownFormat", thumb.PixelFormat.IsKnownFormat());
+            Field<SysaLix.EasyCanvas.Overlays.ImageDisplay>(viewer, "_imageDisplay").DisplayRange = thumb.GetRectangle();
+            viewer.Show();
+            Application.DoEvents();
+            Assert.Equal("64x600", Field<ToolStripStatusLabel>(viewer, "labelFull").Text);
+
+            Field<ToolStripButton>(viewer, "toolStripButton2").PerformClick();
+            Assert.Equal(1f, Field<SysaLix.EasyCanvas.Canvas>(viewer, "_canvas").ViewPort.Scale);
+            Field<ToolStripButton>(viewer, "toolStripButton1").PerformClick();
+            var canvas = Field<SysaLix.EasyCanvas.Canvas>(viewer, "_canvas");
+            Assert.InRange(canvas.ViewPort.Scale, 0.5f, 1.5f);
+
+            // The pixel under the mouse: thumbnail (30, 300) is board (300, 3000).
+            var at = canvas.ViewPort.ToViewPoint(new PointF(30.5f, 300.5f));
+            var panel = Field<CanvasPanel>(viewer, "canvasPanel1");
+            typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, (int)at.X, (int)at.Y, 0) });
+            var xy = Field<ToolStripStatusLabel>(viewer, "toolStripStatusLabel12").Text.Trim('[', ']').Split(',').Select(int.Parse).ToArray();
+            Assert.InRange(xy[0], 29, 31);
+            Assert.InRange(xy[1], 299, 301);
+            Assert.Equal(thumb.GetPixel<BGR_8U>(xy[0], xy[1]).ToString(), Field<ToolStripStatusLabel>(viewer, "lbPixelValue").Text);
+            GrabServer.Near(GrabServer.Expected(300, 3000), thumb.AsBitmap().GetPixel(30, 300));
+
+            var dir = Path.Combine(_boards.Server.Dir, "saved");
+            Directory.CreateDirectory(dir);
+            SaveAs(viewer, Path.Combine(dir, "board.bmp"));
+            SaveAs(viewer, Path.Combine(dir, "board.raw"));
+            using (var bmp = FileHelper.LoadBitmapFile(Path.Combine(dir, "board.bmp"), true))
+                Assert.Equal(thumb.GetPixel<BGR_8U>(30, 300).ToString(), bmp.GetPixel<BGR_8U>(30, 300).ToString());
+            using (var raw = FileHelper.LoadLBTRawFile(Path.Combine(dir, "board.raw")))
+                Assert.Equal(thumb.GetPixel<BGR_8U>(5, 500).ToString(), raw.GetPixel<BGR_8U>(5, 500).ToString());
+            viewer.Close();
+        }
+
+        [Fact]
+        public void Buffer_viewer_shows_a_cameras_buffer_fill()
+        {
+            var camera = (IBufferMonitor)_boards.Server.Manager.Container.QueryService(typeof(ILinearCamera))[0].ServiceInstance;
+            using var form = new Form();
+            var viewer = new UC_FrameBufferViewer(camera.Buffers[0]);
+            form.Controls.Add(viewer);
+            form.Show();
+            camera.Update();
+            viewer.UpdateValue();
+            var bar = Field<LabelProgressBar>(viewer, "labelProgressBar1");
+            Assert.Equal((6000, 6000), (bar.Value, bar.MaxValue));
+            Assert.EndsWith("[6000/6000]", bar.Text);
+            Assert.Equal(Color.Black, bar.ForeColor);
+        }
+
+        [Fact]
+        public void Service_manager_and_dependency_config_show_this_programs_services()
+        {
+            var server = _boards.Server;
+            using (var form = new FormServiceManager(server.Manager))
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal(9, Find<DataGridView>(form, "dgvServices").Rows.Count);
+                form.Close();
+            }
+            using (var form = new FormDepConfig(server.Components, server.Manager.Container))
+            {
+                form.Show();
+                Application.DoEvents();
+                var rows = Find<DataGridView>(form, "dgvDependents").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["colSelected"].Value).ToArray();
+                Assert.Equal(new object[] { "图像采集服务", "板卡管理服务", "性能监视器", "相机阵列服务" }, rows);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void Vertical_adjust_panel_shows_each_cameras_latest_frame()
+        {
+            // The file camera replays its boards once, a second apart: frames for a few seconds.
+            using var server = new GrabServer();
+            foreach (var name in new[] { "a", "b", "c", "d" }) server.AddBoard(name);
+            server.Start();
+            var service = server.Service<VerticalAdjustService>("VerticalAdjust");
+            using var form = new FormVerticalAdjust(service);
+            form.Show();
+            var tools = form.Controls.OfType<ToolStrip>().Single();
+            tools.Items[0].PerformClick();
+            var views = Field<PictureBox[]>(form, "_views");
+            Assert.Single(views);
+            WaitFor(() => views[0].Image != null, 15000);
+            var frame = (Bitmap)views[0].Image;
+            Assert.Equal(GrabServer.Width, frame.Width);
+            Assert.InRange(frame.GetPixel(320, 100).B, 120, 135);
+            tools.Items[1].PerformClick();
+            form.Close();
+        }
+
+        [Fact]
+        public void Camera_panel_stops_the_ikap_camera()
+        {
+            using var server = new GrabServer(kapCamera: true);
+            server.Start();
+            var camera = server.Service<KapLinearCameraService>("KapCamera0");
+            Assert.True(camera.Start(new Configuration { Width = 64, Height = 1000, BufferCount = 4, IntegrationTriggerFrequency = 5000 }).Success);
+            Assert.True(camera.FetchFrame(out var frame, 2000).Success);
+            frame.Dispose();
+            using (var form = new FormCamera(camera.ContainerItem.ServiceContext, camera))
+            {
+                form.Show();
+                Find<Button>(form, "button1").PerformClick();
+                form.Close();
+            }
+            // Frames queued before the stop drain; then none come.
+            while (camera.FetchFrame(out frame, 300).Success) frame.Dispose();
+            Assert.False(camera.FetchFrame(out _, 1000).Success);
         }
     }
 }

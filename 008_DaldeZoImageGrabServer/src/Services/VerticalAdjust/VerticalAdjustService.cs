@@ -129,8 +129,9 @@ namespace DaldeZo.ImageGrabServer.Services.VerticalAdjust
 
         public IActionResult StopGrab()
         {
-            // Null until the first StartGrab.
+            // Null until the first StartGrab, and again after a stop, so a second stop does nothing.
             _cameraContexts?.DisposeAll();
+            _cameraContexts = null;
             return ActionResult.OK;
         }
 
