@@ -4,10 +4,8 @@ using DaldeZo.Core.ImageMatch;
 using DaldeZo.Core.Inspector;
 using SysaLix.Imaging;
 using SysaLix.Imaging.GDI;
-using Sdcb.PaddleInference.Native;
 using System.Drawing.Imaging;
 using Utility;
-using static DaldeZo.Core.ImageMatch.SURF_MatchESM_OpenCVSharp4;
 
 namespace TestTool;
 

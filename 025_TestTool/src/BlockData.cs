@@ -9,6 +9,7 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using Utility;
+using Point = System.Drawing.Point;
 
 namespace TestTool
 {

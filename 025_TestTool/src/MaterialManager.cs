@@ -1,5 +1,4 @@
 using DaldeZo.Common.Material;
-using SysaLix.Briterio.Common;
 using SysaLix.Briterio.Threading;
 using SysaLix.Common;
 using SysaLix.EasyCanvas.Shapes;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Utility;
 using Rectangle = System.Drawing.Rectangle;
@@ -33,7 +33,7 @@ namespace TestTool
 
         public MaterialManager()
         {
-            MaterialLib = new Utility.MaterialLib(new[] { 10 }, Utility.UseBoardSide.Auto, false);
+            MaterialLib = new Utility.MaterialLib(new[] { 10 }, Utility.UseBoardSide.MaterialDefined, false);
         }
 
         public DialogResult ShowConfig()
@@ -61,7 +61,18 @@ namespace TestTool
         }
 
         public ActionResultValue<Utility.ClassifySampleResult> ClassifySample(BitmapData adp, Utility.ColorExtract? colorExtract, bool useOcr) 
-                            => MaterialLib.ClassifySample(adp, useOcr? GetOcr() : null, useOcr, colorExtract);
+                            => MaterialLib.ClassifySample(adp, MaterialLib.BlankThresh, useOcr? GetOcr() : null, useOcr, ToLayerColor(colorExtract), CancellationToken.None);
+
+        /// <summary>
+        /// A colour extraction (a channel and its threshold) as the single-channel layer colour;
+        /// none, or an empty one, leaves each layer its own colour.
+        /// </summary>
+        static CopperLayerColor? ToLayerColor(Utility.ColorExtract? colorExtract)
+        {
+            if (colorExtract is not { IsEmpty: false } extract) return null;
+            var v = (byte)Math.Min(255, extract.Thresh);
+            return new CopperLayerColor { V1 = extract.Channel == 0 ? v : (byte)0, V2 = extract.Channel == 1 ? v : (byte)0, V3 = extract.Channel >= 2 ? v : (byte)0 };
+        }
         /// <summary>
         /// Never throws: every failure, including an exception, comes back as a -1 result carrying
         /// a message naming the lot and material.
@@ -106,12 +117,18 @@ namespace TestTool
                 // The recognition area comes from the settings file and is converted with a 0.1
                 // factor, matching the tenfold-reduced thumbnail.
                 Rectangle ocrArea = paramMaterial.MaterialNoArea.ToRectangle(0.1f);
-                var layer = new Utility.LayerItem(lot, material, filename, thumb, ocrArea, paramMaterial.UseBoardSide, paramMaterial.UseFallbackDetection);
+                var layer = new Utility.LayerItem(lot, material, filename, thumb, ocrArea, paramMaterial.UseBoardSide);
+                // The layer's copper colour is the material's colour extraction, as the inspector
+                // server reads it (one channel's gray value, or three values with tolerances).
+                var color = paramMaterial.ColorExtractParam ?? new ColorExtractParam();
+                layer.LayerColor = color.ColorType == ColorType.Color
+                    ? new CopperLayerColor { V1 = color.ColorValue1, V2 = color.ColorValue2, V3 = color.ColorValue3, Err1 = color.ErrValue1, Err2 = color.ErrValue2, Err3 = color.ErrValue3 }
+                    : ToLayerColor(new Utility.ColorExtract(color.SelectedChannel, color.GrayValue)) ?? default;
                 // When no outbox is stored, it is measured on the thumbnail and scaled up tenfold,
                 // so a box at X=12 on the thumbnail is saved as X=120.
                 if (paramMaterial.ThumbnailOutbox.IsEmpty)
                 {
-                    using Bitmap bitmap = layer.ThumbGray8.AsBitmap();
+                    using Bitmap bitmap = layer.ThumbGray8Src.AsBitmap();
                     Utility.Tools.getOutBox(bitmap, 10, out var outbox, out var angle);
                     paramMaterial.Outbox = new Rectangle(outbox.X * 10, outbox.Y * 10, outbox.Width * 10, outbox.Height * 10);
                     paramMaterial.OutboxAngle = angle;

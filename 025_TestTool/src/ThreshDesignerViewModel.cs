@@ -340,8 +340,8 @@ namespace TestTool
                 // calls.
                 using (var cadMask = _cadMask.CloneData(true))
                 {
-                    cadMask.InverseGray();
-                    cadMask.Erode();
+                    Tools.inverseGray(cadMask.Scan0, cadMask.Width, cadMask.Stride, cadMask.Height);
+                    Tools.erode(cadMask.Scan0, cadMask.Width, cadMask.Stride, cadMask.Height, 1);
                     Tools.GetDarkBrightnessManual(gray,cadMask, BlackValue,
                         out _threshParam.CopperValue, out blackValue, out _threshParam.BoardValue, out factor);
                 }

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using FlawInspector;
 using DaldeZo.Common.Dto;
-using Id2Position2;
 using SysaLix.Briterio.Utility;
 using SysaLix.Briterio.WindowsForms;
 using SysaLix.Common;

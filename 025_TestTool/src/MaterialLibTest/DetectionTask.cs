@@ -92,6 +92,9 @@ namespace TestTool.MaterialLibTest
                 JsonConvert.PopulateObject(File.ReadAllText(jsonFileName), this);
         }
 
+    // Not cached: only the displayed results are (a result's matches name their layers, which a
+    // cache file cannot bring back).
+    [JsonIgnore]
     public ClassifySampleResult ResultValue { get; set; }
 
     public void Detect(bool useOcr = true)
@@ -102,7 +105,7 @@ namespace TestTool.MaterialLibTest
                 using (var image = (Bitmap) Image.FromFile(_imageFileName))
                 using (var image24 = image.CloneData(true))
                 {
-                    var ret = materialManager.ClassifySample(image24, useOcr:useOcr);
+                    var ret = materialManager.ClassifySample(image24, null, useOcr:useOcr);
                     if (ret.Success)
                     {
                 ResultValue = ret.Data;
