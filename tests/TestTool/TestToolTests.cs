@@ -86,6 +86,26 @@ namespace Tests.TestTool
             return task.Result;
         }
 
+        /// <summary>
+        /// Answers the next modal window that comes up (a dialog the screen opens) with the action.
+        /// </summary>
+        private static System.Windows.Forms.Timer WhenShown(Func<Form, bool> which, Action<Form> answer)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (_, _) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && which(f));
+                if (dialog == null) return;
+                timer.Dispose();
+                answer(dialog);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
         [Fact]
         public void StartsTheMainWindowWithAnalyticsOnTheStandIn()
         {
@@ -229,6 +249,167 @@ namespace Tests.TestTool
             {
                 Environment.CurrentDirectory = cwd;
             }
+        }
+        // ---- block inspection -------------------------------------------------------------------
+
+        private static bool Copper(int x, int y) =>
+            In(x, y, 40, 20, 30, 120) || In(x, y, 70, 70, 100, 15) || In(x, y, 120, 100, 30, 30);
+
+        /// <summary>
+        /// A block as the inspector server saves it (blockData.json and its images): the sample
+        /// block (30, 30, 120x100) seen 3 px right of and 2 px above its place, with residue at
+        /// (50, 80) and a pinhole at (98, 80); its CAD block reaches 10 px round it. Two points
+        /// were checked by hand: the residue and (10, 10), where there is no flaw.
+        /// </summary>
+        private string MakeBlock()
+        {
+            var file = Path.Combine(_dir, "block.zip");
+            using var cad = Gray(140, 120, (x, y) => Copper(x + 20, y + 20) ? (byte)255 : (byte)0);
+            using var cadMask = Gray(140, 120, (x, y) => 255);
+            using var sample = Bgr(120, 100, (x, y) =>
+                (Copper(x + 33, y + 28) || In(x, y, 50, 80, 6, 6)) && !In(x, y, 98, 80, 4, 4)
+                    ? ((byte)60, (byte)120, (byte)220) : ((byte)30, (byte)50, (byte)70));
+            var paramSet = new ParamSet
+            {
+                PreCheckParams = new PerCheckParams { MaxOffset = 10, MinMatch = 0.5f, MergeRadius = 3, SameTypeIgnoreRadius = 3 },
+                InspectionParams = new InspectionParams(),
+                CheckAreaPoints = new List<Point[]>(),
+                IgnoreRadius = 3,
+                PixelSize = 10,
+                // Red channel, copper from 150 up.
+                ThreshParam = new ThreshParam { ColorChannel = ColorChannel.R, BoardValue = 70, CopperValue = 220, Thresh1 = 150, Thresh2 = 150, ThreshRatio1 = 0.53f, ThreshRatio2 = 1 },
+            };
+            CompressHelper.CreateZipFile(file, zip =>
+            {
+                zip.AddTextEntry("blockData.json", JsonConvert.SerializeObject(new BlockDumpData
+                {
+                    BoardSideId = "S1", BoardNO = "7", MaterialFullName = "K7/P35",
+                    Outbox = new Rectangle(0, 0, 2000, 1500), BlockGlobalRect = new Rectangle(30, 30, 120, 100), ParamSet = paramSet,
+                }));
+                zip.AddEntry("dibSampleBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(sample, fs));
+                zip.AddEntry("cadBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(cad, fs));
+                zip.AddEntry("cadMaskBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(cadMask, fs));
+                zip.AddTextEntry("handCheckAreaPoints.json", JsonConvert.SerializeObject(new[]
+                {
+                    new FlawItem { FlawType = FlawType.残铜, SamplePos = new PointF(52, 84) },
+                    new FlawItem { FlawType = FlawType.开路, SamplePos = new PointF(10, 10) },
+                }));
+            });
+            return file;
+        }
+
+        [Fact]
+        public void ReinspectsASavedBlockAndComparesItWithTheHandCheckedPoints()
+        {
+            var file = MakeBlock();
+            OnUiThread(alerts =>
+            {
+                using var form = new FormMain();
+                form.Show();
+                Assert.True(form.OpenBlock(file));
+                Assert.True(Await(form.InspectAsync()).Success);
+                Pump(() => form.BlockViewModel.FlawItems.Count > 0);
+                Assert.Equal(new[] { FlawType.线路针孔, FlawType.残铜 }, form.BlockViewModel.FlawItems.Select(d => d.FlawType).OrderBy(d => d).ToArray());
+                Assert.Equal(1, form.FlawSummary.GetCount(FlawType.残铜));
+                Assert.Equal(1, form.FlawSummary.GetCount(FlawCategory.线路));
+                Assert.Contains("残铜 1", form.SummaryText);
+                Assert.Equal(2, form.BlockCanvas.Layers[0].Objects.OfType<BlockFlawObject>().Count());
+
+                // The type filter narrows the list and the markers; the counts stay.
+                form.SetFlawTypeFilter(FlawType.残铜);
+                var residue = Assert.Single(form.BlockViewModel.DisplayFlawItems);
+                Assert.Equal(new PointF(53, 83), residue.SamplePos);
+                Assert.Equal(36f, residue.FlawValue);
+                var marker = Assert.Single(form.BlockCanvas.Layers[0].Objects.OfType<BlockFlawObject>());
+                Assert.Equal(new PointF(53, 83), marker.Center);
+                Assert.Equal(1, form.FlawSummary.GetCount(FlawType.线路针孔));
+                form.SetFlawTypeFilter(FlawType.Unkown);
+                Assert.Equal(2, form.BlockViewModel.DisplayFlawItems.Count);
+
+                // One hand-checked point was found, one was lost, and the pinhole is new.
+                form.CompareHandCheckPoints();
+                Pump(() => form.InspectTask.StatusText == "完成");
+                Assert.Equal(0.5f, form.InspectTask.MatchRate);
+                Assert.Equal("1", form.InspectTask.MaterialFullName);
+                Assert.Equal("1", form.InspectTask.OcrText);
+                Assert.Equal(new PointF(10, 10), Assert.Single(form.InspectTask.LossCheckAreaPoints).SamplePos);
+                Assert.Equal(FlawType.线路针孔, Assert.Single(form.InspectTask.NewCheckAreaPoints).Type);
+                Assert.Equal(new PointF(10, 10), Assert.Single(form.BlockCanvas.Layers[0].Objects.OfType<CrossPointObject>()).Location);
+            });
+        }
+        // ---- threshold designer and VRS viewer ----------------------------------------------------
+
+        [Fact]
+        public void DesignsTheThresholdsOfTheLoadedBlock()
+        {
+            var file = MakeBlock();
+            OnUiThread(alerts =>
+            {
+                using var form = new FormMain();
+                form.Show();
+                Assert.True(form.OpenBlock(file));
+
+                // "设置" takes the mask threshold as background threshold, "获取" reads board and
+                // copper from the picture, "确定" keeps them in the block's parameter set.
+                WhenShown(d => d is FormThresh, d =>
+                {
+                    Field<TrackBar>(d, "trackBarMaskThresh").Value = 50;
+                    Field<Button>(d, "button4").PerformClick();
+                    Field<Button>(d, "button2").PerformClick();
+                    Field<Button>(d, "button1").PerformClick();
+                });
+                form.ShowThreshDesigner();
+                var kept = form.BlockData.ParamSet.ThreshParam;
+                Assert.Equal(50, kept.MaskThresh);
+                Assert.Equal(50, kept.BlackValue);
+                Assert.Equal(70, kept.BoardValue);
+                Assert.Equal(220, kept.CopperValue);
+                Assert.Equal((int)((220 - 70) * 0.53f + 70), kept.Thresh1);
+
+                // "取消" leaves the parameter set as it was.
+                WhenShown(d => d is FormThresh, d =>
+                {
+                    Field<TrackBar>(d, "trackBarMaskThresh").Value = 120;
+                    Field<Button>(d, "button4").PerformClick();
+                    Field<Button>(d, "button3").PerformClick();
+                });
+                form.ShowThreshDesigner();
+                Assert.Equal(kept, form.BlockData.ParamSet.ThreshParam);
+            });
+        }
+
+        [Fact]
+        public void ShowsTheDefectsOfAVrsFileOnTheCamThumbnail()
+        {
+            var file = Path.Combine(_dir, "T0001.vrs");
+            File.WriteAllText(file, JsonConvert.SerializeObject(new VRS.ExportVrs
+            {
+                PixelSize = 5,
+                Defects = { new VRS.Defect { X = 500000, Y = 250000 }, new VRS.Defect { X = 1000000, Y = 100000 } },
+            }));
+            using (var thumbnail = new Bitmap(200, 100)) thumbnail.Save(Path.Combine(_dir, "T_thumbnail_CAM.jpg"), ImageFormat.Jpeg);
+            OnUiThread(alerts =>
+            {
+                using var viewer = new FormVrsDataViewer(file);
+                viewer.Show();
+                Application.DoEvents();
+                var objects = Field<SysaLix.EasyCanvas.WindowsForms.CanvasPanel>(viewer, "canvasPanel1").Canvas.Layers[0].Objects;
+                // Micrometres at a tenth of the pixel size, Y up from the bottom.
+                var expected = new[] { new PointF(10, 95), new PointF(20, 98) };
+                Assert.Equal(expected, objects.OfType<PointObject>().Select(d => d.Location).ToArray());
+                Assert.Equal(expected, objects.OfType<CircleObject>().Select(d => d.Center).ToArray());
+
+                // Cancelling the open dialog leaves the viewer as it was.
+                var answered = false;
+                WhenShown(d => !(d is FormVrsDataViewer), d =>
+                {
+                    answered = true;
+                    d.DialogResult = DialogResult.Cancel;
+                });
+                Field<ToolStripButton>(viewer, "打开OToolStripButton").PerformClick();
+                Assert.True(answered);
+                Assert.Equal(expected, objects.OfType<PointObject>().Select(d => d.Location).ToArray());
+            });
         }
     }
 }
