@@ -7,7 +7,8 @@ namespace TestTool;
 sealed class BlockContextViewModel : IDisposable
 {
     private BlockContext _blockContext;
-    private FlawType _flawType;
+    // No filter at first: Unkown shows every flaw (it is -1, not the enum's default).
+    private FlawType _flawType = FlawType.Unkown;
     readonly System.Threading.SynchronizationContext _synchronizationContext;
     readonly int _threadId;
 

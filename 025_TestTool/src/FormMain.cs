@@ -88,9 +88,11 @@ namespace TestTool
             tools.Items.Add(new ToolStripButton("加载资料", null, (_, _) => LoadMaterials()));
             tools.Items.Add(new ToolStripButton("设置", null, (_, _) => _materialManager.ShowConfig()));
             tools.Items.Add(new ToolStripSeparator());
+            // Any image of the folder opens the folder (the file dialog takes a typed path).
             tools.Items.Add(new ToolStripButton("打开图片目录", null, (_, _) =>
             {
-                if (this.SelectFolderDialog(out var folder)) OpenImageFolder(folder);
+                if (this.OpenFileDialog(Environment.CurrentDirectory, out var file, d => d.Filter = "图片|*.bmp;*.jpg;*.jpeg;*.png"))
+                    OpenImageFolder(Path.GetDirectoryName(file));
             }));
             tools.Items.Add(new ToolStripButton("识别", null, (_, _) => DetectImages(false)));
             tools.Items.Add(new ToolStripButton("识别(OCR)", null, (_, _) => DetectImages(true)));
@@ -244,11 +246,12 @@ namespace TestTool
             AddColumn(_gridFlaws, nameof(FlawItem.SamplePos), "位置", 140);
             _gridFlaws.DataSource = _blockViewModel.DisplayFlawItems;
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 900, FixedPanel = FixedPanel.Panel2 };
-            split.Panel1.Controls.Add(_canvasPanel);
-            split.Panel2.Controls.Add(_gridFlaws);
-            split.Panel2.Controls.Add(_labelSummary);
-            page.Controls.Add(split);
+            var flawPanel = new Panel { Dock = DockStyle.Right, Width = 380 };
+            flawPanel.Controls.Add(_gridFlaws);
+            flawPanel.Controls.Add(_labelSummary);
+            page.Controls.Add(_canvasPanel);
+            page.Controls.Add(new Splitter { Dock = DockStyle.Right });
+            page.Controls.Add(flawPanel);
             page.Controls.Add(tools);
             return page;
         }

@@ -313,6 +313,8 @@ namespace Tests.TestTool
                 Assert.Equal(1, form.FlawSummary.GetCount(FlawType.残铜));
                 Assert.Equal(1, form.FlawSummary.GetCount(FlawCategory.线路));
                 Assert.Contains("残铜 1", form.SummaryText);
+                // Every flaw is listed until a type is chosen.
+                Assert.Equal(2, Field<DataGridView>(form, "_gridFlaws").Rows.Count);
                 Assert.Equal(2, form.BlockCanvas.Layers[0].Objects.OfType<BlockFlawObject>().Count());
 
                 // The type filter narrows the list and the markers; the counts stay.
