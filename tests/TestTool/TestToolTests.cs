@@ -367,6 +367,10 @@ namespace Tests.TestTool
                 Assert.Equal(70, kept.BoardValue);
                 Assert.Equal(220, kept.CopperValue);
                 Assert.Equal((int)((220 - 70) * 0.53f + 70), kept.Thresh1);
+                // The inspection reruns with them (over the images of the run before).
+                Assert.True(Await(form.InspectAsync()).Success);
+                Assert.True(Await(form.InspectAsync()).Success);
+                Assert.Equal(2, form.BlockViewModel.FlawItems.Count);
 
                 // "取消" leaves the parameter set as it was.
                 WhenShown(d => d is FormThresh, d =>
