@@ -19,7 +19,17 @@ using SysaLix.EasyCanvas.Objects;
 using SysaLix.Imaging;
 using SysaLix.Imaging.Files;
 using SysaLix.Imaging.GDI;
+using DaldeZo.Common.Protocols.C2S;
+using DaldeZo.InspectorServer.Services.InspectorServer;
+using DaldeZo.Reviewer.Core;
+using DaldeZo.Reviewer.Services.MaterialLib;
+using DaldeZo.Reviewer.Services.VrsOutput;
+using System.IO.Compression;
 using TestTool;
+using Tests.Reviewer;
+using Utility;
+using InspectorBlockContext = DaldeZo.InspectorServer.Services.InspectorServer.BlockContext;
+using BlockContext = TestTool.BlockContext;
 using Xunit;
 using static Tests.Utility.TestImages;
 using Point = System.Drawing.Point;
@@ -256,7 +266,7 @@ namespace Tests.TestTool
             In(x, y, 40, 20, 30, 120) || In(x, y, 70, 70, 100, 15) || In(x, y, 120, 100, 30, 30);
 
         /// <summary>
-        /// A block as the inspector server saves it (blockData.json and its images): the sample
+        /// A block as the inspector server saves it (its debug zip): the sample
         /// block (30, 30, 120x100) seen 3 px right of and 2 px above its place, with residue at
         /// (50, 80) and a pinhole at (98, 80); its CAD block reaches 10 px round it. Two points
         /// were checked by hand: the residue and (10, 10), where there is no flaw.
@@ -279,22 +289,21 @@ namespace Tests.TestTool
                 // Red channel, copper from 150 up.
                 ThreshParam = new ThreshParam { ColorChannel = ColorChannel.R, BoardValue = 70, CopperValue = 220, Thresh1 = 150, Thresh2 = 150, ThreshRatio1 = 0.53f, ThreshRatio2 = 1 },
             };
-            CompressHelper.CreateZipFile(file, zip =>
+            // Saved by the inspector server's own block context, as it keeps a block's debug zip.
+            var block = new InspectorBlockContext(Guid.NewGuid(), new ImageServerBlock { GlobalX = 30, GlobalY = 30, Width = 120, Height = 100 },
+                paramSet, new OutBox { ROI = new Rectangle(0, 0, 2000, 1500) }, CancellationToken.None)
             {
-                zip.AddTextEntry("blockData.json", JsonConvert.SerializeObject(new BlockDumpData
-                {
-                    BoardSideId = "S1", BoardNO = "7", MaterialFullName = "K7/P35",
-                    Outbox = new Rectangle(0, 0, 2000, 1500), BlockGlobalRect = new Rectangle(30, 30, 120, 100), ParamSet = paramSet,
-                }));
-                zip.AddEntry("dibSampleBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(sample, fs));
-                zip.AddEntry("cadBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(cad, fs));
-                zip.AddEntry("cadMaskBlock.bmp", fs => BitmapFileEncoder.Instance.Encode(cadMask, fs));
+                SampleDib = sample,
+                CadBlockData = new CadBlockData(cad, cadMask, null, PointF.Empty, 0),
+            };
+            Assert.True(block.SaveToFile(file, "S1", "7", "K7/P35").Success);
+            // The engineer adds the points checked by hand.
+            using (var zip = ZipFile.Open(file, ZipArchiveMode.Update))
                 zip.AddTextEntry("handCheckAreaPoints.json", JsonConvert.SerializeObject(new[]
                 {
                     new FlawItem { FlawType = FlawType.残铜, SamplePos = new PointF(52, 84) },
                     new FlawItem { FlawType = FlawType.开路, SamplePos = new PointF(10, 10) },
                 }));
-            });
             return file;
         }
 
@@ -387,21 +396,32 @@ namespace Tests.TestTool
         [Fact]
         public void ShowsTheDefectsOfAVrsFileOnTheCamThumbnail()
         {
-            var file = Path.Combine(_dir, "T0001.vrs");
-            File.WriteAllText(file, JsonConvert.SerializeObject(new VRS.ExportVrs
+            // The reviewer's VRS output writes the .vrs of a reviewed side (its flaws all true)
+            // with the CAD thumbnail (200 x 150, a tenth of the board) beside it.
+            ReviewerTestData.Create(_dir);
+            var materialLib = new MaterialLibService(null) { Config = { MaterialLibPath = ReviewerTestData.MaterialLib(_dir) } };
+            var output = new VrsOutputService(null) { Config = { OutputPath = Path.Combine(_dir, "VRS") } };
+            typeof(VrsOutputService).GetField("_materialLib", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(output, materialLib);
+            var item = new BoardSideItem(new BoardSideItemDto { Id = "0001-B", SequenceNO = 1, BoardSide = BoardSide.Back, FlawCount = 3 }, ReviewerTestData.Lot);
+            var side = new BoardSideContext(item, ReviewerTestData.Results(_dir));
+            using (var review = new BoardSideViewModel(side, materialLib, null))
             {
-                PixelSize = 5,
-                Defects = { new VRS.Defect { X = 500000, Y = 250000 }, new VRS.Defect { X = 1000000, Y = 100000 } },
-            }));
-            using (var thumbnail = new Bitmap(200, 100)) thumbnail.Save(Path.Combine(_dir, "T_thumbnail_CAM.jpg"), ImageFormat.Jpeg);
+                Assert.True(review.Init().Success);
+                foreach (var flaw in side.Flaws) flaw.ResultType = ResultType.NG;
+                var written = (SysaLix.Common.ActionResultValue)typeof(VrsOutputService)
+                    .GetMethod("Export", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(output, new object[] { side });
+                Assert.True(written.Success, written.Message);
+            }
+
+            var file = Path.Combine(_dir, "VRS", ReviewerTestData.Lot, "1", "B1.vrs");
             OnUiThread(alerts =>
             {
                 using var viewer = new FormVrsDataViewer(file);
                 viewer.Show();
                 Application.DoEvents();
                 var objects = Field<SysaLix.EasyCanvas.WindowsForms.CanvasPanel>(viewer, "canvasPanel1").Canvas.Layers[0].Objects;
-                // Micrometres at a tenth of the pixel size, Y up from the bottom.
-                var expected = new[] { new PointF(10, 95), new PointF(20, 98) };
+                // Each flaw on the thumbnail, where it is on the board at a tenth.
+                var expected = Enumerable.Range(0, 3).Select(i => new PointF(ReviewerTestData.FlawPosition(i).X / 10, ReviewerTestData.FlawPosition(i).Y / 10)).ToArray();
                 Assert.Equal(expected, objects.OfType<PointObject>().Select(d => d.Location).ToArray());
                 Assert.Equal(expected, objects.OfType<CircleObject>().Select(d => d.Center).ToArray());
 
