@@ -294,7 +294,17 @@ namespace TestTool
         {
             if (_blockContext == null) return SysaLix.Common.ActionResultValue.CreateFault(-1, "未打开分块数据");
             var context = _blockContext;
-            var ret = await Task.Run(() => context.Inspect());
+            SysaLix.Common.ActionResultValue ret;
+            try
+            {
+                ret = await Task.Run(() => context.Inspect());
+            }
+            catch (Exception e)
+            {
+                // For example a block saved without its sample image (its tile could not be read).
+                ret = SysaLix.Common.ActionResultValue.CreateFault(-1, e.Message, e);
+            }
+
             if (!ret.Success) DialogHelper.Alert(ret.Message, "检测失败");
             return ret;
         }
