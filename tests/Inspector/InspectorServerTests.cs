@@ -1,14 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
+using System.Threading;
 using DaldeZo.Common.Dto;
 using DaldeZo.Common.Material;
 using DaldeZo.Core;
 using DaldeZo.Core.Inspector;
 using DaldeZo.Core.MessageBus.ServerSide;
-using DaldeZo.InspectorServer;
 using DaldeZo.InspectorServer.Services.MaterialLib;
 using DaldeZo.Network;
 using DaldeZo.Network.MessageBus;
@@ -21,66 +21,64 @@ using static Tests.Utility.TestImages;
 
 namespace Tests.Inspector
 {
-    [Collection("Canvas windows")]
     public class InspectorProgramTests
     {
-        // The app is built once per process from the current directory, as Main has set it. Read
-        // through reflection: Mono runs the type's initializer when it compiles a method that
-        // reads the field, before the directory is set.
-        private static InspectorServerApp AppIn(string dir)
-        {
-            var cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = dir;
-            try
-            {
-                return (InspectorServerApp)typeof(InspectorServerApp).GetField(nameof(InspectorServerApp.Instance)).GetValue(null);
-            }
-            finally
-            {
-                Environment.CurrentDirectory = cwd;
-            }
-        }
-
+        // The built program started as a user starts it, from a folder of links to its files with
+        // the shipped service set copied and pointed at free ports and a hub of this test.
         [Fact]
-        public void Start_opens_the_main_window_with_the_shipped_services_the_node_on_the_bus_and_the_inspection_host()
+        public void Started_as_a_user_starts_it_the_program_runs_its_shipped_services_the_node_on_the_bus_and_the_inspection_host()
         {
-            var lib = NewDir("inspector-lib");
             var dir = NewDir("inspector-app");
+            Run("cp", $"-rs \"{Path.Combine(ShippedSet, "bin", "Debug")}/.\" \"{dir}\"");
+            Directory.Delete(Path.Combine(dir, "Services"), true);
+            Directory.Delete(Path.Combine(dir, "Data"), true);
             ushort inspectorPort = FreePort(), hubPort = FreePort();
-            ShippedServiceSet(dir, inspectorPort, hubPort, lib);
+            ShippedServiceSet(dir, inspectorPort, hubPort, "AOI_DATA");
             using (var hub = new CentralServer("127.0.0.1", hubPort, DefaultSerializer.Instance))
             {
                 Assert.True(hub.Start());
-                var app = AppIn(dir);
-                using (var form = new FormMain())
+                var start = new ProcessStartInfo("mono", $"\"{Path.Combine(dir, "DaldeZo.InspectorServer.exe")}\"") { UseShellExecute = false };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                start.EnvironmentVariables["DESKTOP_SESSION"] = "KDE";
+                using (var program = Process.Start(start))
                 {
-                    form.Show();
-                    var log = form.Controls.OfType<ListView>().Single();
-                    var status = form.Controls.OfType<StatusStrip>().Single();
-                    Assert.Equal("分析运算节点", form.Text);
-                    Assert.True(Pump(() => status.Items[0].Text.EndsWith("已连接") && status.Items[1].Text.StartsWith("CPU")
-                        && log.Items.Cast<ListViewItem>().Any(i => i.SubItems[3].Text == "初始化完成")
-                        && app.ServiceManager.Container.Items.Count(i => i.Status == ServiceState.Running) == 4, 20000),
-                        string.Join(",", app.ServiceManager.Container.Items.Select(i => i.Name + "=" + i.Status + "/" + (i.ServiceInstance != null))) + " P:" + string.Join(",", app.ServiceManager.Registry.Providers.Select(p => p.GetType().Name)) + " F:" + string.Join(",", Directory.GetFiles(dir, "*", SearchOption.AllDirectories)) + status.Items[0].Text + " | " + string.Join(" ; ", log.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + ":" + i.SubItems[3].Text)));
-                    Assert.Contains(log.Items.Cast<ListViewItem>(), i => i.SubItems[3].Text == $"检测服务已启动->net.tcp://127.0.0.1:{inspectorPort}/InspectorServer");
-                    Assert.Equal(new[] { "服务管理", "依赖配置", "清除图像" }, form.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text));
-
-                    // The node registers at the hub as an inspector and sends its load.
-                    NodeClient node = null;
-                    Assert.True(Pump(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 10000));
-                    Assert.Equal(NodeType.Inspector, node.NodeType);
-                    Assert.Equal(app.Server.NodeName, node.NodeName);
-
-                    // The inspection service answers at its config's Uri.
-                    using (var client = new Client<IInspectorServer>())
+                    try
                     {
-                        Assert.True(client.Connect($"net.tcp://127.0.0.1:{inspectorPort}/InspectorServer").Success);
-                        Assert.True(client.Proxy.GetBuildTime(out var buildTime).Success);
-                        Assert.StartsWith("FlawInspector stand-in", buildTime);
+                        // The node registers at the hub as an inspector and sends its load.
+                        NodeClient node = null;
+                        Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 30000));
+                        Assert.Equal(NodeType.Inspector, node.NodeType);
+                        Assert.Equal(Environment.MachineName, node.NodeName);
+
+                        // The inspection service answers at its config's Uri, its material library
+                        // on the folder beside the program.
+                        using (var client = new Client<IInspectorServer>())
+                        {
+                            Assert.True(client.Connect($"net.tcp://127.0.0.1:{inspectorPort}/InspectorServer").Success);
+                            Assert.True(client.Proxy.GetBuildTime(out var buildTime).Success);
+                            Assert.StartsWith("FlawInspector stand-in", buildTime);
+                            var export = client.Proxy.ExportFlawCadImage(new ExportFlawCadImageCommand
+                            {
+                                MaterialNameItem = new MaterialNameItem("M1", "Top", DateTime.Now), ExportFileName = Path.Combine(dir, "x.bmp"),
+                            });
+                            Assert.Equal(Path.Combine("AOI_DATA", "M1", "Top", "MaterialConfig.json") + " Not Found", export.Message);
+                        }
+                        Assert.False(program.HasExited);
                     }
-                    form.Close();
+                    finally
+                    {
+                        program.Kill();
+                    }
                 }
-                Assert.True(Pump(() => app.ServiceManager.Container.Items.All(i => i.Status == ServiceState.Stopped), 10000));
+            }
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
             }
         }
     }

@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Windows.Forms;
 using DaldeZo.Common.Material;
 using DaldeZo.Core;
 using DaldeZo.InspectorServer.Services.MaterialLib;
@@ -118,21 +117,6 @@ namespace Tests.Inspector
             Assert.True(item.Start().Success);
             Assert.True(SpinWait.SpinUntil(() => item.Status == ServiceState.Running, 10000), item.Status.ToString());
             return item;
-        }
-
-        /// <summary>
-        /// Runs the window's message loop until the condition holds.
-        /// </summary>
-        public static bool Pump(Func<bool> condition, int timeout)
-        {
-            var end = DateTime.Now.AddMilliseconds(timeout);
-            while (!condition())
-            {
-                if (DateTime.Now > end) return false;
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return true;
         }
     }
 }
