@@ -80,6 +80,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
             {
                 Clear();
                 _inspector.Cancel();
+                _inspector = null;
             }
             return ActionResult.OK;
         }
@@ -122,9 +123,10 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
         /// </summary>
         public ActionResult StartInspect(InspectionCommand command)
         {
-            if (_inspector == null)
+            var inspector = _inspector;
+            if (inspector == null)
                 return new ActionResult(-1, "服务未启动");
-            var task = new InspectionTask(_context, _materialLib, new TaskInfo(command, Config), _inspector);
+            var task = new InspectionTask(_context, _materialLib, new TaskInfo(command, Config), inspector);
             if (!_tasks.TryAdd(task.TaskId, task))
             {
                 task.Dispose();
