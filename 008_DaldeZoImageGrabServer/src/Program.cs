@@ -29,13 +29,13 @@ internal sealed class ImageGrabServerApp
     private ImageGrabServerApp()
     {
         //引用数据存储
-        Storage = new JsonFileStorage("Data\\Storage", ".json");
+        Storage = new JsonFileStorage(Path.Combine("Data", "Storage"), ".json");
        
         //初始化服务管理器
         ServiceManager = new ServiceHostBuilder()
             .UseBuiltinDiscoverer()
             .UseLocalMetaStorage(Path.Combine(Environment.CurrentDirectory, "Services"))
-            .UseLocalDataStorage(Path.Combine(Environment.CurrentDirectory, "Data\\Services"))
+            .UseLocalDataStorage(Path.Combine(Environment.CurrentDirectory, "Data", "Services"))
             .Build();
         // Forwards service manager messages to this app's Message event so one subscriber sees
         // everything.
