@@ -508,7 +508,8 @@ namespace Tests.ImageGrab
             Assert.InRange(xy[0], 29, 31);
             Assert.InRange(xy[1], 299, 301);
             Assert.Equal(thumb.GetPixel<BGR_8U>(xy[0], xy[1]).ToString(), Field<ToolStripStatusLabel>(viewer, "lbPixelValue").Text);
-            GrabServer.Near(GrabServer.Expected(300, 3000), thumb.AsBitmap().GetPixel(30, 300));
+            using (var shown = thumb.AsBitmap())
+                GrabServer.Near(GrabServer.Expected(300, 3000), shown.GetPixel(30, 300));
 
             var dir = Path.Combine(_boards.Server.Dir, "saved");
             Directory.CreateDirectory(dir);
