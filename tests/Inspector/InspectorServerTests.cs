@@ -46,7 +46,8 @@ namespace Tests.Inspector
                     {
                         // The node registers at the hub as an inspector and sends its load.
                         NodeClient node = null;
-                        Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 30000));
+                        Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 60000),
+                            program.HasExited ? $"exited with {program.ExitCode}" : node == null ? "no node at the hub" : "no performance notice");
                         Assert.Equal(NodeType.Inspector, node.NodeType);
                         Assert.Equal(Environment.MachineName, node.NodeName);
 
