@@ -55,7 +55,8 @@ namespace Tests.Inspector
                         // on the folder beside the program.
                         using (var client = new Client<IInspectorServer>())
                         {
-                            Assert.True(client.Connect($"net.tcp://127.0.0.1:{inspectorPort}/InspectorServer").Success);
+                            // The node may be on the bus before the inspection service has opened its host.
+                            Assert.True(SpinWait.SpinUntil(() => client.Connect($"net.tcp://127.0.0.1:{inspectorPort}/InspectorServer").Success, 30000));
                             Assert.True(client.Proxy.GetBuildTime(out var buildTime).Success);
                             Assert.StartsWith("FlawInspector stand-in", buildTime);
                             var export = client.Proxy.ExportFlawCadImage(new ExportFlawCadImageCommand
