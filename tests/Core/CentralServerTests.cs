@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using DaldeZo.Core.MessageBus.ServerSide;
 using DaldeZo.Network;
@@ -10,6 +8,7 @@ using DaldeZo.Network.MessageBus;
 using DaldeZo.Network.MessageBus.ClientSide;
 using DaldeZo.Network.MessageBus.Messages;
 using SysaLix.Briterio.Network;
+using Tests.Network;
 using Xunit;
 using ClientMessageEventArgs = DaldeZo.Core.MessageBus.ServerSide.ClientMessageEventArgs;
 
@@ -17,19 +16,10 @@ namespace Tests.Core
 {
     public class CentralServerTests
     {
-        private static ushort FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void Hub_greets_a_node_keeps_its_performance_passes_its_messages_and_sees_it_leave()
         {
-            var port = FreePort();
+            var port = TestHost.FreePort();
             using (var hub = new CentralServer("127.0.0.1", port, DefaultSerializer.Instance))
             {
                 var fromNodes = new BlockingCollection<ClientMessageEventArgs>();
@@ -73,7 +63,7 @@ namespace Tests.Core
         [Fact]
         public void A_second_hub_on_a_port_in_use_does_not_start_and_the_port_is_free_again_after_a_stop()
         {
-            var port = FreePort();
+            var port = TestHost.FreePort();
             using (var hub = new CentralServer("127.0.0.1", port, DefaultSerializer.Instance))
             {
                 Assert.True(hub.Start());

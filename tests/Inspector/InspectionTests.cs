@@ -17,6 +17,7 @@ using SysaLix.Imaging.Files;
 using SysaLix.Imaging.GDI;
 using SysaLix.Service;
 using Tests.ImageGrab;
+using Tests.Network;
 using Xunit;
 using static Tests.Inspector.InspectorTestData;
 using static Tests.Utility.TestImages;
@@ -70,9 +71,9 @@ namespace Tests.Inspector
             }
 
             var app = NewDir("inspector-app");
-            var port = FreePort();
+            var port = TestHost.FreePort();
             InspectorUri = $"net.tcp://127.0.0.1:{port}/InspectorServer";
-            ShippedServiceSet(app, port, FreePort(), lib);
+            ShippedServiceSet(app, port, TestHost.FreePort(), lib);
             Inspector = new ServiceHostBuilder()
                 .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == typeof(IMaterialLib2).Assembly))
                 .UseLocalMetaStorage(Path.Combine(app, "Services"))
@@ -250,7 +251,7 @@ namespace Tests.Inspector
             Assert.False(inspector.GetTaskStatus(unknown.TaskId, out _).Success);
 
             var noServer = _boards.Command(_boards.Board, InspectedBoards.Params());
-            noServer.ImageServerUri = $"net.tcp://127.0.0.1:{FreePort()}/ImageServer";
+            noServer.ImageServerUri = $"net.tcp://127.0.0.1:{TestHost.FreePort()}/ImageServer";
             Assert.False(inspector.StartInspect(noServer).Success);
 
             // The image server has not loaded this board: its pops fail until the task is cancelled.

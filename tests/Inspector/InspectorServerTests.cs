@@ -15,6 +15,7 @@ using DaldeZo.Network.MessageBus;
 using DaldeZo.Network.WCF;
 using SysaLix.Imaging;
 using SysaLix.Service;
+using Tests.Network;
 using Xunit;
 using static Tests.Inspector.InspectorTestData;
 using static Tests.Utility.TestImages;
@@ -32,7 +33,7 @@ namespace Tests.Inspector
             Run("cp", $"-rs \"{Path.Combine(ShippedSet, "bin", "Debug")}/.\" \"{dir}\"");
             Directory.Delete(Path.Combine(dir, "Services"), true);
             Directory.Delete(Path.Combine(dir, "Data"), true);
-            ushort inspectorPort = FreePort(), hubPort = FreePort();
+            ushort inspectorPort = TestHost.FreePort(), hubPort = TestHost.FreePort();
             ShippedServiceSet(dir, inspectorPort, hubPort, "AOI_DATA");
             using (var hub = new CentralServer("127.0.0.1", hubPort, DefaultSerializer.Instance))
             {

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using DaldeZo.Common.Material;
 using DaldeZo.Core;
@@ -34,15 +32,6 @@ namespace Tests.Inspector
             var dir = Path.Combine(Path.GetTempPath(), prefix + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
-        }
-
-        public static ushort FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         // The board's copper: two lines, a pad and a large area inside the outbox (20, 20, 560, 360).
