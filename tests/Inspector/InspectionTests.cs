@@ -74,8 +74,10 @@ namespace Tests.Inspector
             var port = TestHost.FreePort();
             InspectorUri = $"net.tcp://127.0.0.1:{port}/InspectorServer";
             ShippedServiceSet(app, port, TestHost.FreePort(), lib);
+            // The discoverer sees loaded assemblies only: the inspector server's is loaded here.
+            var inspectorServer = typeof(IMaterialLib2).Assembly;
             Inspector = new ServiceHostBuilder()
-                .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == typeof(IMaterialLib2).Assembly))
+                .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == inspectorServer))
                 .UseLocalMetaStorage(Path.Combine(app, "Services"))
                 .UseLocalDataStorage(Path.Combine(app, "Data", "Services"))
                 .Build();

@@ -96,8 +96,10 @@ namespace Tests.Inspector
         public static ContainerItem StartMaterialLib(string lib)
         {
             var dir = NewDir("inspector-services");
+            // The discoverer sees loaded assemblies only: the inspector server's is loaded here.
+            var inspectorServer = typeof(IMaterialLib2).Assembly;
             var manager = new ServiceHostBuilder()
-                .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == typeof(IMaterialLib2).Assembly))
+                .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == inspectorServer))
                 .UseLocalMetaStorage(Path.Combine(dir, "Services"))
                 .UseLocalDataStorage(Path.Combine(dir, "Data"))
                 .Build();
