@@ -56,11 +56,13 @@ namespace Tests.ImageGrab
         public readonly ComponentManager Components;
 
         public string Cameras => Path.Combine(Dir, "FileCamera");
-        public string Images => Path.Combine(Dir, "Images");
+        public readonly string Images;
         public string ImageServerUri => $"net.tcp://127.0.0.1:{ImagePort}/ImageServer";
 
-        public GrabServer(bool useBic = true, bool kapCamera = false)
+        /// <param name="shippedImages">keeps the shipped relative image folder, which 008 takes from its own folder</param>
+        public GrabServer(bool useBic = true, bool kapCamera = false, bool shippedImages = false)
         {
+            Images = shippedImages ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images") : Path.Combine(Dir, "Images");
             CopyFolder(Path.Combine(Shipped, "Services"), Path.Combine(Dir, "Services"));
             CopyFolder(Path.Combine(Shipped, "Data"), Path.Combine(Dir, "Data"));
             Directory.CreateDirectory(Cameras);
@@ -68,13 +70,13 @@ namespace Tests.ImageGrab
             Edit("CameraArrayService", "CameraArrayConfig", c => c["ImageWidth"] = Width);
             Edit("ImageGrabService", "ImageGrabConfig", c =>
             {
-                c["DataSavePath"] = Images;
+                if (!shippedImages) c["DataSavePath"] = Images;
                 c["StrideHeight"] = StrideHeight;
                 c["GridSchema"] = "Cols_3_Overlap__60__Width_5120";
                 c["EncodingThreads"] = 2;
                 c["UseBic"] = useBic;
             });
-            Edit("BoardManagerService", "BoardManagerConfig", c => c["DataSavePath"] = Images);
+            if (!shippedImages) Edit("BoardManagerService", "BoardManagerConfig", c => c["DataSavePath"] = Images);
             Edit("ImageServer", "ImageServerConfig", c => c["Uri"] = ImageServerUri);
             Edit("ImageGrabNode", "NodeConfig", c => c["Port"] = HubPort);
             Edit("VerticalAdjust", "VerticalAdjustConfig", c => c["ImageWidth"] = Width);

@@ -31,7 +31,7 @@ namespace Tests.Inspector
     /// </summary>
     public sealed class InspectedBoards : IDisposable
     {
-        internal readonly GrabServer Grab = new GrabServer();
+        internal readonly GrabServer Grab = new GrabServer(shippedImages: true);
         internal readonly ServiceManager Inspector;
         internal readonly string InspectorUri;
         internal readonly string Results = NewDir("inspector-results");
@@ -122,6 +122,8 @@ namespace Tests.Inspector
         {
             Inspector.StopAll();
             Grab.Dispose();
+            foreach (var board in new[] { Board, DebugBoard })
+                Directory.Delete(Path.Combine(Grab.Images, board), true);
         }
     }
 
@@ -155,6 +157,12 @@ namespace Tests.Inspector
             // One tile is gone: its block comes back with an error and the task still ends.
             var tiles = Path.GetDirectoryName(Directory.GetFiles(_boards.Grab.Images, "2-0-2.*", SearchOption.AllDirectories).Single(f => f.Contains(_boards.Board)));
             File.Delete(Directory.GetFiles(tiles, "2-0-2.*").Single());
+            // The shipped relative image folder: the paths handed out are full, so they open from any working folder.
+            Assert.True(imageServer.LoadBoard(_boards.Board, InspectedBoards.BoardOutbox, 0, out _).Success);
+            Assert.True(imageServer.PopGrid(_boards.Board, out var block, out _).Success);
+            Assert.True(imageServer.GetThumbnailUncPath(_boards.Board, out var thumbnail).Success);
+            Assert.True(Path.IsPathRooted(block.ImageFilePath) && File.Exists(block.ImageFilePath), block.ImageFilePath);
+            Assert.True(Path.IsPathRooted(thumbnail) && File.Exists(thumbnail), thumbnail);
             var loaded = imageServer.LoadBoard(_boards.Board, InspectedBoards.BoardOutbox, 0, out var total);
             Assert.True(loaded.Success, loaded.Message);
             Assert.Equal(9, total);

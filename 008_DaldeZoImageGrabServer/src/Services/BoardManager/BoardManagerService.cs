@@ -3,6 +3,7 @@ using SysaLix.Service;
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
+using System.IO;
 using System.Threading;
 
 namespace DaldeZo.ImageGrabServer.Services.BoardManager
@@ -26,7 +27,7 @@ namespace DaldeZo.ImageGrabServer.Services.BoardManager
                 new RoleDependent("0", "ImageGrabService", "ImageGrabService", typeof(IImageGrabService)),
             };
             RoleInterfaces = new[] { typeof(IBoardManagerService) };
-            ContextManager = new BoardContextManager(() => Config.DataSavePath);
+            ContextManager = new BoardContextManager(() => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Config.DataSavePath));
         }
 
         public override IActionResult DoWork(ServiceContext context, CancellationToken cancellationToken)

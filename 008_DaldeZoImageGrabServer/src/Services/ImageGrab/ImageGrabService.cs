@@ -31,6 +31,8 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
 
         public ContainerItem ContainerItem { get; }
         public ImageGrabConfig Config { get; } = new ImageGrabConfig();
+        // 相对的数据存储目录取自程序目录，交给其他程序的路径都是完整路径
+        private string DataSavePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Config.DataSavePath);
 
         public event EventHandler<IBoardSideGrabContext> GrabContextCreated;
         public event EventHandler<GrabEventData> GrabEvent;
@@ -112,7 +114,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
                 EncodingThreads = Config.EncodingThreads,
             };
             string id = $"{(int)Config.BoardSide}_{e.StartTime:yyyy-MM-dd HH_mm_ss.fff}";
-            var grab = new GrabContext(e.FrameIndex, id, Path.Combine(Config.DataSavePath, id), settings);
+            var grab = new GrabContext(e.FrameIndex, id, Path.Combine(DataSavePath, id), settings);
             grab.StartTime = e.StartTime;
             grab.StartAdd();
             _grabs[e] = grab;
@@ -176,7 +178,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
             totalBlocks = 0;
             // 仍在保存的板等保存完成
             if (_finishing.TryGetValue(boardId, out var finishing)) finishing.Wait();
-            var context = new LocalLoadContext(Path.Combine(Config.DataSavePath, boardId));
+            var context = new LocalLoadContext(Path.Combine(DataSavePath, boardId));
             if (!context.Init()) return new ActionResult(-1, context.LastError);
             var blocks = context.GetBlocks(outbox, angle).Select(d =>
             {
@@ -218,7 +220,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
         public ActionResult GetThumbnail(string boardId, out byte[] jpegData)
         {
             jpegData = null;
-            var file = new[] { "thumbnail.bic", "thumbnail.jpg" }.Select(d => Path.Combine(Config.DataSavePath, boardId, d)).FirstOrDefault(File.Exists);
+            var file = new[] { "thumbnail.bic", "thumbnail.jpg" }.Select(d => Path.Combine(DataSavePath, boardId, d)).FirstOrDefault(File.Exists);
             if (file == null) return new ActionResult(-1, "缩略图不存在");
             using var stream = file.EndsWith(".bic") ? CryptoStreamHelper.OpenFile(file, CryptoTransform.Instance) : File.OpenRead(file);
             jpegData = StreamHelper.ReadToEnd(stream);
@@ -231,9 +233,9 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
         public ActionResult GetThumbnailUncPath(string boardId, out string thumbnailFilePath)
         {
             thumbnailFilePath = null;
-            var name = new[] { "thumbnail.bic", "thumbnail.jpg" }.FirstOrDefault(d => File.Exists(Path.Combine(Config.DataSavePath, boardId, d)));
+            var name = new[] { "thumbnail.bic", "thumbnail.jpg" }.FirstOrDefault(d => File.Exists(Path.Combine(DataSavePath, boardId, d)));
             if (name == null) return new ActionResult(-1, "缩略图不存在");
-            thumbnailFilePath = Path.Combine(string.IsNullOrEmpty(Config.SharePath) ? Config.DataSavePath : Config.SharePath, boardId, name);
+            thumbnailFilePath = Path.Combine(string.IsNullOrEmpty(Config.SharePath) ? DataSavePath : Config.SharePath, boardId, name);
             return ActionResult.OK;
         }
 
