@@ -212,6 +212,8 @@ namespace Tests.Inspector
             // One tile cannot be read: its block ends with an error and its zip stays.
             var tile = Directory.GetFiles(_boards.Grab.Images, "1-0-0.*", SearchOption.AllDirectories).Single(f => f.Contains(_boards.DebugBoard));
             File.WriteAllBytes(tile, new byte[] { 1, 2, 3 });
+            // Another is gone: its block has no CAD block, and its debug save must not stop the task.
+            File.Delete(Directory.GetFiles(Path.GetDirectoryName(tile), "2-0-2.*").Single());
             Assert.True(imageServer.LoadBoard(_boards.DebugBoard, InspectedBoards.BoardOutbox, 0, out _).Success);
 
             using var client = new Client<IInspectorServer>();
@@ -226,6 +228,8 @@ namespace Tests.Inspector
             Assert.Equal(10, results.Count);
             Assert.Equal(2, results.Count(r => r.GetNewId() == "0-0-0"));
             Assert.True(results.Single(r => r.GetNewId() == "1-0-0").HasError);
+            Assert.Equal("ImageFilePath Error", results.Single(r => r.GetNewId() == "2-0-2").ErrorMessage);
+            Assert.Equal(new[] { "0-0-1", "1-0-2", "2-0-0" }, results.Where(r => r.FlawList.Count > 0).Select(r => r.GetNewId()).OrderBy(k => k));
 
             var zips = Directory.GetFiles(_boards.Results, "*.zip").Select(Path.GetFileName).ToArray();
             Assert.Contains("1-0-0.zip", zips);

@@ -392,10 +392,9 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                             File.WriteAllBytes(path, e.SampleJpeg);
                         }
 
-                        // CadBlock and the two mask blocks are not null-checked the way SampleGray
-                        // is. A null bitmap throws inside the encoder lambda, the outer catch logs
-                        // it, and the block is then never counted or queued.
+                        // A block without an image has no CAD block or masks; only what it has is saved.
                         using var cadBmp = e.CadBlockData.CadBlock?.AsBitmap();
+                        if (cadBmp != null)
                         {
                             var path = Path.Combine(TaskInfo.ResultPath, newId + ".bmp.lz4");
                             CompressHelper.CompressToFile(path, stream =>
@@ -406,6 +405,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                         }
 
                         using var maskBmp = e.CadBlockData.CadMaskBlock?.AsBitmap();
+                        if (maskBmp != null)
                         {
                             var path = Path.Combine(TaskInfo.ResultPath, newId + "_mask.bmp.lz4");
                             CompressHelper.CompressToFile(path, stream =>
@@ -416,6 +416,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                         }
 
                         using var sampleMaskBmp = e.CadBlockData.SampleMaskBlock?.AsBitmap();
+                        if (sampleMaskBmp != null)
                         {
                             var path = Path.Combine(TaskInfo.ResultPath, newId + "_sample_mask.bmp.lz4");
                             CompressHelper.CompressToFile(path, stream =>
