@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -168,6 +170,41 @@ namespace Tests.Reviewer
                 .Invoke(Find<UC_FlawView>("uC_FlawView" + cell), new object[] { new MouseEventArgs(button, 1, 5, 5, 0) });
 
         /// <summary>
+        /// Takes a page action and waits until every tile with a flaw has painted the flaw's verdict
+        /// (under Mono the page's Refresh does not reach them by itself).
+        /// </summary>
+        private void Shown(Action action)
+        {
+            var tiles = Enumerable.Range(1, 10).Select(i => Find<UC_FlawView>("uC_FlawView" + i)).Where(d => d.Item != null).ToArray();
+            var painted = new Dictionary<UC_FlawView, ResultType>();
+            PaintEventHandler paint = (sender, args) => painted[(UC_FlawView)sender] = ((UC_FlawView)sender).Item.ResultType;
+            foreach (var tile in tiles) tile.Paint += paint;
+            action();
+            ReviewerFixture.WaitFor(() => tiles.All(d => painted.TryGetValue(d, out var shown) && shown == d.Item.ResultType));
+            foreach (var tile in tiles) tile.Paint -= paint;
+        }
+
+        /// <summary>
+        /// Heights of the runs of rows in which the tile's client area shows text (dark pixels) on
+        /// the screen, top to bottom.
+        /// </summary>
+        private static int[] TextLines(UC_FlawView tile)
+        {
+            using (var shot = new Bitmap(tile.ClientSize.Width, tile.ClientSize.Height))
+            {
+                using (var g = Graphics.FromImage(shot))
+                    g.CopyFromScreen(tile.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+                var runs = new List<int> { 0 };
+                for (int y = 0; y < shot.Height; y++)
+                    if (Enumerable.Range(4, shot.Width - 8).Select(x => shot.GetPixel(x, y)).Any(c => Math.Max(c.R, Math.Max(c.G, c.B)) < 100))
+                        runs[runs.Count - 1]++;
+                    else if (runs[runs.Count - 1] > 0)
+                        runs.Add(0);
+                return runs.Where(d => d > 0).ToArray();
+            }
+        }
+
+        /// <summary>
         /// Clicks "确认当前页" on the last page and answers the commit question (a form of this
         /// thread) once it is up.
         /// </summary>
@@ -205,12 +242,15 @@ namespace Tests.Reviewer
             Mark(1, MouseButtons.Left);
             Mark(2, MouseButtons.Right);
             Assert.Equal(new[] { ResultType.NG, ResultType.OK, ResultType.None }, Verdicts().Take(3).ToArray());
-            Click("toolStripButton1");      // 反转结果: an unmarked flaw becomes OK
+            Shown(() => Click("toolStripButton1"));       // 反转结果: an unmarked flaw becomes OK
             Assert.Equal(new[] { ResultType.OK, ResultType.NG, ResultType.OK }, Verdicts().Take(3).ToArray());
-            Click("toolStripButton2");      // 全部假点
+            Shown(() => Click("toolStripButton2"));       // 全部假点
             Assert.All(Verdicts(), d => Assert.Equal(ResultType.OK, d));
-            Click("toolStripSplitButton1"); // 全部真点
+            Shown(() => Click("toolStripSplitButton1")); // 全部真点
             Assert.All(Verdicts(), d => Assert.Equal(ResultType.NG, d));
+            // The verdict line ("真点") shows as tall as the line above it, inside the border.
+            var lines = TextLines(Find<UC_FlawView>("uC_FlawView1"));
+            Assert.Equal(lines[lines.Length - 2], lines[lines.Length - 1]);
             Mark(4, MouseButtons.Right);
 
             Click("toolStripButton5");      // 确认当前页
@@ -243,7 +283,7 @@ namespace Tests.Reviewer
 
             // The back side opens; 真点确认模式 counts its unmarked flaws as false.
             ReviewerFixture.WaitFor(() => Boards.SelectedIndices.Cast<int>().SingleOrDefault() == 1 && PageItems().Length == 3);
-            ((ToolStripComboBox)Find<ToolStrip>("toolStrip2").Items["toolStripComboBox1"]).SelectedIndex = 1;
+            Shown(() => ((ToolStripComboBox)Find<ToolStrip>("toolStrip2").Items["toolStripComboBox1"]).SelectedIndex = 1);
             Mark(1, MouseButtons.Left);
             ConfirmAndCommit();
             ReviewerFixture.WaitFor(() => Boards.Items[1].SubItems[6].Text == "Finished");

@@ -64,6 +64,17 @@ namespace DaldeZo.Reviewer.Controls
             Invalidate();
         }
 
+        /// <summary>
+        /// The page's Refresh after 全部真点, 全部假点, 反转结果 or a mode switch invalidates only its
+        /// direct children under Mono, which is the table this cell sits in.
+        /// </summary>
+        protected override void OnParentChanged(System.EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Parent != null)
+                Parent.Invalidated += (sender, args) => Invalidate();
+        }
+
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
@@ -100,7 +111,7 @@ namespace DaldeZo.Reviewer.Controls
             var flaw = _item.Item;
             var text = $"#{flaw.Index + 1} {FlawTypeHelper.GetDesc(flaw.FlawType)} {flaw.FlawValue:0.##}\n{verdict}";
             using (var brush = new SolidBrush(ForeColor))
-                g.DrawString(text, Font, brush, new RectangleF(2, Height - textHeight, Width - 4, textHeight));
+                g.DrawString(text, Font, brush, new RectangleF(2, ClientSize.Height - textHeight, Width - 4, textHeight));
             using (var pen = new Pen(color, 3) { DashStyle = result == shown ? DashStyle.Solid : DashStyle.Dash })
                 g.DrawRectangle(pen, 1, 1, Width - 3, Height - 3);
         }
