@@ -37,12 +37,15 @@ namespace Tests.Inspector
         internal readonly string Results = NewDir("inspector-results");
         internal readonly string Board, DebugBoard;
 
-        // Copper of the board: lines and an area running down the whole board, so that the 60 rows
-        // by which 008's blocks are taller than its tiles (its grid overlap) do not matter. Their
-        // edges fall on even columns of each tile, where the JPEG tiles keep them sharp.
+        // Copper of the board: lines and an area running down the whole board, two lines across it
+        // and two pads, one across row 2000 where the first stride ends, one in rows 4000-4060 (the
+        // 60 rows of 008's grid overlap below the second stride), so edges run both ways in blocks
+        // and overlaps. Their edges fall on even columns and rows of each tile, where the JPEG tiles
+        // keep them sharp.
         public static bool BoardCopper(int x, int y) =>
             In(x, y, 60, 0, 30, 6000) || In(x, y, 150, 0, 30, 6000) || In(x, y, 341, 0, 40, 6000)
-            || In(x, y, 500, 0, 30, 6000) || In(x, y, 580, 0, 30, 6000);
+            || In(x, y, 500, 0, 30, 6000) || In(x, y, 580, 0, 30, 6000)
+            || In(x, y, 0, 600, 640, 40) || In(x, y, 0, 3900, 640, 20) || In(x, y, 261, 1980, 60, 60) || In(x, y, 261, 4030, 60, 50);
 
         // What the sample shows on top of the CAD: residues at (270, 150) and (30, 5000), a
         // pinhole at (511, 3000); each in one block only, away from the blocks' overlaps.
@@ -177,6 +180,7 @@ namespace Tests.Inspector
             Assert.Equal(9, results.Select(r => r.GetNewId()).Distinct().Count());
             var missing = results.Single(r => r.HasError);
             Assert.Equal(("2-0-2", "ImageFilePath Error"), (missing.GetNewId(), missing.ErrorMessage));
+            Assert.All(results.Where(r => !r.HasError), r => Assert.Equal(new Point(10, 10), r.BlockInCAD));
             var flaws = results.Where(r => r.FlawList.Count > 0).ToDictionary(r => r.GetNewId(), r => r.FlawList.Single());
             Assert.Equal(new[] { "0-0-1", "1-0-2", "2-0-0" }, flaws.Keys.OrderBy(k => k));
             Flaw(FlawType.残铜, 275, 155, flaws["0-0-1"]);

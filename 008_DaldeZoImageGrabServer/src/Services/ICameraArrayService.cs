@@ -16,9 +16,9 @@ namespace DaldeZo.ImageGrabServer.Services
         CameraArrayConfig Config { get; }
 
         /// <summary>
-        /// 启动相机，条带高度为 stripHeight 行
+        /// 启动相机，条带高度为 stripHeight 行，其后接着下一条带开头的 overlap 行（板尾之后为空白）
         /// </summary>
-        IActionResult Start(int stripHeight);
+        IActionResult Start(int stripHeight, int overlap);
 
         IActionResult Stop();
 

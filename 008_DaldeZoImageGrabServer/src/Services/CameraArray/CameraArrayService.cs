@@ -12,7 +12,8 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
 {
     /// <summary>
     /// 相机阵列服务：取容器中前 CameraArrayCount 个线阵相机（按 Index 排序），把各相机的帧拼接成
-    /// 条带。收到触发结束信号后来了更新的帧，或所有相机在超时时间内都没有新帧时，当前板子结束。
+    /// 条带（条带高度行之后接着下一条带开头的重叠行）。收到触发结束信号后来了更新的帧，或所有相机在
+    /// 超时时间内都没有新帧时，当前板子结束。
     /// </summary>
     internal sealed class CameraArrayService : ServiceComponentBase, IConfigurable, ICameraArrayService
     {
@@ -22,6 +23,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
         private Task _task = Task.CompletedTask;
         private CameraArrayContext _board;
         private int _stripHeight;
+        private int _overlap;
         private int _boardCount;
 
         public ContainerItem ContainerItem { get; }
@@ -65,11 +67,12 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
 
         public IActionResult ApplyConfigData() => ActionResult.OK;
 
-        public IActionResult Start(int stripHeight)
+        public IActionResult Start(int stripHeight, int overlap)
         {
             if (ContainerItem.Status != ServiceState.Running) return new ActionResult(-3, $"服务[{ContainerItem.Name}]未就绪");
             if (!_task.IsCompleted) return ActionResult.OK;
             _stripHeight = stripHeight;
+            _overlap = overlap;
             var configuration = new Configuration
             {
                 Width = Config.ImageWidth,
@@ -156,7 +159,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
             if (_board != null) EndBoard(ready, true);
         }
 
-        private IBitmapData NewStrip() => new BitmapData(Config.ImageWidth, _stripHeight, PixelFormatInfo.BGR_8U, true);
+        private IBitmapData NewStrip() => new BitmapData(Config.ImageWidth, _stripHeight + _overlap, PixelFormatInfo.BGR_8U, true);
 
         private void BeginBoard(DateTime timeStamp)
         {
@@ -168,7 +171,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
         }
 
         /// <summary>
-        /// 把帧的有效行拷入相机的条带，条带满时放入就绪队列；超过最大高度的行丢弃
+        /// 把帧的有效行拷入相机的条带，条带满时放入就绪队列，其末尾的重叠行拷作下一条带的开头；超过最大高度的行丢弃
         /// </summary>
         private void AddFrame(LargeFrame large, ILinerCameraFrame frame, Queue<IBitmapData> ready)
         {
@@ -183,16 +186,18 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
                 int y = 0;
                 while (y < lines)
                 {
-                    int n = Math.Min(lines - y, _stripHeight - large.StripLines);
+                    int n = Math.Min(lines - y, _stripHeight + _overlap - large.StripLines);
                     image.CopyPixelsTo(large.Image, new Rect(0, y, width, n), 0, large.StripLines);
                     large.StripLines += n;
                     large.Lines += n;
                     y += n;
-                    if (large.StripLines == _stripHeight)
+                    if (large.StripLines == _stripHeight + _overlap)
                     {
+                        var next = NewStrip();
+                        large.Image.CopyPixelsTo(next, new Rect(0, _stripHeight, Config.ImageWidth, _overlap), 0, 0);
                         ready.Enqueue(large.Image);
-                        large.Image = NewStrip();
-                        large.StripLines = 0;
+                        large.Image = next;
+                        large.StripLines = _overlap;
                     }
                 }
             }

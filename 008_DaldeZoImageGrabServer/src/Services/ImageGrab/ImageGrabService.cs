@@ -78,7 +78,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
         {
             if (_cameraArray == null || ContainerItem.Status != ServiceState.Running)
                 return new ActionResult(-3, $"服务[{ContainerItem.Name}]未就绪");
-            return _cameraArray.Start(Config.StrideHeight);
+            return _cameraArray.Start(Config.StrideHeight, int.Parse(Scheme[3]));
         }
 
         public IActionResult StopGrab()
@@ -89,11 +89,13 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
 
         #region 采集
 
+        // GridScheme 名称如 Cols_5_Overlap_100__Width_3064：列数与重叠
+        private string[] Scheme => Config.GridSchema.ToString().Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+
         private void OnContextCreated(object sender, ICameraArrayContext e)
         {
             var array = _cameraArray.Config;
-            // GridScheme 名称如 Cols_5_Overlap_100__Width_3064：列数与重叠
-            var scheme = Config.GridSchema.ToString().Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+            var scheme = Scheme;
             var settings = new GrabContextSettings
             {
                 CameraNum = _cameraArray.Cameras.Count,
