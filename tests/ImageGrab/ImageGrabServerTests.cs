@@ -320,7 +320,31 @@ namespace Tests.ImageGrab
                 var b = GrabServer.Pixel(Path.Combine(folder, "0-0-1.jpg"), 110, 200);
                 GrabServer.Near(Color.FromArgb((a.B + 128) & 255, (a.B + 64) & 255, a.B), a);
                 if (a.B < 230) Assert.InRange(b.B - a.B, 6, 14);
+                Assert.InRange(e.StartTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
             }
+            // A folder of its own for each board, named from the time of its first frame, and the board manager lists each.
+            var manager = server.Component<IBoardManagerService>("BoardManagerService").ContextManager;
+            Assert.Equal(2, manager.GetBoards().Select(d => d.Id).Intersect(events.Select(e => e.Id)).Count());
+        }
+
+        [Fact]
+        public void Ikap_camera_on_a_wrong_board_index_makes_the_grab_fail_and_grabs_once_board_0_is_set()
+        {
+            using var server = new GrabServer(kapCamera: true);
+            File.WriteAllText(Path.Combine(server.Dir, "Data", "Services", "KapCamera0", "KapLinearCameraConfig.json"), "{\"BoardIndex\":1,\"IsMaster\":true}");
+            Assert.True(server.Manager.Restore().Success);
+            server.Manager.AutoStart();
+            server.Components.Init();
+            var camera = server.Manager.Container.Items.Single(i => i.Id == "KapCamera0");
+            Assert.True(SpinWait.SpinUntil(() => server.Manager.Container.Items.All(i => i.Status == (i == camera ? ServiceState.Stopped : ServiceState.Running)), 10000));
+            var failed = server.Component<IImageGrabService>("ImageGrabService").StartGrab();
+            Assert.Equal((false, "服务未运行"), (failed.Success, failed.Message));
+
+            // The service manager: BoardIndex 0, the camera started again.
+            server.Service<KapLinearCameraService>("KapCamera0").Config.BoardIndex = 0;
+            Assert.True(camera.Start().Success);
+            Assert.True(SpinWait.SpinUntil(() => camera.Status == ServiceState.Running, 10000));
+            Assert.Single(server.Grab(1));
         }
 
         [Fact]

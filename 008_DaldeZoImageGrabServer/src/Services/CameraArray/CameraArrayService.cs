@@ -140,7 +140,8 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
                             // 触发结束信号之后的帧属于下一块板
                             if (_board != null && _board.IsTriggerEnd && frame.FrameIndex > _board.TriggerEndFrameIndex)
                                 EndBoard(ready, false);
-                            if (_board == null) BeginBoard(frame.TimeStamp);
+                            // 帧在开始时即取到，采集卡的帧结束后才有时间戳：板的开始时间取其第一帧取到的时间
+                            if (_board == null) BeginBoard(DateTime.Now);
                             frame.WaitEnd(timeout);
                             AddFrame(_board.LargeFrames[i], frame, ready[i]);
                         }
