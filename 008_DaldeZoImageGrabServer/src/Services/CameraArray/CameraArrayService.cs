@@ -19,6 +19,8 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
     {
         private ServiceContext _context;
         private ILinearCamera[] _cameras = Array.Empty<ILinearCamera>();
+        // 已启动的相机：停止时只停这些（未打开采集卡的相机没有可停的）
+        private readonly HashSet<ILinearCamera> _started = new HashSet<ILinearCamera>();
         private CancellationTokenSource _cts;
         private Task _task = Task.CompletedTask;
         private CameraArrayContext _board;
@@ -93,6 +95,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
                     Stop();
                     return result;
                 }
+                _started.Add(camera);
             }
             _cts = new CancellationTokenSource();
             var token = _cts.Token;
@@ -108,7 +111,7 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
             foreach (var camera in _cameras)
             {
                 camera.TriggerEndEvent -= OnTriggerEnd;
-                camera.Stop();
+                if (_started.Remove(camera)) camera.Stop();
             }
             return ActionResult.OK;
         }

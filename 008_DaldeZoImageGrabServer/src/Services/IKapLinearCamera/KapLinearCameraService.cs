@@ -278,11 +278,10 @@ internal sealed class KapLinearCameraService : ServiceComponentBase, IConfigurab
 
     private  ConcurrentBag<HGlobalMemory> _bufferSet=new ConcurrentBag<HGlobalMemory>();
     /// <summary>
-    /// Stops the grab. The board stays open until DoWork ends; a board never opened has nothing to stop.
+    /// Stops the grab. The board stays open until DoWork ends.
     /// </summary>
     public ActionResultValue Stop()
     {
-        if (_board == null) return ActionResultValue.CreateFault(-1, "服务未运行");
         _context.OutputMessage($"停止连续取图", MessageLevel.Debug);
         _cts?.Cancel();
         return _board.StopGrab();
