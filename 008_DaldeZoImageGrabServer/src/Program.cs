@@ -117,10 +117,13 @@ internal sealed class ImageGrabServerApp
     /// </summary>
     public void Clean()
     {
-        // StopAsync is not awaited; stopping is only started, and Clean returns before services
-        // finish.
+        // The stops are awaited: Mono aborts a service thread still running when Main returns and
+        // waits for it, and its finally then waits forever for the status observer aborted with
+        // it.
+        var stops = new List<Task>();
         foreach (var item in ServiceManager.Container.Items)
-            item.StopAsync();
+            stops.Add(item.StopAsync());
+        Task.WaitAll(stops.ToArray());
     }
 
 

@@ -5,8 +5,10 @@ using DaldeZo.Reviewer.Services.CentralProxy;
 using SysaLix.Briterio.Storage;
 using SysaLix.Service;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace DaldeZo.Reviewer
@@ -60,15 +62,18 @@ namespace DaldeZo.Reviewer
         }
 
         /// <summary>
-        /// Stop requests are started but not awaited, so services may still be running when this
-        /// returns.
+        /// Returns when every stop has ended: Mono aborts a service thread still running when Main
+        /// returns and waits for it, and its finally then waits forever for the status observer
+        /// aborted with it.
         /// </summary>
         public void Clean()
         {
+            var stops = new List<Task>();
             foreach (var item in ServiceManager.Container.Items)
             {
-                item.StopAsync();
+                stops.Add(item.StopAsync());
             }
+            Task.WaitAll(stops.ToArray());
         }
 
         /// <summary>

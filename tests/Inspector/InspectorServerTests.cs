@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using DaldeZo.Common.Dto;
 using DaldeZo.Common.Material;
@@ -29,26 +31,15 @@ namespace Tests.Inspector
         [Fact]
         public void Started_as_a_user_starts_it_the_program_runs_its_shipped_services_the_node_on_the_bus_and_the_inspection_host()
         {
-            var dir = NewDir("inspector-app");
-            Run("cp", $"-rs \"{Path.Combine(ShippedSet, "bin", "Debug")}/.\" \"{dir}\"");
-            Directory.Delete(Path.Combine(dir, "Services"), true);
-            Directory.Delete(Path.Combine(dir, "Data"), true);
             ushort inspectorPort = TestHost.FreePort(), hubPort = TestHost.FreePort();
-            ShippedServiceSet(dir, inspectorPort, hubPort, "AOI_DATA");
             using (var hub = new CentralServer("127.0.0.1", hubPort, DefaultSerializer.Instance))
             {
                 Assert.True(hub.Start());
-                var start = new ProcessStartInfo("mono", $"\"{Path.Combine(dir, "DaldeZo.InspectorServer.exe")}\"") { UseShellExecute = false };
-                start.EnvironmentVariables["MONO_IOMAP"] = "all";
-                start.EnvironmentVariables["DESKTOP_SESSION"] = "KDE";
-                using (var program = Process.Start(start))
+                using (var program = Start(inspectorPort, hubPort, out var dir))
                 {
                     try
                     {
-                        // The node registers at the hub as an inspector and sends its load.
-                        NodeClient node = null;
-                        Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 60000),
-                            program.HasExited ? $"exited with {program.ExitCode}" : node == null ? "no node at the hub" : "no performance notice");
+                        var node = WaitForNode(hub, program);
                         Assert.Equal(NodeType.Inspector, node.NodeType);
                         Assert.Equal(Environment.MachineName, node.NodeName);
 
@@ -75,6 +66,98 @@ namespace Tests.Inspector
                 }
             }
         }
+
+        // Closed as a user closes it, with the close button (the window manager sends
+        // WM_DELETE_WINDOW), the program stops its services and ends.
+        [Fact]
+        public void Its_main_window_closed_as_a_user_closes_it_the_program_stops_its_services_and_ends_with_code_0()
+        {
+            ushort inspectorPort = TestHost.FreePort(), hubPort = TestHost.FreePort();
+            using (var hub = new CentralServer("127.0.0.1", hubPort, DefaultSerializer.Instance))
+            {
+                Assert.True(hub.Start());
+                using (var program = Start(inspectorPort, hubPort, out _))
+                {
+                    try
+                    {
+                        // Closed when all its services run: the node is on the bus, the inspection host open.
+                        WaitForNode(hub, program);
+                        using (var client = new Client<IInspectorServer>())
+                            Assert.True(SpinWait.SpinUntil(() => client.Connect($"net.tcp://127.0.0.1:{inspectorPort}/InspectorServer").Success, 30000));
+                        CloseWindow("分析运算节点");
+                        Assert.True(program.WaitForExit(20000), "still running 20 s after its window was closed");
+                        Assert.Equal(0, program.ExitCode);
+                        Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) return hub.NodeClients.Count == 0; }, 10000), "the node is still at the hub");
+                    }
+                    finally
+                    {
+                        if (!program.HasExited) program.Kill();
+                    }
+                }
+            }
+        }
+
+        // A folder of links to the program's files, with the shipped service set copied.
+        private static Process Start(ushort inspectorPort, ushort hubPort, out string dir)
+        {
+            dir = NewDir("inspector-app");
+            Run("cp", $"-rs \"{Path.Combine(ShippedSet, "bin", "Debug")}/.\" \"{dir}\"");
+            Directory.Delete(Path.Combine(dir, "Services"), true);
+            Directory.Delete(Path.Combine(dir, "Data"), true);
+            ShippedServiceSet(dir, inspectorPort, hubPort, "AOI_DATA");
+            var start = new ProcessStartInfo("mono", $"\"{Path.Combine(dir, "DaldeZo.InspectorServer.exe")}\"") { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["DESKTOP_SESSION"] = "KDE";
+            return Process.Start(start);
+        }
+
+        // The node registers at the hub as an inspector and sends its load.
+        private static NodeClient WaitForNode(CentralServer hub, Process program)
+        {
+            NodeClient node = null;
+            Assert.True(SpinWait.SpinUntil(() => { lock (hub.NodeClients) node = hub.NodeClients.SingleOrDefault(); return node?.PerformanceInfo.TotalMemoryMBytes > 0; }, 60000),
+                program.HasExited ? $"exited with {program.ExitCode}" : node == null ? "no node at the hub" : "no performance notice");
+            return node;
+        }
+
+        // What a window manager's close button does: WM_DELETE_WINDOW to the visible top-level
+        // window of that title (there is no window manager on the test's display).
+        private static void CloseWindow(string title)
+        {
+            string window = null;
+            Assert.True(SpinWait.SpinUntil(() => (window = Xdotool("search --onlyvisible --maxdepth 1 --name .").Split('\n')
+                .SingleOrDefault(w => w != "" && Xdotool("getwindowname " + w) == title + "\n")) != null, 10000), "no window " + title);
+            var display = XOpenDisplay(IntPtr.Zero);
+            var message = new XClientMessageEvent
+            {
+                type = 33, send_event = 1, window = (IntPtr)long.Parse(window), format = 32,
+                message_type = XInternAtom(display, "WM_PROTOCOLS", false), data0 = XInternAtom(display, "WM_DELETE_WINDOW", false),
+            };
+            Assert.NotEqual(0, XSendEvent(display, message.window, false, IntPtr.Zero, ref message));
+            XCloseDisplay(display);
+        }
+
+        private static string Xdotool(string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 }))
+                return process.StandardOutput.ReadToEnd();
+        }
+
+        [StructLayout(LayoutKind.Sequential, Size = 192)]
+        private struct XClientMessageEvent
+        {
+            public int type;
+            public IntPtr serial;
+            public int send_event;
+            public IntPtr display, window, message_type;
+            public int format;
+            public IntPtr data0;
+        }
+
+        [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent e);
+        [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr display);
 
         private static void Run(string file, string arguments)
         {

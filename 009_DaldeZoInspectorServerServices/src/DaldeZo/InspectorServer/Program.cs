@@ -19,10 +19,12 @@ using SysaLix.Common;
 using SysaLix.Service;
 using SysaLix.Service.WindowsForms;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace DaldeZo.InspectorServer
@@ -68,12 +70,15 @@ namespace DaldeZo.InspectorServer
         public void Clean()
         {
             // 停止所有服务
+            var stops = new List<Task>();
             foreach (ContainerItem s in ServiceManager.Container.Items)
             {
-                // StopAsync is not awaited, so Clean returns before the services have finished
-                // stopping.
-                s.StopAsync();
+                // The stops are awaited: Mono aborts a service thread still running when Main
+                // returns and waits for it, and its finally then waits forever for the status
+                // observer aborted with it.
+                stops.Add(s.StopAsync());
             }
+            Task.WaitAll(stops.ToArray());
         }
         /// <summary>
         /// Runs once. Services are restored and auto-started before components are initialised and
