@@ -91,7 +91,8 @@ namespace DaldeZo.Reviewer.Controls
             base.OnPaint(e);
             if (_item == null) return;
             var g = e.Graphics;
-            var textHeight = Font.Height * 2 + 4;
+            // 两行文字，下方留出边框的宽度
+            var textHeight = Font.Height * 2 + 10;
             var area = new Rectangle(2, 2, Width - 4, Height - textHeight - 4);
             if (_tile != null && area.Width > 0 && area.Height > 0)
             {
