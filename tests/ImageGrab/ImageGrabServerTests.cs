@@ -83,13 +83,13 @@ namespace Tests.ImageGrab
             if (kapCamera)
             {
                 // The file camera's place taken by the IKap camera on the capture-board stand-in,
-                // grabbing frames of 2500 lines (half a second each), each ended by the trigger-end signal.
+                // grabbing frames of the shipped 5000 lines (a second each, longer than the shipped 500 ms
+                // timeout), each ended by the trigger-end signal.
                 File.Delete(Path.Combine(Dir, "Services", "FileCamera0.meta"));
                 File.WriteAllText(Path.Combine(Dir, "Services", "KapCamera0.meta"),
                     "{\"Id\":\"KapCamera0\",\"ProviderId\":\"埃科线阵相机\",\"ProviderName\":\"埃科线阵相机\",\"Name\":\"埃科线阵相机0\",\"Remark\":\"\",\"StartType\":0,\"Dependencies\":[]}");
                 Directory.CreateDirectory(Path.Combine(Dir, "Data", "Services", "KapCamera0"));
                 File.WriteAllText(Path.Combine(Dir, "Data", "Services", "KapCamera0", "KapLinearCameraConfig.json"), "{\"BoardIndex\":0,\"IsMaster\":true}");
-                Edit("CameraArrayService", "CameraArrayConfig", c => c["ImageHeight"] = 2500);
             }
 
             Manager = new ServiceHostBuilder()
@@ -314,14 +314,17 @@ namespace Tests.ImageGrab
             foreach (var e in events)
             {
                 var folder = Path.Combine(server.Images, e.Id);
-                Assert.Equal(new[] { "0-0-0.jpg", "0-0-1.jpg", "0-0-2.jpg", "1-0-0.jpg", "1-0-1.jpg", "1-0-2.jpg", "info.json", "thumbnail.jpg" },
+                Assert.Equal((from r in new[] { 0, 1, 2 } from c in new[] { 0, 1, 2 } select $"{r}-0-{c}.jpg").Concat(new[] { "info.json", "thumbnail.jpg" }),
                     Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(d => d));
-                Assert.Equal(2500, (int)JObject.Parse(File.ReadAllText(Path.Combine(folder, "info.json")))["FullHeight"]);
+                Assert.Equal(5000, (int)JObject.Parse(File.ReadAllText(Path.Combine(folder, "info.json")))["FullHeight"]);
                 // The stand-in's pattern: channel c is (x + y + 16 frame + 64 c) modulo 256.
                 var a = GrabServer.Pixel(Path.Combine(folder, "0-0-1.jpg"), 100, 200);
                 var b = GrabServer.Pixel(Path.Combine(folder, "0-0-1.jpg"), 110, 200);
                 GrabServer.Near(Color.FromArgb((a.B + 128) & 255, (a.B + 64) & 255, a.B), a);
                 if (a.B < 230) Assert.InRange(b.B - a.B, 6, 14);
+                // The frame's last row too.
+                var last = GrabServer.Pixel(Path.Combine(folder, "2-0-1.jpg"), 100, 999);
+                GrabServer.Near(Color.FromArgb((last.B + 128) & 255, (last.B + 64) & 255, last.B), last);
                 Assert.InRange(e.StartTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
             }
             // A folder of its own for each board, named from the time of its first frame, and the board manager lists each.
@@ -341,6 +344,10 @@ namespace Tests.ImageGrab
             Assert.True(SpinWait.SpinUntil(() => server.Manager.Container.Items.All(i => i.Status == (i == camera ? ServiceState.Stopped : ServiceState.Running)), 10000));
             var failed = server.Component<IImageGrabService>("ImageGrabService").StartGrab();
             Assert.Equal((false, "服务未运行"), (failed.Success, failed.Message));
+            // What the main window's views read each second, before the camera's first grab.
+            var monitor = (IBufferMonitor)server.Service<KapLinearCameraService>("KapCamera0");
+            monitor.Update();
+            Assert.Equal((0, 0), (monitor.Buffers.Length, monitor.FrameQueueLength));
 
             // The service manager: BoardIndex 0, the camera started again.
             server.Service<KapLinearCameraService>("KapCamera0").Config.BoardIndex = 0;

@@ -145,7 +145,8 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
                                 EndBoard(ready, false);
                             // 帧在开始时即取到，采集卡的帧结束后才有时间戳：板的开始时间取其第一帧取到的时间
                             if (_board == null) BeginBoard(DateTime.Now);
-                            frame.WaitEnd(timeout);
+                            // 帧可能长于超时：等到帧结束或停止采集
+                            while (!frame.WaitEnd(timeout) && !token.IsCancellationRequested) { }
                             AddFrame(_board.LargeFrames[i], frame, ready[i]);
                         }
                     }

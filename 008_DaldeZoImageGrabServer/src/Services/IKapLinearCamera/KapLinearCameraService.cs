@@ -159,7 +159,7 @@ internal sealed class KapLinearCameraService : ServiceComponentBase, IConfigurab
     public bool IsSimulator => false;
     public int ImagesInBuffer => _imageBuffers?.Count ?? 0;
     public IFrameBufferMonitor[] Buffers => _buffers;
-    public int FrameQueueLength => _imageBuffers.Count;
+    public int FrameQueueLength => _imageBuffers?.Count ?? 0;
 
     public int FramesInBufferCount => _imageBuffers.Count;
 
