@@ -64,7 +64,8 @@ namespace Tests.Core
                 var memTotalKb = File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemTotal:")).Split(' ').Where(p => p.Length > 0).ElementAt(1);
                 Assert.InRange(monitor.TotalMemoryMBytes, float.Parse(memTotalKb) / 1024 * 0.99f, float.Parse(memTotalKb) / 1024 * 1.01f);
                 Assert.InRange(monitor.AvailableMemoryMBytes, 1, monitor.TotalMemoryMBytes);
-                Assert.Equal(monitor.TotalMemoryMBytes - monitor.AvailableMemoryMBytes, monitor.UsedMemoryMBytes, 1);
+                // Read apart from the service's thread, which renews all three each second.
+                Assert.True(SpinWait.SpinUntil(() => Math.Abs(monitor.TotalMemoryMBytes - monitor.AvailableMemoryMBytes - monitor.UsedMemoryMBytes) < 0.05f, 3000));
                 Assert.InRange(monitor.DiskValue, 0.01f, 100);
 
                 // Every core busy: the next readings show processor time.

@@ -65,7 +65,8 @@ namespace Tests.IKapBoard
                         Assert.True(frame.WaitFrameEnd(5000));
                         AssertPattern(frame, k);
                         Assert.True(triggerEnds.TryTake(out var end, 5000));
-                        Assert.Equal(k, end);
+                        // Reported from the worker thread's frame, which may not yet have reached frame k at its end.
+                        Assert.InRange(end, Math.Max(0, k - 1), k);
                         frame.Dispose();
                         Assert.True(frame.IsDisposed);
                     }

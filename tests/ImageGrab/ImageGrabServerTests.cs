@@ -435,7 +435,10 @@ namespace Tests.ImageGrab
             Assert.Equal(NodeType.ImageGrabFront, client.NodeType);
             Assert.Equal("取图服务器A", client.NodeName);
             Assert.True(SpinWait.SpinUntil(() => client.PerformanceInfo.TotalMemoryMBytes > 0, 5000));
-            var notices = _boards.AtHub.Select(m => m.Message).OfType<Notice<GrabEventData>>().Select(n => n.Data).ToArray();
+            // The notices reach the hub on its own receive thread.
+            GrabEventData[] notices = null;
+            SpinWait.SpinUntil(() => (notices = _boards.AtHub.Select(m => m.Message).OfType<Notice<GrabEventData>>().Select(n => n.Data).ToArray())
+                .Count(n => n.GrabStatus == (int)GrabStatus.Finish) >= _boards.Boards.Length, 5000);
             Assert.Equal(_boards.Boards.Select(b => b.Id).OrderBy(d => d),
                 notices.Where(n => n.GrabStatus == (int)GrabStatus.Finish).Select(n => n.Id).OrderBy(d => d));
             Assert.Contains(notices, n => n.GrabStatus == (int)GrabStatus.Scaning);

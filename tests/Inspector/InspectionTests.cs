@@ -245,7 +245,8 @@ namespace Tests.Inspector
 
             var zips = Directory.GetFiles(_boards.Results, "*.zip").Select(Path.GetFileName).ToArray();
             Assert.Contains("1-0-0.zip", zips);
-            Assert.DoesNotContain("0-0-0.zip", zips);
+            // The confirmed block's zip is deleted after its result is queued.
+            Assert.True(SpinWait.SpinUntil(() => !File.Exists(Path.Combine(_boards.Results, "0-0-0.zip")), 5000));
             using (var zip = ZipFile.OpenRead(Path.Combine(_boards.Results, "1-0-0.zip")))
             {
                 Assert.Equal(new[] { "blockData.json", "cadBlock.bmp", "cadMaskBlock.bmp", "sampleMaskBlock.bmp" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n, StringComparer.Ordinal));
