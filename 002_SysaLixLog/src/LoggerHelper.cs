@@ -206,10 +206,10 @@ namespace SysaLix.Log
                 return errMsg;
             }
 
-            // A bare file name gives an empty directory here, which makes Directory.Exists false
-            // and CreateDirectory throw; this is outside the try, so it reaches the caller.
+            // A bare file name gives an empty directory here, meaning the current directory,
+            // which needs no creation.
             string dir = Path.GetDirectoryName(file);
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
