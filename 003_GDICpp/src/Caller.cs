@@ -68,7 +68,8 @@ namespace GDICpp
             SizeF size = m_Graphics.MeasureString(Str, Font);
                
             // Text is drawn at the canvas origin so the region copied out below starts at (0, 0);
-            // the canvas is never cleared here, so pixels from earlier strings stay on it.
+            // the canvas is cleared first, so pixels from earlier strings do not stay on it.
+            m_Graphics.Clear(Color.Black);
             m_Graphics.DrawString(Str, Font, m_Brush, 0, 0);
            
 
@@ -115,6 +116,7 @@ namespace GDICpp
             }
             if (m_Graphics == null) setMaxStringSize(1000, 200);
             SizeF size = m_Graphics.MeasureString(Str, Font);
+            m_Graphics.Clear(Color.Black);
 
             m_Graphics.DrawString(Str, Font, m_Brush, 0, 0);
 
