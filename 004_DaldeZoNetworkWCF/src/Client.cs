@@ -132,6 +132,7 @@ namespace DaldeZo.Network.WCF
         public void Open()
         {
             _channel?.Open();
+            if (_channel != null) _timer.Start();
         }
 
         public void Close()
