@@ -59,7 +59,8 @@ namespace DaldeZo.Network.WCF
         {
             try
             {
-                _host?.Close();
+                if (_host?.State == CommunicationState.Faulted) _host.Abort();
+                else _host?.Close();
                 _host = new System.ServiceModel.ServiceHost(_singletonService);
                 System.ServiceModel.Channels.Binding binding = GetBinding();
                 OnConfigBinding(binding);
@@ -80,7 +81,8 @@ namespace DaldeZo.Network.WCF
 
         public ActionResult Stop()
         {
-            _host?.Close();
+            if (_host?.State == CommunicationState.Faulted) _host.Abort();
+            else _host?.Close();
 
             return ActionResult.OK;
         }
