@@ -288,13 +288,14 @@ namespace SysaLix.Imaging.EasyCanvas
 
     /// <summary>
     /// Paints a two-colour checkerboard over the whole viewport. Its GPU resources are built lazily
-    /// in Paint and are rebuilt only when the flags or the factory call for it.
+    /// in Paint and are rebuilt only when the flags or the render target call for it.
     /// </summary>
     public sealed class TileBackground : IPaint, IDisposable
     {
         private BitmapData _raw;
         private SharpDX.Direct2D1.Bitmap _bitmapD2D;
         private BitmapBrush _brush;
+        private IntPtr _renderTargetPtr;
 
         private BGR_8U _color1;
         private BGR_8U _color2;
@@ -346,9 +347,9 @@ namespace SysaLix.Imaging.EasyCanvas
         }
         public void Paint(PaintContext e)
         {
-            // A Direct2D bitmap belongs to the factory that created it, so a render target from
-            // another factory forces a rebuild, as does the first paint.
-            if (_bitmapD2D == null || _bitmapD2D.Factory.NativePointer != e.RenderTarget.Factory.NativePointer)
+            // A Direct2D bitmap belongs to the render target that created it, so a different
+            // render target forces a rebuild, as does the first paint.
+            if (_bitmapD2D == null || _renderTargetPtr != e.RenderTarget.NativePointer)
                 _initRequired = true;
 
             // Allocation must run before the pixel reload because it sets _reloadRequired, so a
@@ -365,6 +366,7 @@ namespace SysaLix.Imaging.EasyCanvas
                 // The Direct2D bitmap is sized from _raw so that CopyFromMemory below matches its
                 // dimensions and stride.
                 _bitmapD2D = e.RenderTarget.CreateBitmap(new Size(_raw.Width, _raw.Height));
+                _renderTargetPtr = e.RenderTarget.NativePointer;
 
                 _initRequired = false;
                 _reloadRequired = true;
