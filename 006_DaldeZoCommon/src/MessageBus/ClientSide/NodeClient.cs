@@ -78,8 +78,8 @@ namespace DaldeZo.Common.MessageBus.ClientSide
             T message = new T();
             if (message is ISessionMessage sessionMessage)
             {
-                // Send and SendWait use _packId++ without Interlocked, so this increment is only
-                // atomic against other Interlocked calls.
+                // Send and SendWait also use Interlocked, so every increment of the counter is
+                // atomic.
                 sessionMessage.PackId = Interlocked.Add(ref _packId, 1);
             }
             action?.Invoke(message);
@@ -114,9 +114,9 @@ namespace DaldeZo.Common.MessageBus.ClientSide
         {
             if (message is ISessionMessage session)
             {
-                // A post-increment means the first message sent gets PackId 0, and any id set
-                // earlier by CreateMessage is overwritten.
-                session.PackId = _packId++;
+                // Taking the value before the increment means the first message sent gets PackId 0,
+                // and any id set earlier by CreateMessage is overwritten.
+                session.PackId = Interlocked.Increment(ref _packId) - 1;
             }
             return this.SendMessage(message);
         }
@@ -127,7 +127,7 @@ namespace DaldeZo.Common.MessageBus.ClientSide
         /// </summary>
         public MessageWaitHandle SendWait(ISessionMessage message)
         {
-            message.PackId = _packId++;
+            message.PackId = Interlocked.Increment(ref _packId) - 1;
             var result = _incomingMessagePipe.WaitMessage(message.PackId);
             try
             {
