@@ -79,10 +79,10 @@ public class DrillDataTool
         var array = new int[sizeof(DrillData) / 4 * count];
         var memory = array.AsMemory();
         using var handle = memory.Pin();
-        // Capacity is the full stream length, not the rounded record count, so a trailing partial
-        // record writes past the array.
+        // Capacity is the rounded record count, not the full stream length, so a trailing partial
+        // record makes the copy throw.
         using var unmanagedMemoryStream =
-            new UnmanagedMemoryStream((byte*)handle.Pointer, 0L, length, FileAccess.Write);
+            new UnmanagedMemoryStream((byte*)handle.Pointer, 0L, (long)sizeof(DrillData) * count, FileAccess.Write);
         stream.CopyTo(unmanagedMemoryStream);
         return array;
     }
