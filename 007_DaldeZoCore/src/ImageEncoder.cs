@@ -56,6 +56,7 @@ public static class ImageEncoder
         // Each short written is a run length; a zero run is written at the start of each set of
         // non-zero pixels.
         short currIndex = 0;
+        bool nonZeroRun = false;
         for (int y = 0; y < bitmapData.Height; y++)
         {
             var span = bitmapData.GetLine<byte>(y);
@@ -71,22 +72,21 @@ public static class ImageEncoder
 
                 var v = span[x];
 
-                // Zero pixels do not advance any count, so only the non-zero runs carry
-                // information.
-                if (v > 0)
+                // Zero and non-zero runs alternate; a change of pixel kind closes the current run.
+                if ((v > 0) == nonZeroRun)
                 {
-                    if (currIndex > 0)
-                    {
-                        currIndex++;
-                    }
-                    else
-                    {
-                        // The final run in progress is never written after the loop ends.
-                        bw.Write(currIndex);
-                        currIndex = 1;
-                    }
+                    currIndex++;
+                }
+                else
+                {
+                    bw.Write(currIndex);
+                    currIndex = 1;
+                    nonZeroRun = v > 0;
                 }
             }
         }
+
+        // The final run in progress is written after the loop ends.
+        bw.Write(currIndex);
     }
 }
