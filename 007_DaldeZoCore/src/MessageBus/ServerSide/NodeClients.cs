@@ -603,10 +603,9 @@ namespace DaldeZo.Core.MessageBus.ServerSide
         public T CreateMessage<T>(Action<T> action = null) where T : IMessage, new()
         {
             var message = new T();
-            // This increment is outside the lock that Send uses, so concurrent calls can hand out
-            // the same PackId.
             if (message is ISessionMessage s)
-                s.PackId = _packId++;
+                lock (this)
+                    s.PackId = _packId++;
             action?.Invoke(message);
             return message;
         }
@@ -637,7 +636,8 @@ namespace DaldeZo.Core.MessageBus.ServerSide
         {
             // The waiter is registered before sending so a fast reply cannot arrive before anyone
             // waits for it. On a send failure it is removed and the exception rethrown.
-            message.PackId = _packId++;
+            lock (this)
+                message.PackId = _packId++;
             var waitHandle = _incomingMessagePipe.WaitMessage(message.PackId);
             try
             {
