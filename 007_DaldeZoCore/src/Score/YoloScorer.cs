@@ -102,6 +102,7 @@ namespace DaldeZo.Core.Score
                 prob[0, i] = prob[0, i] / esum;
             }
             var scores = prob.ToList();
+            results.Dispose();
 
             // On ties the lowest index wins, because only a strictly greater score replaces the
             // best.
