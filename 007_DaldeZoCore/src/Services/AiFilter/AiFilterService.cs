@@ -100,7 +100,10 @@ namespace DaldeZo.Core.Services.AiFilter
                     IsReady = true;
                     cancellationToken.WaitHandle.WaitOne();
                     IsReady = false;
-                    _scorer = null;
+                    lock (_lockObj)
+                    {
+                        _scorer = null;
+                    }
                     return ActionResult.OK;
                 }
             }
