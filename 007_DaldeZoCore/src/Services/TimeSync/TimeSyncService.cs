@@ -167,8 +167,8 @@ namespace DaldeZo.Core.Services.TimeSync
                 try
                 {
                     var addresses = Dns.GetHostEntry(ntpServer).AddressList;
-                    // Takes the first resolved address; the socket is IPv4 only, so an IPv6 first
-                    // address fails when connecting.
+                    // Takes the first resolved address; the socket is created for its address
+                    // family.
                     if (addresses.Length != 0) addr = addresses[0];
                 }
                 catch
@@ -184,7 +184,7 @@ namespace DaldeZo.Core.Services.TimeSync
             // 创建 UDP Socket 并发送 NTP 请求
             try
             {
-                using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                using (Socket socket = new Socket(addr.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
                 {
                     socket.Connect(endpoint);
                     // A three-second receive timeout makes an unreachable server fail instead of
