@@ -81,20 +81,20 @@ namespace DaldeZo.ImageGrabServer.Services.CameraArray
         [Description("单位：像素，英文逗号[,]分割，个数为相机数量-1")]
         public string Overlaps { get; set; } = "0,0,0";
         /// <summary>
-        /// One value per camera; the default holds only three values against a default of four
+        /// One value per camera; the default holds four values to match the default of four
         /// cameras.
         /// </summary>
         [Category("阵列")]
         [DisplayName("斜切距离")]
         [Description("单位：像素，英文逗号[,]分割，个数为相机数量")]
-        public string LiftPixels { get; set; } = "0,0,0";
+        public string LiftPixels { get; set; } = "0,0,0,0";
         /// <summary>
-        /// One value per camera, with the same three-value default.
+        /// One value per camera, with the same four-value default.
         /// </summary>
         [Category("阵列")]
         [DisplayName("前后偏移")]
         [Description("单位：像素，英文逗号[,]分割，个数为相机数量")]
-        public string OffsetY { get; set; } = "0,0,0";
+        public string OffsetY { get; set; } = "0,0,0,0";
         [Category("阵列")]
         [DisplayName("纵向比例")]
         public float ScaleRatioY { get; set; } = 1;
