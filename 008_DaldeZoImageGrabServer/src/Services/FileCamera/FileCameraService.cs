@@ -192,6 +192,10 @@ namespace DaldeZo.ImageGrabServer.Services.FileCamera
                         _cts.Token.WaitHandle.WaitOne();
                     }
                 }
+                catch (Exception ex)
+                {
+                    _context.OutputMessage(ex.ToString(), MessageLevel.Error);
+                }
                 finally
                 {
                     // Disposes any slices no consumer took so their bitmaps are released when the
