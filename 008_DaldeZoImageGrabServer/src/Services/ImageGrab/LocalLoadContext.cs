@@ -282,12 +282,17 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
             var blocks = GetBlocks(imageFullRect, 0);
             foreach (var block in blocks)
             {
-                using var blockImage = (System.Drawing.Bitmap) System.Drawing.Image.FromFile(block.ImageFilePath);
+                if (!File.Exists(block.ImageFilePath))
+                    continue;
+                using var srcStream = block.UseBic ? CryptoStreamHelper.OpenFile(block.ImageFilePath, CryptoTransform.Instance) : null;
+                using var blockImage = (System.Drawing.Bitmap) (block.UseBic
+                    ? System.Drawing.Image.FromStream(srcStream)
+                    : System.Drawing.Image.FromFile(block.ImageFilePath));
                 var srcAdapter = blockImage.CreateAdapter();
                 using var buff = srcAdapter.EmptyClone(true);
                 Utility.Tools.skewVerticalDIB(srcAdapter.Scan0, srcAdapter.Width, srcAdapter.Stride, srcAdapter.Height,
                     block.BlockOffsetY, srcAdapter.Height,
-                    -(float) GrabInfo.CameraLifts[block.Camera] / (float) GrabInfo.ThumbnailScale, buff.Scan0, buff.Width,
+                    -(float) GrabInfo.GetCameraLifts()[block.Camera] / (float) GrabInfo.ThumbnailScale, buff.Scan0, buff.Width,
                     buff.Stride, buff.Height);
                 buff.CopyPixelsTo(fullImage, block.GlobalX, block.GlobalY);
 
