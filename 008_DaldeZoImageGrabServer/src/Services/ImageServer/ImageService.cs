@@ -74,10 +74,11 @@ namespace DaldeZo.ImageGrabServer.Services.ImageServer
                 var result = host.Start();
                 if (!result.Success)
                 {
-                    _serviceUri = Config.Uri;
+                    _imageGrabService.GrabEvent -= OnGrabEvent;
                     context.OutputMessage($"服务启动失败: {result.Message}", MessageLevel.Error);
                     return result;
                 }
+                _serviceUri = Config.Uri;
                 // Working is reported only after host.Start succeeds.
                 ContainerItem.ServiceContext.ReportStatus(ServiceState.Working);
 
