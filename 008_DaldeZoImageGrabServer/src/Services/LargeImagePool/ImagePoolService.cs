@@ -39,6 +39,7 @@ namespace DaldeZo.ImageGrabServer.Services.LargeImagePool
                 {
                     Thread.Sleep(1000);
                 }
+                _imagePool = null;
                 return ActionResult.OK;
             }
         }
@@ -72,12 +73,13 @@ namespace DaldeZo.ImageGrabServer.Services.LargeImagePool
         public bool TryGet(int width, int height, PixelFormatInfo pixelFormat, out IBitmapData bitmapData)
         {
             bitmapData = null;
-            // Null until DoWork creates the pool. Calls made before then return false instead of
-            // throwing.
-            if (_imagePool == null) return false;
-            if (_imagePool.Width < width || _imagePool.Height < height) return false;
-            if (_imagePool.PixelFormat != pixelFormat) return false;
-            return _imagePool.TryGet(out bitmapData, CancellationToken.None);
+            // Null until DoWork creates the pool and again once it ends. Calls made then return
+            // false instead of throwing.
+            var pool = _imagePool;
+            if (pool == null) return false;
+            if (pool.Width < width || pool.Height < height) return false;
+            if (pool.PixelFormat != pixelFormat) return false;
+            return pool.TryGet(out bitmapData, CancellationToken.None);
         }
     }
 }
