@@ -20,8 +20,8 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
             CadBlockAngle = cadBlockAngle;
 
             CadBlock = cadBlock;
-            // The size is captured from cadBlock at construction, so a null cadBlock throws here.
-            CadBlockSize = new Size(cadBlock.Width, cadBlock.Height);
+            // The size is captured from cadBlock at construction; a null cadBlock gives an empty size.
+            CadBlockSize = cadBlock != null ? new Size(cadBlock.Width, cadBlock.Height) : Size.Empty;
         }
 
         /// <summary>
