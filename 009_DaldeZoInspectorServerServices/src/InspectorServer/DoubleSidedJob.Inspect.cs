@@ -251,8 +251,8 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                             if (_filterFilter != null)
                             {
                                 // The filter checks the deskewed, cropped image, so it is given
-                                // the pre-correction sampleX/sampleY rather than sx2/sy2.
-                                flaws[i].Ignore = _filterFilter.CanIgnore(crtSampleDib, new Point((int)sampleX, (int)sampleY), out var tag, out var ignoreReason);
+                                // the flaw's own FlawX/FlawY rather than sampleY or sx2/sy2.
+                                flaws[i].Ignore = _filterFilter.CanIgnore(crtSampleDib, new Point((int)flaws[i].FlawX, (int)flaws[i].FlawY), out var tag, out var ignoreReason);
                                 flaws[i].IgnoreReason = ignoreReason;
                                 flaws[i].Tag = tag;
                             }
