@@ -74,7 +74,7 @@ namespace DaldeZo.Network.ClientSide
                 {
                     _sendBuffer[1] = i;
                     var last = data.Length % _sendBufferLength;
-                    var count = total > _sendBufferLength ? _sendBufferLength : last;
+                    var count = total > _sendBufferLength ? _sendBufferLength : total;
                     Buffer.BlockCopy(data, readIndex, _sendBuffer, 2, count);
                     total -= count;
                     readIndex += count;
@@ -172,7 +172,7 @@ namespace DaldeZo.Network.ClientSide
                 {
                     System.Threading.Tasks.Task.Run(() =>
                     {
-                        while (!Connect())
+                        while (System.Threading.Volatile.Read(ref _lastConnected) && !Connect())
                         {
                             System.Threading.Thread.Sleep(2000);
                         }
