@@ -54,6 +54,7 @@ namespace DaldeZo.Network.ServerSide
             }
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         protected virtual bool SendMessage(IMessage message)
         {
             var data = Serializer.Serialize(message);
@@ -66,7 +67,7 @@ namespace DaldeZo.Network.ServerSide
             {
                 buf[1] = i;
                 var last = data.Length % packDataSize;
-                var count = total > packDataSize ? packDataSize : last;
+                var count = total > packDataSize ? packDataSize : total;
                 Buffer.BlockCopy(data, readIndex, buf, 2, count);
                 total -= count;
                 readIndex += count;
