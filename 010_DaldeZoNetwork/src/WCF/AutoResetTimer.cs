@@ -34,10 +34,11 @@ namespace DaldeZo.Network.WCF
         /// </summary>
         public void Start()
         {
-            if (!_task.IsCompleted) return;
+            if (!_task.IsCompleted && !_cts.IsCancellationRequested) return;
             _cts?.Dispose();
-            _cts = new CancellationTokenSource();
-            _task = Task.Run(WorkerThread);
+            var cts = new CancellationTokenSource();
+            _cts = cts;
+            _task = Task.Run(() => WorkerThread(cts));
         }
 
         /// <summary>
@@ -56,10 +57,10 @@ namespace DaldeZo.Network.WCF
             _last = Environment.TickCount;
         }
 
-        private void WorkerThread()
+        private void WorkerThread(CancellationTokenSource cts)
         {
             _last = Environment.TickCount;
-            while (!_cts.IsCancellationRequested)
+            while (!cts.IsCancellationRequested)
             {
                 if (Environment.TickCount - _last < _interval)
                 {
