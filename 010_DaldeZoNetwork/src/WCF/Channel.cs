@@ -70,7 +70,7 @@ namespace DaldeZo.Network.WCF
 
         public void Close()
         {
-            if (IsDisposed) return;
+            if (IsDisposed || Channel1 == null) return;
             try
             {
                 Channel1.Close();
@@ -90,9 +90,9 @@ namespace DaldeZo.Network.WCF
         protected virtual void Dispose(bool disposing)
         {
             if (IsDisposed) return;
-            IsDisposed = true;
             Close();
-            Channel1.Dispose();
+            IsDisposed = true;
+            Channel1?.Dispose();
         }
 
         private Binding GetBinding(string uri)
