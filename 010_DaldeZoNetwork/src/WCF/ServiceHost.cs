@@ -29,7 +29,8 @@ namespace DaldeZo.Network.WCF
         {
             try
             {
-                _host?.Close();
+                if (_host?.State == CommunicationState.Faulted) _host.Abort();
+                else _host?.Close();
                 _host = new System.ServiceModel.ServiceHost(_singletonService);
                 var binding = GetBinding();
                 //自定义
@@ -51,7 +52,8 @@ namespace DaldeZo.Network.WCF
         }
         public ActionResult Stop()
         {
-            _host?.Close();
+            if (_host?.State == CommunicationState.Faulted) _host.Abort();
+            else _host?.Close();
             return ActionResult.OK;
         }
 
@@ -103,7 +105,7 @@ namespace DaldeZo.Network.WCF
 
         public void Dispose()
         {
-            if (_host.State == CommunicationState.Opened) _host.Close(CommunicationTimeout);
+            if (_host?.State == CommunicationState.Opened) _host.Close(CommunicationTimeout);
         }
 
         public event EventHandler<Binding> ConfigBinding;
