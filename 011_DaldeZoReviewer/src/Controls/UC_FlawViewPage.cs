@@ -10,8 +10,8 @@ namespace DaldeZo.Reviewer.Controls
             get => _hoverItemIndex;
             private set
             {
-                // The event fires only when the index changes, so hovering the same cell again
-                // raises nothing.
+                // The setter fires the event only when the index changes; the hover handler raises
+                // it when the same cell now shows a different item.
                 if (_hoverItemIndex == value) return;
                 _hoverItemIndex = value;
                 OnItemHoverChanged();
@@ -53,15 +53,17 @@ namespace DaldeZo.Reviewer.Controls
                             var items = _dataSource?.PageItems;
                             if (items == null || ctrl.Index > items.Length - 1)
                             {
-                                HoverItemIndex = -1;
                                 HoverItem = null;
+                                HoverItemIndex = -1;
                             }
                             else
                             {
                                 // HoverItem is set before HoverItemIndex because the index setter
                                 // raises ItemHoverChanged, and handlers should read the new item.
+                                var itemChanged = HoverItemIndex == ctrl.Index && !ReferenceEquals(HoverItem, items[ctrl.Index]);
                                 HoverItem = items[ctrl.Index];
                                 HoverItemIndex = ctrl.Index;
+                                if (itemChanged) OnItemHoverChanged();
                             }
                         };
                     }
