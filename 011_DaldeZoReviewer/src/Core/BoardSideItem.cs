@@ -6,7 +6,7 @@ using DaldeZo.Common.Protocols.C2S;
 
 namespace DaldeZo.Reviewer.Core
 {
-    internal class BoardSideItem
+    internal class BoardSideItem : INotifyPropertyChanged
     {
         private int _flawCount;
         private DateTime _lastUpdateTime;
