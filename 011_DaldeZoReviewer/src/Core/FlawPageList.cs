@@ -87,8 +87,9 @@ internal class FlawPageList<T>
         TotalCount = items.Count;
         // Rounds up, so a partial last page counts: 23 items with page size 10 gives 3 pages.
         TotalPages = (int)Math.Ceiling((float)TotalCount / PageSize);
-        // Re-initializing with the same page index does not refresh PageItems, because the setter
-        // ignores an unchanged value.
+        // Reset to "no page yet" so the setter always refreshes PageItems, even for the same index.
+        _pageIndex = -1;
+        PageItems = [];
         PageIndex = curPageIndex;
         return ActionResultValue.OK;
     }
