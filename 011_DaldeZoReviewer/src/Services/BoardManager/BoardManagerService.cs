@@ -114,6 +114,7 @@ namespace DaldeZo.Reviewer.Services.BoardManager
 				Thread.Sleep(3000);
 			}
 			_boards.Clear();
+			BoardSideList.Clear();
 			return ActionResult.OK;
 		}
 
