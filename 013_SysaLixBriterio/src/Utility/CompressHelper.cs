@@ -99,7 +99,7 @@ namespace SysaLix.Briterio.Utility
                 {
                     // The extra 1 skips the path separator, so "C:\a" with file "C:\a\b\c.txt"
                     // gives the entry "b/c.txt".
-                    int n = dir.FullName.Length + 1;
+                    int n = dir.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1;
                     FileInfo[] files = dir.GetFiles("*", SearchOption.AllDirectories);
                     foreach (var fi in files)
                     {
