@@ -29,9 +29,10 @@ namespace SysaLix.Briterio.WindowsForms
 
             ctrl.CheckedChanged += (a, b) =>
             {
-                // Every change is written to the source, including ones made by the refresh below,
-                // which then writes back the value just read.
-                property.SetValue(source, ctrl.Checked);
+                // Every change is written to a writable source, including ones made by the refresh
+                // below, which then writes back the value just read.
+                if (property.CanWrite)
+                    property.SetValue(source, ctrl.Checked);
             };
 
             if (source is INotifyPropertyChanged notifySource)
@@ -72,7 +73,8 @@ namespace SysaLix.Briterio.WindowsForms
 
             ctrl.ValueChanged += (a, b) =>
             {
-                property.SetValue(source, ctrl.Value);
+                if (property.CanWrite)
+                    property.SetValue(source, ctrl.Value);
             };
 
             if (source is INotifyPropertyChanged notifySource)
@@ -104,22 +106,20 @@ namespace SysaLix.Briterio.WindowsForms
             var func = propertyExpression.Compile();
             var property = GetPropertyInfo(propertyExpression);
 
-            ctrl.Invoke(new Action(() =>
+            if (!property.CanWrite)
             {
-                if (!property.CanWrite)
-                {
-                    ctrl.Enabled = false;
-                }
-                // The cast truncates toward zero. 0.257f * 100 gives 25, so the value read back is
-                // 0.25f.
-                ctrl.Value = (int)(func(source) * ratio);
-            }));
+                ctrl.Enabled = false;
+            }
+            // The cast truncates toward zero. 0.257f * 100 gives 25, so the value read back is
+            // 0.25f.
+            ctrl.Value = (int)(func(source) * ratio);
 
             ctrl.ValueChanged += (a, b) =>
             {
                 // The float cast comes before the division so it is not integer division. 7 / 2
                 // gives 3.5, not 3.
-                property.SetValue(source, (float)ctrl.Value / ratio);
+                if (property.CanWrite)
+                    property.SetValue(source, (float)ctrl.Value / ratio);
             };
 
             if (source is INotifyPropertyChanged notifySource)
@@ -157,7 +157,8 @@ namespace SysaLix.Briterio.WindowsForms
 
             ctrl.ValueChanged += (a, b) =>
             {
-                property.SetValue(source, (float)ctrl.Value);
+                if (property.CanWrite)
+                    property.SetValue(source, (float)ctrl.Value);
             };
 
             if (source is INotifyPropertyChanged notifySource)
@@ -189,15 +190,13 @@ namespace SysaLix.Briterio.WindowsForms
             {
                 ctrl.Enabled = false;
             }
-            ctrl.Invoke(new Action(() =>
-            {
-                ctrl.Value = (decimal)func(source);
-            }));
+            ctrl.Value = (decimal)func(source);
 
             ctrl.ValueChanged += (a, b) =>
             {
                 // The cast truncates any decimal fraction, so 2.7 is stored as 2.
-                property.SetValue(source, (int)ctrl.Value);
+                if (property.CanWrite)
+                    property.SetValue(source, (int)ctrl.Value);
             };
 
             if (source is INotifyPropertyChanged notifySource)
@@ -228,10 +227,7 @@ namespace SysaLix.Briterio.WindowsForms
             var func = propertyExpression.Compile();
             var property = GetPropertyInfo(propertyExpression);
 
-            ctrl.Invoke(new Action(() =>
-            {
-                ctrl.Text = func(source).ToString();
-            }));
+            ctrl.Text = func(source).ToString();
 
             if (source is INotifyPropertyChanged notifySource)
             {
@@ -281,7 +277,7 @@ namespace SysaLix.Briterio.WindowsForms
                 void eventHandler(object sender, PropertyChangedEventArgs args)
                 {
                     if (args.PropertyName == srcProperty.Name)
-                        dstProperty.SetValue(ctrl, func(srcData));
+                        ctrl.Invoke(new Action(() => dstProperty.SetValue(ctrl, func(srcData))));
                 }
                 ctrl.HandleDestroyed += (a, b) =>
                 {
