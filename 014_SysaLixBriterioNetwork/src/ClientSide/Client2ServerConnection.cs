@@ -248,12 +248,12 @@ namespace SysaLix.Briterio.Network.ClientSide
             {
                 // Reconnects only after a drop from a connected state. Disconnect and Dispose
                 // clear _lastConnected, so a deliberate stop does not retry. The loop retries
-                // every 2 s until Connect succeeds.
+                // every 2 s until Connect succeeds or _lastConnected is cleared.
                 if (!IsConnected && _lastConnected && AutoReconnect)
                 {
                     Task.Run(() =>
                     {
-                        while (!Connect())
+                        while (Volatile.Read(ref _lastConnected) && !Connect())
                         {
                             Thread.Sleep(2000);
                         }
