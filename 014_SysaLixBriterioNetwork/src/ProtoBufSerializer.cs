@@ -57,7 +57,7 @@ public class ProtoBufSerializer : IMessageSerializer
     {
         message = null;
 
-        if (!TryGetType(data[0], out var type))
+        if (!TryGetType(data[index], out var type))
         {
             return false;
         }
