@@ -41,12 +41,12 @@ namespace SysaLix.Briterio.Network.ServerSide
             _tcpPackServer.OnSend += ServerOnSend;
         }
         /// <summary>
-        /// While the queue is empty this polls every 100 ms. It reads the current _cts field on
-        /// each pass.
+        /// While the queue is empty this polls every 100 ms. It polls the token it was started
+        /// with, so an earlier loop ends when Start replaces the source.
         /// </summary>
-        private void Action()
+        private void Action(CancellationToken token)
         {
-            while (!_cts.IsCancellationRequested)
+            while (!token.IsCancellationRequested)
             {
                 if (!_queue.TryDequeue(out var connection))
                 {
@@ -88,9 +88,10 @@ namespace SysaLix.Briterio.Network.ServerSide
             _cts?.Dispose();
 
             _cts = new CancellationTokenSource();
+            var token = _cts.Token;
             // LongRunning gives the polling loop its own thread, because the loop sleeps in place
             // instead of awaiting.
-            _task = Task.Factory.StartNew(Action, TaskCreationOptions.LongRunning);
+            _task = Task.Factory.StartNew(() => Action(token), TaskCreationOptions.LongRunning);
             return _tcpPackServer.Start();
         }
         public virtual bool Stop()
@@ -145,7 +146,7 @@ namespace SysaLix.Briterio.Network.ServerSide
         protected virtual HandleResult ServerOnClose(IServer sender, IntPtr connId, SocketOperation socketOperation, int errorCode)
         {
             // Only connections recorded at accept raise ClientDisconnected.
-            if (_connections.TryGetValue(connId, out _))
+            if (_connections.TryRemove(connId, out _))
             {
                 OnClientDisconnected(connId);
             }
@@ -168,6 +169,7 @@ namespace SysaLix.Briterio.Network.ServerSide
             _tcpPackServer.OnSend -= ServerOnSend;
             _tcpPackServer.OnHandShake -= ServerOnHandShake;
             _tcpPackServer.Dispose();
+            _cts?.Cancel();
             IsDisposed = true;
         }
 
