@@ -133,6 +133,7 @@ public sealed class Server2ClientConnection : IDisposable
     public event EventHandler<IMessage> MessageReceived;
     public event EventHandler Disconnected;
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public bool SendMessage(IMessage message)
     {
         if (!_serializer.Serialize(message, out var data))
@@ -218,6 +219,7 @@ public sealed class Server2ClientConnection : IDisposable
     public void Dispose()
     {
         if (IsDisposed) return;
+        _server.OnClose -= ServerOnOnClose;
         _incomingMessagePipe.Dispose();
         IsDisposed = true;
     }
