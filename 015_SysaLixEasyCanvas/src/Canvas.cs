@@ -612,8 +612,8 @@ namespace SysaLix.EasyCanvas
         private void RenderControlOnKeyUp(object sender, KeyEventArgs e)
         {
             if (OnKeyUp(e)) return;
-            // Key releases are passed to the tool's KeyDown.
-            SelectedTool?.KeyDown(e);
+            // Key releases are passed to the tool's KeyUp.
+            SelectedTool?.KeyUp(e);
         }
 
         private IRenderProvider GetRender()
