@@ -51,13 +51,13 @@ namespace SysaLix.EasyCanvas.CreationTools
         {
             // Only the horizontal drag sets the square's side, so vertical movement is ignored.
             var dis = this.EndPoint.X - this.StartPoint.X;
-            // A leftward drag gives a negative side; the circle still centres in the box but its
-            // radius comes out negative and is passed to CircleObject as is.
-            this._rect = new RectangleF(this.StartPoint,new SizeF(dis,dis));
+            // A leftward drag places the square to the left of the start point, with a positive side.
+            var side = Math.Abs(dis);
+            this._rect = new RectangleF(Math.Min(this.StartPoint.X, this.EndPoint.X), this.StartPoint.Y, side, side);
             this.Ellipse.Point = GdiDrawingHelper.GetCenterF(this._rect).ToD2DPointF();
             // Radius is half the side; a 40-pixel drag gives a circle of radius 20 centred 20
             // pixels right and down from the start.
-            this.Ellipse.RadiusX = this.Ellipse.RadiusY = dis / 2f;
+            this.Ellipse.RadiusX = this.Ellipse.RadiusY = side / 2f;
         }
 
         protected override RoiObject CreateRoiObject()
