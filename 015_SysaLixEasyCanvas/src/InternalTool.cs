@@ -129,9 +129,10 @@ namespace SysaLix.EasyCanvas
 
       if (Visible)
       {
-        // A new geometry is built on each visible paint and the old one is replaced without
-        // disposal here.
+        // A new geometry is built on each visible paint and the old one is disposed once replaced.
+        var oldGeometry = Geometry;
         Geometry = CreateGeometry(e.Factory);
+        if (oldGeometry != null && !ReferenceEquals(oldGeometry, Geometry)) oldGeometry.Dispose();
         if (Geometry != null)
         {
           PaintGeometry(e);
