@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using D2d = SharpDX.Direct2D1;
 namespace SysaLix.EasyCanvas.Objects
@@ -39,19 +40,28 @@ namespace SysaLix.EasyCanvas.Objects
         /// <inheritdoc/>
         protected override D2d.Geometry CreateGeometry(D2d.Factory factory, IViewPort viewPort)
         {
-            // The figure starts at (Radius, 0) and takes the large counter-clockwise arc to
-            // (Radius, 0.1), which gives an almost closed circle. An arc with the same start and
-            // end point would draw nothing, which is why the end point differs by 0.1.
+            // The figure starts at the point of StartAngle (degrees) on the circle and takes the
+            // clockwise arc to the point of EndAngle.
+            var start = StartAngle * (float)Math.PI / 180f;
+            var end = EndAngle * (float)Math.PI / 180f;
+            var sweep = ((EndAngle - StartAngle) % 360f + 360f) % 360f;
+            // Equal angles or a whole turn give the full circle, ended 0.01 degrees short, since
+            // an arc back to its own start point draws nothing.
+            if (sweep == 0)
+            {
+                sweep = 359.99f;
+                end = (StartAngle + sweep) * (float)Math.PI / 180f;
+            }
             return factory.CreatePathGeometry().OpenAction(sink =>
             {
                 // Unlike CircleObject, the radius is not multiplied by the view scale here.
-                sink.BeginFigure(new SharpDX.Mathematics.Interop.RawVector2(Radius, 0), D2d.FigureBegin.Hollow);
+                sink.BeginFigure(new SharpDX.Mathematics.Interop.RawVector2(Radius * (float)Math.Cos(start), Radius * (float)Math.Sin(start)), D2d.FigureBegin.Hollow);
                 sink.AddArc(new D2d.ArcSegment()
                 {
-                    SweepDirection = D2d.SweepDirection.CounterClockwise,
-                    Point = new SharpDX.Mathematics.Interop.RawVector2(Radius, 0.1f),
+                    SweepDirection = D2d.SweepDirection.Clockwise,
+                    Point = new SharpDX.Mathematics.Interop.RawVector2(Radius * (float)Math.Cos(end), Radius * (float)Math.Sin(end)),
                     Size = new SharpDX.Size2F(Radius, Radius),
-                    ArcSize = D2d.ArcSize.Large
+                    ArcSize = sweep > 180f ? D2d.ArcSize.Large : D2d.ArcSize.Small
                 });
                 sink.EndFigure(D2d.FigureEnd.Open);
             });
