@@ -91,8 +91,8 @@ namespace SysaLix.EasyCanvas.Objects
             set
             {
                 // The object owns the assigned bitmap: the previous one is disposed, so callers
-                // must not keep using it. Assigning the same instance disposes it too.
-                _image?.Dispose();
+                // must not keep using it. Assigning the same instance keeps it.
+                if (!ReferenceEquals(_image, value)) _image?.Dispose();
                 _image = value;
                 // The cached Direct2D copy belongs to the old image and is dropped so the next
                 // paint rebuilds it.
