@@ -113,9 +113,8 @@ namespace SysaLix.EasyCanvas.Overlays
             System.IntPtr buffer = System.IntPtr.Zero;
             try
             {
-                // 32bpp ARGB rows are copied straight from the locked bits using the source
-                // stride. They are tagged premultiplied without converting, so partly transparent
-                // pixels are taken as already premultiplied.
+                // 32bpp ARGB rows are premultiplied from the locked bits into a packed buffer, as
+                // the bitmap is tagged premultiplied.
                 if (bmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 {
                     var bitmap = new BitmapTest(renderTarget, bmp.Size.ToD2DSize2(), new BitmapProperties
@@ -124,8 +123,13 @@ namespace SysaLix.EasyCanvas.Overlays
                         DpiY = bmp.VerticalResolution,
                         PixelFormat = CompatiblePixelFormat
                     });
-                    bmp.LockBitsAction(System.Drawing.Imaging.ImageLockMode.ReadOnly,
-                        data => { bitmap.CopyFromMemory(data.Scan0, data.Stride); });
+                    buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(bmp.Width * bmp.Height * 4);
+                    var packed = buffer;
+                    bmp.LockBitsAction(System.Drawing.Imaging.ImageLockMode.ReadOnly, data =>
+                    {
+                        SharpDXExt.CopyPremultiplied(data, packed);
+                        bitmap.CopyFromMemory(packed, bmp.Width * 4);
+                    });
                     return bitmap;
                 }
 
@@ -176,8 +180,8 @@ namespace SysaLix.EasyCanvas.Overlays
             set
             {
                 // The old bitmap is disposed before the change events fire. Handlers must not use
-                // the previous image, and a caller that sets the same instance again loses it.
-                if (AutoDispose) _image?.Dispose();
+                // the previous image; setting the same instance again keeps it.
+                if (AutoDispose && !ReferenceEquals(_image, value)) _image?.Dispose();
 
                 OnImageChanging(value);
                 _image = value;
@@ -269,10 +273,10 @@ namespace SysaLix.EasyCanvas.Overlays
                     scale.SetInput(0, bmp,true);
                     scale.InterpolationMode = (ScaleInterpolationMode)System.Enum.Parse(typeof(ScaleInterpolationMode), mode.ToString());
                     scale.Sharpness = HighQualityCubicSharpness;
-                    // The effect is drawn at the origin without destRect, so the region offset
-                    // comes only from the content transform.
+                    // The effect is drawn at the scaled region offset, matching destRect in the
+                    // fallback path.
                     scale.ScaleAmount = new RawVector2(scaleF, scaleF);
-                    device.DrawImage(scale, SharpDX.Direct2D1.InterpolationMode.Linear);
+                    device.DrawImage(scale, new RawVector2(destRect.X, destRect.Y), SharpDX.Direct2D1.InterpolationMode.Linear);
                     return;
                 }
             }
@@ -328,7 +332,7 @@ namespace SysaLix.EasyCanvas.Overlays
             get => _image;
             set
             {
-                _image?.Dispose();
+                if (!ReferenceEquals(_image, value)) _image?.Dispose();
                 _image = value;
                 ReloadImage();
             }

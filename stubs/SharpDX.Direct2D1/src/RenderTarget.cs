@@ -447,6 +447,13 @@ namespace SharpDX.Direct2D1
         /// </summary>
         public void DrawImage(Effect effect, InterpolationMode interpolationMode = InterpolationMode.Linear,
             CompositeMode compositeMode = CompositeMode.SourceOver)
+            => DrawImage(effect, new RawVector2(0, 0), interpolationMode, compositeMode);
+
+        /// <summary>
+        /// Draws the effect's output at the offset in the current transform.
+        /// </summary>
+        public void DrawImage(Effect effect, RawVector2 targetOffset, InterpolationMode interpolationMode = InterpolationMode.Linear,
+            CompositeMode compositeMode = CompositeMode.SourceOver)
         {
             var output = effect.GetOutput();
             if (output == null)
@@ -457,7 +464,7 @@ namespace SharpDX.Direct2D1
             var mode = interpolationMode == InterpolationMode.NearestNeighbor
                 ? System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor
                 : System.Drawing.Drawing2D.InterpolationMode.Bilinear;
-            DrawPixels(output, new System.Drawing.RectangleF(0, 0, output.Width, output.Height), mode, 1f);
+            DrawPixels(output, new System.Drawing.RectangleF(targetOffset.X, targetOffset.Y, output.Width, output.Height), mode, 1f);
         }
     }
 }
