@@ -97,9 +97,11 @@ namespace SysaLix.EasyCanvas.Render
         /// <param name="height"></param>
         public void Resize(int width, int height)
         {
-            // The target from the previous Init is replaced without being disposed here, and it
-            // still refers to the old bitmap; Init then builds a new factory and target for the
+            // The target and factory from the previous Init are disposed here, target first since
+            // it refers to the old bitmap; Init then builds a new factory and target for the
             // new size.
+            RenderTarget?.Dispose();
+            RenderFactory?.Dispose();
             Bitmap?.Dispose();
             Bitmap = new Bitmap(WICHelper.DefaultImagingFactory, width, height, SharpDX.WIC.PixelFormat.Format32bppBGR, BitmapCreateCacheOption.CacheOnLoad);
             Init();
