@@ -92,6 +92,26 @@ namespace SysaLix.EasyCanvas
             return bitmap;
         }
         /// <summary>
+        /// Copies locked straight-alpha 32bppArgb rows into a packed buffer, premultiplied.
+        /// </summary>
+        internal static void CopyPremultiplied(System.Drawing.Imaging.BitmapData data, IntPtr packed)
+        {
+            var row = new byte[data.Width * 4];
+            for (var y = 0; y < data.Height; y++)
+            {
+                Marshal.Copy(IntPtr.Add(data.Scan0, y * data.Stride), row, 0, row.Length);
+                for (var i = 0; i < row.Length; i += 4)
+                {
+                    int a = row[i + 3];
+                    row[i] = (byte)((row[i] * a + 127) / 255);
+                    row[i + 1] = (byte)((row[i + 1] * a + 127) / 255);
+                    row[i + 2] = (byte)((row[i + 2] * a + 127) / 255);
+                }
+                Marshal.Copy(row, 0, IntPtr.Add(packed, y * row.Length), row.Length);
+            }
+        }
+
+        /// <summary>
         /// GDI位图创建到Direct2D12位图
         /// </summary>
         public static Bitmap CreateBitmap(this RenderTarget renderTarget, System.Drawing.Bitmap bmp)
@@ -99,8 +119,8 @@ namespace SysaLix.EasyCanvas
             var cache1 = IntPtr.Zero;
             try
             {
-                // 32bppArgb pixels are copied straight from the locked GDI bits using the GDI
-                // stride. Every other format goes through a packed 32-bit conversion first.
+                // 32bppArgb pixels are premultiplied row by row from the locked GDI bits into a
+                // packed buffer. Every other format goes through a packed 32-bit conversion first.
                 if (bmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb)
                 {
                     var d2dBitmap = new Bitmap(renderTarget, bmp.Size.ToD2DSize2(),
@@ -111,9 +131,12 @@ namespace SysaLix.EasyCanvas
                             PixelFormat = CompatiblePixelFormat
                         });
 
+                    cache1 = Marshal.AllocHGlobal(bmp.Width * bmp.Height * 4);
+                    var packed = cache1;
                     GdiDrawingHelper.LockBitsAction(bmp, System.Drawing.Imaging.ImageLockMode.ReadOnly, data =>
                     {
-                        d2dBitmap.CopyFromMemory(data.Scan0, data.Stride);
+                        CopyPremultiplied(data, packed);
+                        d2dBitmap.CopyFromMemory(packed, bmp.Width * 4);
                     });
 
                     return d2dBitmap;
