@@ -26,9 +26,9 @@ namespace SysaLix.EasyCanvas.Tools
                          .Where(d => d.Selected)
                          .OfType<IMoveable>())
             {
-                // The screen offset is multiplied by Scale, not divided by it. At Scale 2, a
-                // 5-pixel drag moves objects by 10 units.
-                obj.MoveOffset(e.ScreenOffset.X * Canvas.ViewPort.Scale,e.ScreenOffset.Y * Canvas.ViewPort.Scale);
+                // The screen offset is divided by Scale. At Scale 2, a
+                // 5-pixel drag moves objects by 2.5 units.
+                obj.MoveOffset(e.ScreenOffset.X / Canvas.ViewPort.Scale,e.ScreenOffset.Y / Canvas.ViewPort.Scale);
             }
         }
 
