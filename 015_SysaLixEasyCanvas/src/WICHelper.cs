@@ -39,10 +39,10 @@ namespace SysaLix.EasyCanvas
                 {
                     var pBits = stream.Data.DataPointer;
                     var pData = bitmapData.Scan0;
-                    // Copies Stride * Height bytes in one block, e.g. stride 1024 and height 768
-                    // copy 786432 bytes; this assumes the WIC buffer rows have the same stride and
+                    // Copies the smaller of the two strides times Height in one block, e.g. stride 1024
+                    // and height 768 copy 786432 bytes; this assumes the WIC buffer rows have the same stride and
                     // that the GDI+ stride is positive.
-                    CopyMemory(pBits, pData, (uint)(bitmapData.Stride * bitmapData.Height));
+                    CopyMemory(pBits, pData, (uint)(Math.Min(bitmapData.Stride, stream.Data.Pitch) * bitmapData.Height));
                 }
             });
 
