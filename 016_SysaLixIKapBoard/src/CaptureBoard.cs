@@ -135,6 +135,10 @@ namespace SysaLix.IKapBoard
             if (code != SuccessCode) return GetResult(code);
             if (isGrabbing == 1) return ActionResultValue.CreateFault(-1, "采集卡正在采集图像");
 
+            // An earlier worker is stopped before the buffers it follows are disposed.
+            _cts?.Cancel();
+            _grabTask?.Join();
+
             foreach (var buffer in _frameBuffers)
             {
                 buffer.Dispose();
@@ -238,6 +242,7 @@ namespace SysaLix.IKapBoard
             code = IKapBoard.IKapStartGrab(_handle, 0);
             if (code != SuccessCode)
             {
+                _cts.Cancel();
                 ClearCallback();
                 return GetResult(code);
             }
@@ -294,7 +299,7 @@ namespace SysaLix.IKapBoard
                 var waitBufferLock = false;
                 // This thread never clears Locked while running. It only waits for it to drop, and
                 // the wait is skipped once the grab has stopped.
-                while (IsGrabStarted)
+                while (IsGrabStarted && !token.IsCancellationRequested)
                 {
                     if (frameBuffer.Locked && !waitBufferLock)
                     {
@@ -381,7 +386,7 @@ namespace SysaLix.IKapBoard
                 OnFrameStarted(_currentFrame);
 
                 bool wait = false;
-                while (IsGrabStarted)
+                while (IsGrabStarted && !token.IsCancellationRequested)
                 {
                     var bufferStatus = frameBuffer.UpdateBufferStatus();
                     // A uTransfer of 0 marks the end of this buffer's transfer. If the grab stops
@@ -445,7 +450,8 @@ namespace SysaLix.IKapBoard
         /// </summary>
         private void OnGrabLineEnd(IntPtr param)
         {
-            _currentFrame.Timestamp = DateTime.Now;
+            var frame = _currentFrame;
+            if (frame != null) frame.Timestamp = DateTime.Now;
         }
 
         private void OnFrameLostFunc(IntPtr param)
@@ -624,6 +630,8 @@ namespace SysaLix.IKapBoard
         /// </summary>
         public void Dispose()
         {
+            _cts?.Cancel();
+            _grabTask?.Join();
 
             // 释放帧缓存类对象
             foreach (var buffer in _frameBuffers)
