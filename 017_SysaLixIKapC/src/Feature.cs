@@ -245,6 +245,7 @@ namespace SysaLix.IKapC
                     break;
 
                 case ItkFeatureType.ITKFEATURE_VAL_TYPE_ENUM:
+                case ItkFeatureType.ITKFEATURE_VAL_TYPE_STRING:
                     // Enum values are written by their text name, matching the strings in
                     // EnumValues.
                     status = IKapCLib.ItkFeatureFromString(_featureDataHandle, (string)value);
