@@ -7,8 +7,8 @@ using System.Text;
 namespace SysaLix.IKapC
 {
     /// <summary>
-    /// A camera is open between Open and Close. Features are discovered once, on the first
-    /// successful Open.
+    /// A camera is open between Open and Close. Features are discovered on each successful
+    /// Open.
     /// </summary>
     public sealed class KapCamera : IDisposable
     {
@@ -52,6 +52,7 @@ namespace SysaLix.IKapC
                         return ActionResultValue.CreateFault((int)status, "ItkDevGetFeatureCount Error");
 
                     _features = new Feature[count];
+                    _featureDic.Clear();
                     // Feature names are read into a 128-character buffer. The length is reset on
                     // each pass because the call overwrites it.
                     uint length = 128;
@@ -115,6 +116,7 @@ namespace SysaLix.IKapC
             var status = IKapCLib.ItkDevClose(_handle);
             if (status != 0)
                 return ActionResultValue.CreateFault((int)status, "ItkDevClose Error");
+            _isInit = false;
             return ActionResultValue.OK;
         }
 
