@@ -27,10 +27,9 @@ namespace SysaLix.Imaging
         /// <returns></returns>
         public static BitmapData Convert(this IBitmapSource source, PixelFormatInfo dstFormat, bool aligned)
         {
-            // An equal format skips conversion, but this path calls CloneData with its default
-            // alignment rather than the aligned argument.
+            // An equal format skips conversion and clones with the aligned argument.
             if (source.PixelFormat == dstFormat)
-                return source.CloneData();
+                return source.CloneData(aligned);
             // The converter is disposed once the converted copy is made.
             using (var converter = source.CreateConverter(dstFormat))
                 return converter.CloneData(aligned);
@@ -48,8 +47,8 @@ namespace SysaLix.Imaging
             BitmapData data = null;
             try
             {
-                // The output buffer is always aligned here, whatever aligned holds.
-                data = new BitmapData(source.Width, source.Height, dstFormat, true);
+                // The output buffer follows the aligned argument.
+                data = new BitmapData(source.Width, source.Height, dstFormat, aligned);
                 converter.Convert(source, source.GetRect(), new CopyDst(data.Scan0, data.Stride, 0, 0), dstFormat);
                 return data;
             }
