@@ -230,7 +230,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref RGB_8U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_8U_16S(from.B) + 0.587f * Cvt_8U_16S(from.G) + 0.299f * Cvt_8U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref RGB_8U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
+        public void Convert(ref RGB_8U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
         // The float result is not narrowed by a cast, so the weighted sum keeps its fractional
         // part.
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -268,7 +268,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref RGB_16U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_16U_16S(from.B) + 0.587f * Cvt_16U_16S(from.G) + 0.299f * Cvt_16U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref RGB_16U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
+        public void Convert(ref RGB_16U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref RGB_16U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_16U_32F(from.B) + 0.587f * Cvt_16U_32F(from.G) + 0.299f * Cvt_16U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -295,7 +295,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGR_8U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_8U_16S(from.B) + 0.587f * Cvt_8U_16S(from.G) + 0.299f * Cvt_8U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref BGR_8U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
+        public void Convert(ref BGR_8U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGR_8U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_8U_32F(from.B) + 0.587f * Cvt_8U_32F(from.G) + 0.299f * Cvt_8U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -322,7 +322,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGR_16U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_16U_16S(from.B) + 0.587f * Cvt_16U_16S(from.G) + 0.299f * Cvt_16U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref BGR_16U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
+        public void Convert(ref BGR_16U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGR_16U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_16U_32F(from.B) + 0.587f * Cvt_16U_32F(from.G) + 0.299f * Cvt_16U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -349,7 +349,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref ARGB_8U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_8U_16S(from.B) + 0.587f * Cvt_8U_16S(from.G) + 0.299f * Cvt_8U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref ARGB_8U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
+        public void Convert(ref ARGB_8U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref ARGB_8U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_8U_32F(from.B) + 0.587f * Cvt_8U_32F(from.G) + 0.299f * Cvt_8U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -380,7 +380,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref ARGB_16U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_16U_16S(from.B) + 0.587f * Cvt_16U_16S(from.G) + 0.299f * Cvt_16U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref ARGB_16U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
+        public void Convert(ref ARGB_16U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref ARGB_16U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_16U_32F(from.B) + 0.587f * Cvt_16U_32F(from.G) + 0.299f * Cvt_16U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -409,7 +409,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGRA_8U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_8U_16S(from.B) + 0.587f * Cvt_8U_16S(from.G) + 0.299f * Cvt_8U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref BGRA_8U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
+        public void Convert(ref BGRA_8U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_8U_32S(from.B) + 0.587f * Cvt_8U_32S(from.G) + 0.299f * Cvt_8U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGRA_8U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_8U_32F(from.B) + 0.587f * Cvt_8U_32F(from.G) + 0.299f * Cvt_8U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -436,7 +436,7 @@ namespace SysaLix.Imaging.Converters
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGRA_16U from, ref Gray_16S to) { to.Gray = (short)(0.114f * Cvt_16U_16S(from.B) + 0.587f * Cvt_16U_16S(from.G) + 0.299f * Cvt_16U_16S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public void Convert(ref BGRA_16U from, ref Gray_32S to) { to.Gray = (int)(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
+        public void Convert(ref BGRA_16U from, ref Gray_32S to) { to.Gray = Clamp_32S(0.114f * Cvt_16U_32S(from.B) + 0.587f * Cvt_16U_32S(from.G) + 0.299f * Cvt_16U_32S(from.R)); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Convert(ref BGRA_16U from, ref Gray_32F to) { to.Gray = 0.114f * Cvt_16U_32F(from.B) + 0.587f * Cvt_16U_32F(from.G) + 0.299f * Cvt_16U_32F(from.R); }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -538,6 +538,10 @@ namespace SysaLix.Imaging.Converters
         // example, 0.0f sits at the midpoint and becomes about 0.
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static int Cvt_32F_32S(float value) { return (int)((value - (double)float.MinValue) / (((double)float.MaxValue) * 2) * uint.MaxValue + int.MinValue); }
+        // Keeps a float weighted sum inside the int range before the cast, so a sum that rounds
+        // just past either end lands on int.MinValue or int.MaxValue.
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        private static int Clamp_32S(double value) { return (int)Math.Max(int.MinValue, Math.Min(int.MaxValue, value)); }
 
         // The target span float.MaxValue * 2 is computed in double and shifted by float.MinValue
         // before narrowing to float. 0 becomes float.MinValue and 255 becomes float.MaxValue, so
