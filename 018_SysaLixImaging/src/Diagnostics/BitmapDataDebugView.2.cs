@@ -12,7 +12,7 @@ namespace SysaLix.Imaging.Diagnostics
     {
         /// <summary>
         /// Holds a BitmapDataCore over the same memory, not the typed source, so the untyped proxy
-        /// can share it.
+        /// can share it; its IsDisposed reads the source's.
         /// </summary>
         private readonly IBitmapData _bitmapData;
         // 1024
@@ -73,8 +73,7 @@ namespace SysaLix.Imaging.Diagnostics
         {
             // Wraps the existing Scan0 pointer without copying; the view is valid only while the
             // source memory stays alive.
-            _bitmapData = new BitmapDataCore(new IntPtr(bitmapData.Scan0), bitmapData.Width,
-                bitmapData.Height, bitmapData.Stride, bitmapData.PixelFormat);
+            _bitmapData = new SourceCore(bitmapData);
             Proxy = new BitmapDataProxy(_bitmapData);
             var type = bitmapData.GetType();
             Type = GetFormattedName(type);
@@ -131,6 +130,19 @@ namespace SysaLix.Imaging.Diagnostics
                 .Aggregate((x1, x2) => x1 + ", " + x2);
             // Cuts the name at the backtick that marks the generic arity.
             return $"{type.Name.Substring(0, type.Name.IndexOf("`"))}<{str}>";
+        }
+
+        /// <summary>
+        /// The source's memory, disposed when the source is.
+        /// </summary>
+        private sealed class SourceCore : BitmapDataCore, IBitmapData
+        {
+            private readonly IBitmapData<TPixel> _source;
+
+            public unsafe SourceCore(IBitmapData<TPixel> source) : base(new IntPtr(source.Scan0), source.Width,
+                source.Height, source.Stride, source.PixelFormat) => _source = source;
+
+            public new bool IsDisposed => _source.IsDisposed;
         }
 
         /// <summary>
