@@ -21,7 +21,8 @@ namespace SysaLix.Imaging
         {
             // GetDirectoryName returns null for a root path, which throws here before any file is
             // created.
-            Directory.CreateDirectory(Path.GetDirectoryName(file) ?? throw new System.InvalidOperationException());
+            var dir = Path.GetDirectoryName(file) ?? throw new System.InvalidOperationException();
+            if (dir.Length > 0) Directory.CreateDirectory(dir);
             // FileMode.Create overwrites an existing file.
             using (var s = new FileStream(file, FileMode.Create))
             using (var stream = data.ToSourceStream(toAligned))
