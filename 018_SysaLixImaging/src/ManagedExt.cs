@@ -70,9 +70,8 @@ namespace SysaLix.Imaging
             using var stream = new SysaLix.Imaging.StreamData.BitmapSourceStream(bitmapData, aligned);
             for (int i = 0; i < result.Length; i++)
             {
-                // When totalBytes is an exact multiple of the chunk size, the remainder is 0, so
-                // the last chunk is empty.
-                int bufferSize = i < result.Length - 1 ? 2147483591 : (int)(totalBytes % 2147483591);
+                // The last chunk holds the bytes left after all the full chunks.
+                int bufferSize = i < result.Length - 1 ? 2147483591 : (int)(totalBytes - (long)i * 2147483591);
 
                 result[i] = new byte[bufferSize];
                 stream.Read(result[i], 0, bufferSize);
