@@ -37,16 +37,16 @@ namespace SysaLix.Imaging
             Rect[] result = new Rect[count];
             for (int i = 0; i < count; i++)
             {
-                // Strips start at 0,0, not at rect.X or rect.Y, so the offsets of the input are
-                // dropped.
-                int y = height * i;
+                // Strips start at rect.X and rect.Y, so the offsets of the input are
+                // kept.
+                int y = rect.Y + height * i;
                 if (i == count - 1)
                 {
-                    result[i] = new Rect(0, y, rect.Width, lastHeight);
+                    result[i] = new Rect(rect.X, y, rect.Width, lastHeight);
                 }
                 else
                 {
-                    result[i] = new Rect(0, y, rect.Width, height);
+                    result[i] = new Rect(rect.X, y, rect.Width, height);
                 }
             }
 
