@@ -1,5 +1,6 @@
 using System;
 using System.Buffers;
+using System.Linq;
 
 namespace SysaLix.Imaging.Tools
 {
@@ -48,9 +49,8 @@ namespace SysaLix.Imaging.Tools
 
             var histogram = bitmapData.GetHistogramGray16(bottomCut, 65535);
 
-            // The target counts every pixel, but the histogram drops pixels below bottomCut, so a
-            // large cut can push the result to the last bucket.
-            float total = percent * bitmapData.Width * bitmapData.Height;
+            // The target counts only the pixels kept by the histogram, those at or above bottomCut.
+            float total = percent * histogram.Sum();
             long count = 0;
             for (int i = 0; i < histogram.Length; i++)
             {
@@ -73,7 +73,8 @@ namespace SysaLix.Imaging.Tools
 
             var histogram = bitmapData.GetHistogramGray16(0, topCut);
 
-            double total = percent * bitmapData.Width * bitmapData.Height;
+            // The target counts only the pixels kept by the histogram, those at or below topCut.
+            double total = percent * histogram.Sum();
             long count = 0;
             for (int i = histogram.Length - 1; i >= 0; i--)
             {
