@@ -39,7 +39,7 @@ namespace SysaLix.Imaging.Utility
             where T : unmanaged
         {
             fixed (void* pd = &src[0])
-                Buffer.MemoryCopy(pd, dst, src.Length, count);
+                Buffer.MemoryCopy(pd, dst, count, count);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -47,7 +47,7 @@ namespace SysaLix.Imaging.Utility
             where T : unmanaged
         {
             fixed (void* pd = &src[0])
-                Buffer.MemoryCopy(pd, dst, src.Length, src.Length);
+                Buffer.MemoryCopy(pd, dst, (long)src.Length * sizeof(T), (long)src.Length * sizeof(T));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -64,7 +64,7 @@ namespace SysaLix.Imaging.Utility
             where T : unmanaged
         {
             // src.Length counts elements while bytesToCopy counts bytes.
-            if (bytesToCopy > src.Length || bytesToCopy > dstLength)
+            if (bytesToCopy > (long)src.Length * sizeof(T) || bytesToCopy > dstLength)
                 return;
             fixed (void* pd = &src[0])
                 Buffer.MemoryCopy(pd, dst, bytesToCopy, bytesToCopy);
