@@ -79,7 +79,7 @@ namespace SysaLix.Imaging.OpenCvSharp
         /// <param name="maskPolyPoints">复制掩码</param>
         public static void CvCopyTo(this IBitmapData src, IBitmapData dst, Point[] maskPolyPoints)
         {
-            src.CvCopyTo(dst, new[] { new OpenCvPoly(maskPolyPoints) });
+            src.CvCopyTo(dst, maskPolyPoints == null ? null : new[] { new OpenCvPoly(maskPolyPoints) });
         }
 
         /// <summary>
@@ -97,11 +97,10 @@ namespace SysaLix.Imaging.OpenCvSharp
             if (bothRect.IsEmpty) return;
             using var subBitmapData1 = src.CreateSubRef(bothRect);
             using var subBitmapData2 = dst.CreateSubRef(bothRect);
-            using var srcMat = src.AsMat();
-            using var dstMat = dst.AsMat();
-            // Any null array or array with fewer than three entries copies the whole image with no
-            // mask at all.
-            if (maskPolyPoints == null || maskPolyPoints.Length < 3)
+            using var srcMat = subBitmapData1.AsMat();
+            using var dstMat = subBitmapData2.AsMat();
+            // A null or empty array copies the whole overlap with no mask at all.
+            if (maskPolyPoints == null || maskPolyPoints.Length < 1)
             {
                 Cv2.CopyTo(srcMat, dstMat);
                 return;
@@ -893,11 +892,15 @@ namespace SysaLix.Imaging.OpenCvSharp
             {
                 new Point2f((float)point1.X, (float)point1.Y),
                 new Point2f((float)point2.X, (float)point2.Y),
+                new Point2f((float)point1.X - ((float)point2.Y - (float)point1.Y),
+                    (float)point1.Y + ((float)point2.X - (float)point1.X)),
             };
             var pointsNew = new[]
             {
                 new Point2f((float)pointNew1.X, (float)pointNew1.Y),
-                new Point2f((float)pointNew2.X, (float)pointNew2.Y)
+                new Point2f((float)pointNew2.X, (float)pointNew2.Y),
+                new Point2f((float)pointNew1.X - ((float)pointNew2.Y - (float)pointNew1.Y),
+                    (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
             };
             var matxy3 = Cv2.GetAffineTransform(points, pointsNew);
 
@@ -923,11 +926,15 @@ namespace SysaLix.Imaging.OpenCvSharp
             {
                 new Point2f((float)point1.X, (float)point1.Y),
                 new Point2f((float)point2.X, (float)point2.Y),
+                new Point2f((float)point1.X - ((float)point2.Y - (float)point1.Y),
+                    (float)point1.Y + ((float)point2.X - (float)point1.X)),
             };
             var pointsNew = new[]
             {
                 new Point2f((float)pointNew1.X, (float)pointNew1.Y),
-                new Point2f((float)pointNew2.X, (float)pointNew2.Y)
+                new Point2f((float)pointNew2.X, (float)pointNew2.Y),
+                new Point2f((float)pointNew1.X - ((float)pointNew2.Y - (float)pointNew1.Y),
+                    (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
             };
             // The warp output takes the size of the caller's destination, not the source.
             var matxy3 = Cv2.GetAffineTransform(points, pointsNew);
