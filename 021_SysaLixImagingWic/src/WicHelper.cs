@@ -153,7 +153,7 @@ namespace SysaLix.Imaging.Wic
                             {
                                 @params.InitPropertyBag(encodeOption);
                             }
-                            frame.Initialize();
+                            frame.Initialize(encodeOption);
                             frame.SetPixelFormat(data.GetWicFormat());
                             frame.SetSize(data.Width, data.Height);
                             frame.SetPalette(Factory.CreateGray8Palette());
@@ -207,7 +207,7 @@ namespace SysaLix.Imaging.Wic
                                 {
                                     @params.InitPropertyBag(encodeOption);
                                 }
-                                frame.Initialize();
+                                frame.Initialize(encodeOption);
                                 frame.SetPixelFormat(data.GetWicFormat());
                                 frame.SetSize(data.Width, data.Height);
                                 // WritePixels takes the whole buffer as height times stride bytes;
@@ -237,7 +237,7 @@ namespace SysaLix.Imaging.Wic
                                 {
                                     @params.InitPropertyBag(encodeOption);
                                 }
-                                frame.Initialize();
+                                frame.Initialize(encodeOption);
                                 frame.SetPixelFormat(data.GetWicFormat());
                                 frame.SetSize(data.Width, data.Height);
                                 frame.WritePixels(data.Height, data.Scan0, data.Stride); ;
@@ -254,7 +254,7 @@ namespace SysaLix.Imaging.Wic
                                         {
                                             @params.InitPropertyBag(option);
                                         }
-                                        encoder.Initialize();
+                                        encoder.Initialize(option);
                                         // Pages may differ in size and format from the first page
                                         // and from each other.
                                         encoder.SetPixelFormat(page.GetWicFormat());

@@ -232,7 +232,7 @@ namespace Vortice.WIC
         public IWICBitmapFrameEncode CreateNewFrame(out IPropertyBag2 encoderOptions)
         {
             encoderOptions = new IPropertyBag2();
-            return new IWICBitmapFrameEncode(this, encoderOptions);
+            return new IWICBitmapFrameEncode(this);
         }
 
         /// <summary>A committed frame is converted at once, so it may be disposed before the encoder commits.</summary>
@@ -251,7 +251,7 @@ namespace Vortice.WIC
             {
                 if (_containerFormat == ContainerFormat.Jpeg)
                 {
-                    var quality = _options.TryGet("ImageQuality", out var q) ? Convert.ToSingle(q) : 0.9f;
+                    var quality = _options != null && _options.TryGet("ImageQuality", out var q) ? Convert.ToSingle(q) : 0.9f;
                     var prms = new EncoderParameters(1);
                     prms.Param[0] = new EncoderParameter(Encoder.Quality, (long)Math.Round(Math.Max(0, Math.Min(1, quality)) * 100));
                     bitmaps[0].Save(_stream.Stream, GetCodec(ImageFormat.Jpeg), prms);
@@ -298,17 +298,12 @@ namespace Vortice.WIC
         private Guid _pixelFormat;
         private int _width, _height;
 
-        internal IPropertyBag2 Options { get; }
+        internal IPropertyBag2 Options { get; private set; }
 
-        internal IWICBitmapFrameEncode(IWICBitmapEncoder encoder, IPropertyBag2 options)
-        {
-            _encoder = encoder;
-            Options = options;
-        }
+        internal IWICBitmapFrameEncode(IWICBitmapEncoder encoder) => _encoder = encoder;
 
-        public void Initialize()
-        {
-        }
+        /// <summary>The options are those handed in here, as WIC reads them when the frame is initialized.</summary>
+        public void Initialize(IPropertyBag2 encoderOptions = null) => Options = encoderOptions;
 
         public void SetPixelFormat(Guid pixelFormat) => _pixelFormat = pixelFormat;
 
