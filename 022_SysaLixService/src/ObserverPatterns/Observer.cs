@@ -41,7 +41,14 @@ namespace SysaLix.Service.ObserverPatterns
                         // until disposed or cancelled.
                         foreach (var handle in _handles.Where(handle => handle.State.Any(d => d.Equals(_source.Source))))
                         {
-                            handle.Set();
+                            try
+                            {
+                                handle.Set();
+                            }
+                            catch (ObjectDisposedException)
+                            {
+                                // Disposed by its owner; Disposed removes it from _handles.
+                            }
                         }
                     }
                     // Returns at least once per Timeout, so cancellation is seen without a signal.
@@ -129,6 +136,8 @@ namespace SysaLix.Service.ObserverPatterns
         /// </summary>
         public void Dispose()
         {
+            _cts?.Cancel();
+            _task?.Wait();
             foreach (var handle in _handles.ToArray())
             {
                 handle.Dispose();
