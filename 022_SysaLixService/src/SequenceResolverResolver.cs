@@ -31,6 +31,15 @@ namespace SysaLix.Service.Runtime
         /// </summary>
         private static bool GetSequence(ContainerItem item, ICollection<ContainerItem> list)
         {
+            return GetSequence(item, list, new HashSet<ContainerItem>());
+        }
+
+        private static bool GetSequence(ContainerItem item, ICollection<ContainerItem> list, ISet<ContainerItem> path)
+        {
+            if (!path.Add(item))
+            {
+                return false;
+            }
             foreach (var dItem in item.DependentContext.Items)
             {
                 if (dItem.DependentService==null)
@@ -47,7 +56,7 @@ namespace SysaLix.Service.Runtime
                 {
                     return false;
                 }
-                if (!GetSequence(dItemService, list))
+                if (!GetSequence(dItemService, list, path))
                 {
                     return false;
                 }
@@ -55,6 +64,7 @@ namespace SysaLix.Service.Runtime
                 list.Add(dItemService);
             }
 
+            path.Remove(item);
             return true;
         }
     }
