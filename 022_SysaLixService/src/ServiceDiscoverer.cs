@@ -2,6 +2,7 @@ using SysaLix.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -73,8 +74,8 @@ namespace SysaLix.Service.Discoverers
                 }
             }
 
-            // Assemblies in the base directory are scanned as well. A file that is already loaded
-            // is not skipped, so its providers can be added to the list twice.
+            // Assemblies in the base directory are scanned as well; those already loaded were
+            // searched above and are skipped.
             Install(list);
             return list.ToArray();
         }
@@ -90,6 +91,8 @@ namespace SysaLix.Service.Discoverers
         /// </summary>
         public void Install(List<IServiceProvider> list)
         {
+            var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .Select(a => a.Location), StringComparer.OrdinalIgnoreCase);
             AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += AssemblyResolve;
             try
             {
@@ -102,9 +105,9 @@ namespace SysaLix.Service.Discoverers
                         // throws, and that exception is swallowed by the catch below.
                         var meta = CorFlagsReader.ReadAssemblyMetadata(file);
                         bool correct = CheckProcessorArchitecture(meta);
-                        if (correct)
+                        if (correct && !loaded.Contains(file))
                         {
-                            var runtimeAssembly = Assembly.Load(file);
+                            var runtimeAssembly = Assembly.LoadFrom(file);
                             LoadFromAssembly(runtimeAssembly, list);
                         }
                     }
@@ -120,12 +123,13 @@ namespace SysaLix.Service.Discoverers
             }
         }
 
-        private static void LoadFromAssembly(Assembly runtimeAssembly, List<IServiceProvider> list)
+        private void LoadFromAssembly(Assembly runtimeAssembly, List<IServiceProvider> list)
         {
-            // Only exported types are considered here, and the search filter is not applied.
+            // Only exported types are considered here; the search filter applies as above.
             foreach (var type in runtimeAssembly.GetExportedTypes())
             {
-                if (type.GetCustomAttribute<ServiceProviderAttribute>() != null)
+                var attribute = type.GetCustomAttribute<ServiceProviderAttribute>();
+                if (attribute != null && (_filter == null || _filter.AllowAdd(runtimeAssembly, type, attribute)))
                 {
                     var serviceInstance = (IServiceProvider) Activator.CreateInstance(type);
                     list.Add(serviceInstance);
