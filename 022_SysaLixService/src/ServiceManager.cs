@@ -35,7 +35,7 @@ namespace SysaLix.Service
             foreach (var containerItem in Container.Items)
             {
                 var startType = containerItem.MetaData.StartType;
-                if (startType == StartType.Manual || startType == StartType.Disabled)
+                if (startType == StartType.Manual || startType == StartType.Disable)
                 {
                     continue;
                 }
