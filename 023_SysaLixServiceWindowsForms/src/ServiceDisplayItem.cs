@@ -64,8 +64,8 @@ namespace SysaLix.Service.WindowsForms {
         /// </summary>
         private void OnPropertyChanged(string propertyName = null) {
             if (PropertyChanged == null) return;
-            if (_synchronizationContext == null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            else _synchronizationContext.Post(_ => PropertyChanged(this, new PropertyChangedEventArgs(propertyName)), null);
+            if (_synchronizationContext == null) PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            else _synchronizationContext.Post(_ => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName)), null);
         }
 
         /// <summary>
