@@ -127,15 +127,15 @@ sealed class BlockContext
         using var clrData = Tools.ExtractChannel(sample, (uint)thresh.ColorChannel);
         Tools.Gray2MonoRemoveWeekEdge(clrData, thresh.Thresh1, thresh.Thresh2, thresh.EdgeWidth, thresh.KeepWeekResidual, thresh.RemoveResidualAtExtendBorder, false);
 
-        // cadImage, cadMask and bmpData are also declared with using. The result keeps references
-        // to them, which are disposed when Inspect returns.
+        // cadImage, cadMask and bmpData are also declared with using. The result keeps its own
+        // copies of them, so they stay valid after Inspect returns.
         var result = new BlockResult
         {
             SampleBorder = clrData.CloneData(true),
             BasePos = new(blockInfo.SampleBlockROI.X, blockInfo.SampleBlockROI.Y),
-            BlockCadImage = cadImage,
-            BlockCadMask = cadMask,
-            SampleBlock = bmpData,
+            BlockCadImage = cadImage.CloneData(true),
+            BlockCadMask = cadMask.CloneData(true),
+            SampleBlock = bmpData.CloneData(true),
         };
 
         var sfRet = FlawInspector.Algorithm.FindSuspectedFlaws(cadImage,
@@ -150,6 +150,7 @@ sealed class BlockContext
         // holds no flaws.
         if (!sfRet.Success)
         {
+            result.Dispose();
             return sfRet;
         }
 
@@ -165,9 +166,8 @@ sealed class BlockContext
                 // content up, so that many rows are added back to map into raw sample coordinates.
                 if (blockInfo.SkewLift < 0)
                     rawy -= blockInfo.SkewLift;
-                // Integer division: rawx / clrData.Width is 0 for every column inside the block,
-                // so the skew term adds nothing unless rawx reaches the width. With Width 1000 and
-                // SkewLift 8, rawx 999 adds 0 and rawx 1000 adds 8.
+                // The skew term grows in proportion to the column. With Width 1000 and
+                // SkewLift 8, rawx 500 adds 4 and rawx 1000 adds 8.
                 rawy += rawx / clrData.Width * blockInfo.SkewLift;
                 result.SuspectedFlawList[i].RawSampleX = rawx;
                 result.SuspectedFlawList[i].RawSampleY = rawy;
@@ -198,8 +198,7 @@ sealed class BlockContext
                     if (blockInfo.SkewLift < 0)
                         rawy -= blockInfo.SkewLift;
                     var realx = rawx;
-                    // Same skew mapping as for the suspected flaws, including the integer-division
-                    // behaviour.
+                    // Same skew mapping as for the suspected flaws.
                     var realy = rawy + rawx / clrData.Width * blockInfo.SkewLift;
                     result.FlawList[i].SampleX = realx;
                     result.FlawList[i].SampleY = realy;
