@@ -77,7 +77,7 @@ sealed class BlockContextViewModel : IDisposable
             return;
         }
 
-        SysaLix.Briterio.WindowsForms.DialogHelper.Alert($"{_blockContext.Result.SuspectedFlawList.Length}", "注意");
+        System.Diagnostics.Debug.WriteLine($"{_blockContext.Result.SuspectedFlawList?.Length}", "注意");
 
         FlawItems.Clear();
 
