@@ -212,7 +212,7 @@ namespace TestTool.MaterialLibTest
                     isMatch = false;
                     for (int i = 0; i < _blockContext.Result.FlawList.Length; i++)
                     {
-                        if (isSamePoint(10,orig.SamplePos, new PointF(_blockContext.Result.FlawList[i].FlawX,
+                        if (_blockContext.Result.FlawList[i].Tag != "MatchPoint" && isSamePoint(10,orig.SamplePos, new PointF(_blockContext.Result.FlawList[i].FlawX,
                         _blockContext.Result.FlawList[i].FlawY)))
                         {
                             matchPoint++;
@@ -229,7 +229,8 @@ namespace TestTool.MaterialLibTest
                     }
                 }
                 newPoint = _blockContext.Result.FlawList.Length - matchPoint;
-                MatchRate = ((float)matchPoint) / (float)_handCheckAreaPoints.Count;
+                var markCount = _handCheckAreaPoints.Count(o => !o.IsIgnored);
+                MatchRate = markCount == 0 ? 0f : ((float)matchPoint) / (float)markCount;
                 // The shared display columns carry the counts here: MaterialFullName shows the
                 // missed count and OcrText the new count.
                 MaterialFullName = lossPoint.ToString();
