@@ -162,6 +162,7 @@ namespace TestTool
             using var fw = new FileStream(thumbPath, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var toStream = new MemoryStream();
             fw.CopyTo(toStream);
+            toStream.Position = 0;
             using Bitmap bmp = Bitmap.FromStream(toStream) as Bitmap;
             return bmp.CloneData(true);
         }
