@@ -54,9 +54,9 @@ namespace TestTool
                 }
                 if (maxIndex < 0)
                     return ActionResultValue<IOcrResult>.CreateFault(-1, "识别失败");
-                // The text joins the regions from all four passes, while the score is taken only
-                // from the best pass.
-                return new ActionResultValue<IOcrResult>(new OcrResult(string.Join(" ", pds.SelectMany(d => d.Regions).Select(d => d.Text)), pds[maxIndex].Regions.Select(d => d.Score).Average()));
+                // The text joins the regions from the best pass, and the score is taken
+                // from the same pass.
+                return new ActionResultValue<IOcrResult>(new OcrResult(string.Join(" ", pds[maxIndex].Regions.Select(d => d.Text)), pds[maxIndex].Regions.Select(d => d.Score).Average()));
             }
             catch (Exception e)
             {
