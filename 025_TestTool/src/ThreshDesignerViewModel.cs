@@ -37,6 +37,7 @@ namespace TestTool
         /// channel.
         /// </summary>
         private ColorChannel _colorChannel = (ColorChannel) (-1);
+        private ColorChannel _lastThreshChannel = (ColorChannel) (-1);
 
         public IBitmapData SampleImage => _image24;
 
@@ -272,7 +273,7 @@ namespace TestTool
                 _lastEdgeWidth == _threshParam.EdgeWidth &&
                 _threshParam.KeepWeekResidual == _lastKeepWeekResidual &&
                 _threshParam.RemoveResidualAtExtendBorder == _lastRemoveResidualAtExtendBorder &&
-                _threshParam.ColorChannel == _colorChannel)
+                _colorChannel == _lastThreshChannel)
                 return;
 
             // The filter works in place, so it starts from a fresh copy of the gray image each
@@ -287,6 +288,7 @@ namespace TestTool
             _lastEdgeWidth = _threshParam.EdgeWidth;
             _lastKeepWeekResidual = _threshParam.KeepWeekResidual;
             _lastRemoveResidualAtExtendBorder = _threshParam.RemoveResidualAtExtendBorder;
+            _lastThreshChannel = _colorChannel;
 
             ThreshImageUpdated?.Invoke(this, EventArgs.Empty);
         }
