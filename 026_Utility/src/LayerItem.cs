@@ -414,7 +414,7 @@ namespace Utility
                 result.CoefIndex = iMaxBoardMatchRate;
 
                 // 4. 如果板子匹配多于一项，则板匹配率相差在 LabelSortDiff 以内的项按标签匹配率排序
-                if (boardMatchResults.Count > 1 && LabelSortDiff > 0)
+                if (boardMatchResults.Count > 1 && LabelSortDiff > 0 && !boardMatchResults.Values[0].OcrMatched)
                 {
                     var sortedBoardMatchResults = new SortedList<float, BoardMatchResult>(DefaultComparer<float>.Desc);
                     var min_ = boardMatchResults.Values;
