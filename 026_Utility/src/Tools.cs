@@ -493,6 +493,13 @@ namespace Utility
 
             Bitmap result = new Bitmap(DIB.Width, DIB.Height, PixelFormat.Format8bppIndexed);
 
+            ColorPalette palette = result.Palette;
+            for (int i = 0; i < palette.Entries.Length; i++)
+            {
+                palette.Entries[i] = Color.FromArgb(i, i, i);
+            }
+            result.Palette = palette;
+
             BitmapData srcData = result.LockBits(new Rectangle(0, 0, result.Width, result.Height), ImageLockMode.ReadWrite, result.PixelFormat);
             BitmapData bmpData = DIB.LockBits(new Rectangle(0, 0, DIB.Width, DIB.Height), ImageLockMode.ReadWrite, DIB.PixelFormat);
 
