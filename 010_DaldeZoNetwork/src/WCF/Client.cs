@@ -75,7 +75,11 @@ namespace DaldeZo.Network.WCF
                 return new ActionResult(-1, $"创建代理失败->{ex.Message}", ex);
             }
         }
-        public void Open() => _channel?.Open();
+        public void Open()
+        {
+            _channel?.Open();
+            if (_channel != null) _timer.Start();
+        }
         public void Close() => _channel?.Close();
 
         private void OnChannelStateChanged(object sender, EventArgs e)
