@@ -124,8 +124,8 @@ namespace DaldeZo.Network.WCF
         {
             if (IsDisposed) return;
 
-            IsDisposed = true;
             Close();
+            IsDisposed = true;
         }
         #endregion
 
