@@ -67,7 +67,7 @@ public class JsonSerializer : IMessageSerializer
     {
         message = null;
 
-        if (!TryGetType(data[0], out var type))
+        if (!TryGetType(data[index], out var type))
         {
             return false;
         }
