@@ -57,17 +57,24 @@ namespace SysaLix.Imaging.OpenCvSharp
         /// <param name="dst">目标图像</param>
         public static void CvCopyTo(this IBitmapData src, IBitmapData dst, IBitmapData mask = null)
         {
-            // The rectangles are used only to skip the copy when the two images do not overlap at
-            // all.
+            // Only the overlap of the two images is copied, through the same region of the mask.
             var srcRect = src.GetRect();
             var dstRect = dst.GetRect();
-            if (srcRect.Intersect(dstRect).IsEmpty) return;
+            var bothRect = srcRect.Intersect(dstRect);
+            if (bothRect.IsEmpty) return;
 
-            using var srcMat = src.AsMat();
-            using var dstMat = dst.AsMat();
-            // A null mask is passed straight to AsMat, so this overload depends on how AsMat
-            // treats a null receiver.
-            using var maskMat = mask.AsMat();
+            using var subBitmapData1 = src.CreateSubRef(bothRect);
+            using var subBitmapData2 = dst.CreateSubRef(bothRect);
+            using var srcMat = subBitmapData1.AsMat();
+            using var dstMat = subBitmapData2.AsMat();
+            // A null mask copies the whole overlap.
+            if (mask == null)
+            {
+                Cv2.CopyTo(srcMat, dstMat);
+                return;
+            }
+            using var subMask = mask.CreateSubRef(bothRect);
+            using var maskMat = subMask.AsMat();
             Cv2.CopyTo(srcMat, dstMat, maskMat);
         }
 
