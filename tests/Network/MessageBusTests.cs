@@ -186,5 +186,29 @@ namespace Tests.Network
                 Assert.IsType<NodePerformanceNotice>(Take(again.Received));
             }
         }
+
+        [Fact]
+        public void Node_disconnected_while_host_is_away_does_not_reconnect_when_it_is_back()
+        {
+            var port = TestHost.FreePort();
+            var host = new TestHost(port);
+            Assert.True(host.Start());
+            using (var again = new TestHost(port))
+            using (var node = ConnectNode(port))
+            {
+                node.AutoReconnect = true;
+                var dropped = new ManualResetEventSlim();
+                node.StatusChanged += (s, e) => { if (!node.IsConnected) dropped.Set(); };
+                Take(host.Greeted);
+
+                host.Dispose();
+                Assert.True(dropped.Wait(5000));
+                node.Disconnect();
+
+                Assert.True(again.Start());
+                Assert.False(again.Greeted.TryTake(out _, 3000), "node reconnected after Disconnect");
+                Assert.False(node.IsConnected);
+            }
+        }
     }
 }
