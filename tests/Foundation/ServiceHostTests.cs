@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using SysaLix.Common;
 using SysaLix.Service;
+using Tests.Common;
 using Xunit;
 
 namespace Tests.Foundation
@@ -13,6 +15,19 @@ namespace Tests.Foundation
     {
         public override IActionResult<IServiceComponent> CreateInstance(ContainerItem containerItem)
             => new ActionResult<IServiceComponent>(new CounterService());
+    }
+
+    [ServiceProvider("Tests.Relay", "Relay", "greets and needs a greeter")]
+    public class RelayProvider : ServiceProvider
+    {
+        public override IActionResult<IServiceComponent> CreateInstance(ContainerItem containerItem)
+            => new ActionResult<IServiceComponent>(new RelayService(containerItem));
+    }
+
+    public class RelayService : GreeterService
+    {
+        public RelayService(ContainerItem item) : base(item)
+            => DependencyInterface = new[] { RoleDependent.FromInterface<IGreeter>("greeter", "greeter") };
     }
 
     public class CounterConfig : ConfigDataBase
@@ -92,6 +107,29 @@ namespace Tests.Foundation
             var item = manager.Container.Items.Single();
             item.MetaData.StartType = StartType.Disable;
             Assert.Equal(-2, item.Start().Code);
+        }
+
+        [Fact]
+        public void ServicesNeedingEachOtherAreReportedAndNotStarted()
+        {
+            var manager = Build(Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N")));
+            var a = ((IActionResult<ContainerItem>)manager.CreateService("Tests.Relay", "a", "")).Data;
+            var b = ((IActionResult<ContainerItem>)manager.CreateService("Tests.Relay", "b", "")).Data;
+            a.SetRoleDependent("greeter", b);
+            b.SetRoleDependent("greeter", a);
+            var errors = new List<string>();
+            manager.Error += (_, e) => errors.Add(e.Message);
+            try
+            {
+                Assert.Equal(-1, manager.AutoStart().Code);
+            }
+            finally
+            {
+                manager.StopAll();
+            }
+            Assert.Equal(new[] { "依赖检测失败", "依赖检测失败" }, errors);
+            Assert.Equal(ServiceState.Stopped, a.Status);
+            Assert.Equal(ServiceState.Stopped, b.Status);
         }
     }
 }
