@@ -151,6 +151,10 @@ namespace Tests.Canvas
             Assert.Equal(new PointF(90, 100), a.Center);
             Assert.Equal(new PointF(170, 100), b.Center);
             Assert.Equal(new PointF(300, 200), c.Center);
+            _canvas.SetScale(2, PointF.Empty);
+            _surface.Drag(MouseButtons.Left, new Point(180, 200), new Point(200, 240));
+            Assert.Equal(new PointF(100, 120), a.Center);
+            _canvas.SetScale(1, PointF.Empty);
 
             _canvas.AddTool(new ZoomTool());
             _canvas.SelectTool(nameof(ZoomTool));
@@ -177,6 +181,7 @@ namespace Tests.Canvas
             _surface.Drag(MouseButtons.Left, new Point(100, 100), new Point(130, 140));
             Use(new CircleObjectCreator2());
             _surface.Drag(MouseButtons.Left, new Point(200, 100), new Point(240, 150));
+            _surface.Drag(MouseButtons.Left, new Point(240, 100), new Point(200, 150));
             Use(new CircleObjectCreator3());
             foreach (var p in new[] { new Point(50, 200), new Point(90, 240), new Point(130, 200) })
             {
@@ -185,14 +190,16 @@ namespace Tests.Canvas
                 _surface.Mouse("up", MouseButtons.Left, p.X, p.Y);
             }
 
-            Assert.Equal(3, created.Count);
+            Assert.Equal(4, created.Count);
             Assert.Equal(new PointF(100, 100), created[0].Center);
             Assert.Equal(50f, created[0].Radius, 3);
             Assert.Equal(new PointF(220, 120), created[1].Center);
             Assert.Equal(20f, created[1].Radius, 3);
-            Assert.Equal(90f, created[2].Center.X, 2);
-            Assert.Equal(200f, created[2].Center.Y, 2);
-            Assert.Equal(40f, created[2].Radius, 2);
+            Assert.Equal(new PointF(220, 120), created[2].Center);
+            Assert.Equal(20f, created[2].Radius, 3);
+            Assert.Equal(90f, created[3].Center.X, 2);
+            Assert.Equal(200f, created[3].Center.Y, 2);
+            Assert.Equal(40f, created[3].Radius, 2);
         }
 
         /// <summary>
