@@ -346,6 +346,22 @@ namespace Tests.TestTool
                 Assert.Equal(new PointF(10, 10), Assert.Single(form.InspectTask.LossCheckAreaPoints).SamplePos);
                 Assert.Equal(FlawType.线路针孔, Assert.Single(form.InspectTask.NewCheckAreaPoints).Type);
                 Assert.Equal(new PointF(10, 10), Assert.Single(form.BlockCanvas.Layers[0].Objects.OfType<CrossPointObject>()).Location);
+
+                // Two marks on the residue find its one flaw once; an ignored mark is not counted.
+                using (var zip = ZipFile.Open(file, ZipArchiveMode.Update))
+                {
+                    zip.GetEntry("handCheckAreaPoints.json").Delete();
+                    zip.AddTextEntry("handCheckAreaPoints.json", JsonConvert.SerializeObject(new[]
+                    {
+                        new FlawItem { FlawType = FlawType.残铜, SamplePos = new PointF(52, 84) },
+                        new FlawItem { FlawType = FlawType.残铜, SamplePos = new PointF(56, 86) },
+                        new FlawItem { FlawType = FlawType.开路, SamplePos = new PointF(10, 10), IsIgnored = true },
+                    }));
+                }
+                form.CompareHandCheckPoints();
+                Pump(() => form.InspectTask.StatusText == "完成");
+                Assert.Equal(0.5f, form.InspectTask.MatchRate);
+                Assert.Equal("1", form.InspectTask.OcrText);
             });
         }
         // ---- threshold designer and VRS viewer ----------------------------------------------------
@@ -381,14 +397,21 @@ namespace Tests.TestTool
                 Assert.True(Await(form.InspectAsync()).Success);
                 Assert.Equal(2, form.BlockViewModel.FlawItems.Count);
 
+                // Another channel shows its own threshold image: copper is bright in red only.
                 // "取消" leaves the parameter set as it was.
+                int inRed = 0, inBlue = 0;
                 WhenShown(d => d is FormThresh, d =>
                 {
+                    var designer = Field<ThreshDesignerViewModel>(d, "_designerViewModel");
                     Field<TrackBar>(d, "trackBarMaskThresh").Value = 120;
                     Field<Button>(d, "button4").PerformClick();
+                    inRed = At(designer.ThreshImage, 20, 50);
+                    Field<ComboBox>(d, "comboBox1").SelectedIndex = (int)ColorChannel.B;
+                    inBlue = At(designer.ThreshImage, 20, 50);
                     Field<Button>(d, "button3").PerformClick();
                 });
                 form.ShowThreshDesigner();
+                Assert.Equal((255, 0), (inRed, inBlue));
                 Assert.Equal(kept, form.BlockData.ParamSet.ThreshParam);
             });
         }
