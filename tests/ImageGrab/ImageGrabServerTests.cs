@@ -303,6 +303,13 @@ namespace Tests.ImageGrab
                 Assert.Equal(GrabServer.Height, (int)info["FullHeight"]);
                 Assert.Equal(e.StartTime, (DateTime)info["StartTime"]);
             }
+
+            // The camera folder gone: the file camera's replay fails, and the grab still stops.
+            Directory.Delete(server.Cameras, true);
+            var grab = server.Component<IImageGrabService>("ImageGrabService");
+            Assert.True(grab.StartGrab().Success);
+            Thread.Sleep(500);
+            Assert.True(grab.StopGrab().Success);
         }
 
         [Fact]
