@@ -72,7 +72,7 @@ namespace DaldeZo.Network.WCF
 
         #endregion
 
-        #region Constractor
+        #region Constructor
 
         public Client()
         {

@@ -16,7 +16,7 @@ public static class GlobalColorTable
     public static PaletteMapper BorderMapper { get; }
 
     private static readonly BGRA_8U[] colorOdbMapper;
-    private static readonly BGRA_8U[] coloOdbSampleMask;
+    private static readonly BGRA_8U[] colorOdbSampleMask;
     private static readonly BGRA_8U[] colorBorderMapper;
 
     static GlobalColorTable()
@@ -47,16 +47,16 @@ public static class GlobalColorTable
 
         OdbMapper = new PaletteMapper(colorOdbMapper);
 
-        coloOdbSampleMask = new BGRA_8U[256];
-        for (int i = 0; i < coloOdbSampleMask.Length; i++)
+        colorOdbSampleMask = new BGRA_8U[256];
+        for (int i = 0; i < colorOdbSampleMask.Length; i++)
         {
             // Every value except 255 is the default colour, so only 255 is painted magenta, with
             // zero alpha.
-            coloOdbSampleMask[i] = new BGRA_8U();
+            colorOdbSampleMask[i] = new BGRA_8U();
         }
 
-        coloOdbSampleMask[255] = Color.FromArgb(0, Color.Magenta).ToBGRA_8U();
-        OdbSampleMask = new PaletteMapper(coloOdbSampleMask);
+        colorOdbSampleMask[255] = Color.FromArgb(0, Color.Magenta).ToBGRA_8U();
+        OdbSampleMask = new PaletteMapper(colorOdbSampleMask);
 
         colorBorderMapper = new BGRA_8U[256];
         for (int i = 0; i < colorBorderMapper.Length; i++)

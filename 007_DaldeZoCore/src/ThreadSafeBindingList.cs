@@ -17,7 +17,7 @@ namespace DaldeZo.Core
         /// Posts asynchronously, so the list has not yet changed when Add or Remove returns; with
         /// no context it runs inline.
         /// </summary>
-        private void Excute(Action action, object? state = null)
+        private void Execute(Action action, object? state = null)
         {
             if (SynchronizationContext == null)
                 action();
@@ -31,12 +31,12 @@ namespace DaldeZo.Core
         /// </summary>
         public new void Add(T item)
         {
-            this.Excute(() => base.Add(item));
+            this.Execute(() => base.Add(item));
         }
 
         public new void Remove(T item)
         {
-            this.Excute(() => base.Remove(item));
+            this.Execute(() => base.Remove(item));
         }
     }
 }

@@ -15,7 +15,7 @@ public class JsonSerializer : IMessageSerializer
 {
     private readonly ConcurrentDictionary<byte, Type> _types = new ConcurrentDictionary<byte, Type>();
 
-    private readonly ConcurrentDictionary<Type, byte> _types2 = new ConcurrentDictionary<Type, byte>();
+    private readonly ConcurrentDictionary<Type, byte> _typeIds = new ConcurrentDictionary<Type, byte>();
 
     /// <summary>
     /// Registering the same tag or the same type a second time is ignored, so the first
@@ -29,7 +29,7 @@ public class JsonSerializer : IMessageSerializer
     private void Register(byte msgType, Type type)
     {
         _types.TryAdd(msgType, type);
-        _types2.TryAdd(type, msgType);
+        _typeIds.TryAdd(type, msgType);
     }
 
     /// <summary>
@@ -85,6 +85,6 @@ public class JsonSerializer : IMessageSerializer
 
     private bool TryGetTypeId(Type msgType, out byte typeId)
     {
-        return _types2.TryGetValue(msgType, out typeId);
+        return _typeIds.TryGetValue(msgType, out typeId);
     }
 }

@@ -14,7 +14,7 @@ public class ProtoBufSerializer : IMessageSerializer
 {
     private readonly ConcurrentDictionary<byte, Type> _types = new ConcurrentDictionary<byte, Type>();
 
-    private readonly ConcurrentDictionary<Type, byte> _types2 = new ConcurrentDictionary<Type, byte>();
+    private readonly ConcurrentDictionary<Type, byte> _typeIds = new ConcurrentDictionary<Type, byte>();
 
     public void Register<T>(byte msgType) where T : IMessage
     {
@@ -24,7 +24,7 @@ public class ProtoBufSerializer : IMessageSerializer
     private void Register(byte msgType, Type type)
     {
         _types.TryAdd(msgType, type);
-        _types2.TryAdd(type, msgType);
+        _typeIds.TryAdd(type, msgType);
     }
 
     /// <summary>
@@ -74,6 +74,6 @@ public class ProtoBufSerializer : IMessageSerializer
 
     private bool TryGetTypeId(Type msgType, out byte typeId)
     {
-        return _types2.TryGetValue(msgType, out typeId);
+        return _typeIds.TryGetValue(msgType, out typeId);
     }
 }

@@ -435,7 +435,7 @@ namespace SysaLix.IKapBoard
         /// <summary>
         /// Resetting the index to 0 is what lets the worker leave its idle loop.
         /// </summary>
-        private void OnGrabStaredFunc(IntPtr param)
+        private void OnGrabStartedFunc(IntPtr param)
         {
             WriteLog("OnGrabStared Callback");
             _frameLost = 0;
@@ -549,7 +549,7 @@ namespace SysaLix.IKapBoard
             // IKapBoard事件回调
             RegisterCallback(
                 CallBackEvents.IKEvent_GrabStart,
-                OnGrabStaredFunc);
+                OnGrabStartedFunc);
             RegisterCallback(
                 CallBackEvents.IKEvent_GrabStop,
                 OnGrabStoppedFunc);

@@ -909,7 +909,7 @@ namespace SysaLix.Imaging.OpenCvSharp
                 new Point2f((float)pointNew1.X - ((float)pointNew2.Y - (float)pointNew1.Y),
                     (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
             };
-            var matxy3 = Cv2.GetAffineTransform(points, pointsNew);
+            var affineMatrix = Cv2.GetAffineTransform(points, pointsNew);
 
             using var srcMat = src.AsMat();
             // The output has the same size and format as the source, so parts moved out of frame
@@ -918,7 +918,7 @@ namespace SysaLix.Imaging.OpenCvSharp
             using var dstMat = dst.AsMat();
             // Areas of the destination with no source pixel mapped to them get the default border
             // fill.
-            Cv2.WarpAffine(srcMat, dstMat, matxy3, new Size(dst.Width, dst.Height), InterpolationFlags.Linear);
+            Cv2.WarpAffine(srcMat, dstMat, affineMatrix, new Size(dst.Width, dst.Height), InterpolationFlags.Linear);
             return dst;
         }
 
@@ -944,11 +944,11 @@ namespace SysaLix.Imaging.OpenCvSharp
                     (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
             };
             // The warp output takes the size of the caller's destination, not the source.
-            var matxy3 = Cv2.GetAffineTransform(points, pointsNew);
+            var affineMatrix = Cv2.GetAffineTransform(points, pointsNew);
 
             using var srcMat = src.AsMat();
             using var dstMat = dst.AsMat();
-            Cv2.WarpAffine(srcMat, dstMat, matxy3, new Size(dst.Width, dst.Height), InterpolationFlags.Linear);
+            Cv2.WarpAffine(srcMat, dstMat, affineMatrix, new Size(dst.Width, dst.Height), InterpolationFlags.Linear);
         }
 
         #endregion

@@ -87,12 +87,12 @@ namespace DaldeZo.InspectorServer.Services.NetworkNode
 
             // Set while disconnected, so the "connecting" message is logged once per outage. It is
             // reset once the link is up.
-            var conected = false;
+            var connected = false;
             while (!cancellationToken.IsCancellationRequested)
             {
                 if (_client.IsConnected)
                 {
-                    conected = false;
+                    connected = false;
                     // Load is sent about once a second while connected. When the monitor has no
                     // data, nothing is sent but the wait still happens.
                     if (monitorRes.Data != null)
@@ -119,11 +119,11 @@ namespace DaldeZo.InspectorServer.Services.NetworkNode
                 }
                 else
                 {
-                    if (!conected)
+                    if (!connected)
                     {
                         OnLogMessage("正在连接中心服务器[" + _client.Address + "]", MessageLevel.Error);
                     }
-                    conected = true;
+                    connected = true;
                     // IsInit is cleared on every connect attempt.
                     IsInit = false;
                     _client.Connect(NodeType.Inspector);

@@ -459,7 +459,7 @@ internal class BoardSideViewModel(BoardSideContext boardSideContext, IMaterialLi
     /// <summary>
     /// 抑制dispose
     /// </summary>
-    bool _suspressDispose = false;
+    bool _suppressDispose = false;
 
     /// <summary>
     /// 初始化界面
@@ -507,7 +507,7 @@ internal class BoardSideViewModel(BoardSideContext boardSideContext, IMaterialLi
             BoardSideContext.SaveData();
         });
         if (ret.Success)
-            _suspressDispose = true;
+            _suppressDispose = true;
         return ret;
     }
 
@@ -515,7 +515,7 @@ internal class BoardSideViewModel(BoardSideContext boardSideContext, IMaterialLi
     public void Dispose()
     {
         // While disposal is suppressed, IsDisposed stays false, so Commit can still run.
-        if (IsDisposed || _suspressDispose) return;
+        if (IsDisposed || _suppressDispose) return;
         BoardSideContext?.Dispose();
         IsDisposed = true;
     }

@@ -146,13 +146,13 @@ namespace SysaLix.Briterio.Network.ClientSide
                 {
                     sendBuffer[1] = i;
 
-                    int lenght = srcOffset > msgLength ? msgLength : srcOffset;
-                    Buffer.BlockCopy(buffer, bufferOffset, sendBuffer, 2, lenght);
-                    srcOffset -= lenght;
-                    bufferOffset += lenght;
-                    // The same buffer is reused for every chunk, and only its first lenght + 2
+                    int length = srcOffset > msgLength ? msgLength : srcOffset;
+                    Buffer.BlockCopy(buffer, bufferOffset, sendBuffer, 2, length);
+                    srcOffset -= length;
+                    bufferOffset += length;
+                    // The same buffer is reused for every chunk, and only its first length + 2
                     // bytes are sent. A failed chunk abandons the rest of the message.
-                    if (!_tcpPackClient.Send(sendBuffer, lenght + 2))
+                    if (!_tcpPackClient.Send(sendBuffer, length + 2))
                         return false;
                 }
 

@@ -28,12 +28,12 @@ namespace SysaLix.IKapBoard.ClassLibrary
         /// <param name="resourceType"></param>
         /// <param name="resourceIndex"></param>
         /// <param name="resourceName"></param>
-        /// <param name="resoureceNameSize">resource name size.</param>
+        /// <param name="resourceNameSize">resource name size.</param>
         /// <returns></returns>
         [DllImport("IKapBoard.dll", CallingConvention = CallingConvention.StdCall)]
         internal static extern int IKapGetBoardName(uint resourceType,
             uint resourceIndex, StringBuilder resourceName,
-            ref uint resoureceNameSize);
+            ref uint resourceNameSize);
 
         /// <summary>
         /// Open boards by type and index.

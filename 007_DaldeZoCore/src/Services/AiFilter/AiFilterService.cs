@@ -86,13 +86,13 @@ namespace DaldeZo.Core.Services.AiFilter
             }
             try
             {
-                using (var scoer = new YoloScorer<YoloMYHoleModel>(
+                using (var scorer = new YoloScorer<YoloMYHoleModel>(
                     Config.ModelFilePath))
                 {
                     // Published under the same lock that guards Predict.
                     lock (_lockObj)
                     {
-                        _scorer = scoer;
+                        _scorer = scorer;
                     }
                     context.ReportStatus(ServiceState.Working);
                     // Set only after _scorer is assigned and cleared before the session is

@@ -253,11 +253,11 @@ internal sealed class KapLinearCameraService : ServiceComponentBase, IConfigurab
             _context.OutputMessage($"创建外部缓冲区", MessageLevel.Trace);
             // Three bytes per pixel, computed as long. Example: 8192 × 3 × 10000 = 245,760,000
             // bytes per buffer.
-            var bufferLenght = configuration.Width * 3L * configuration.Height;
+            var bufferLength = configuration.Width * 3L * configuration.Height;
             configure.BufferAddress = new IntPtr[configuration.BufferCount];
             for (int i = 0; i < configure.BufferAddress.Length; i++)
             {
-                var buffer =HGlobalMemory.Alloc(bufferLenght);
+                var buffer =HGlobalMemory.Alloc(bufferLength);
                 _bufferSet.Add(buffer);
                 configure.BufferAddress[i] = buffer.Pointer;
             }

@@ -194,11 +194,11 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
                         {
                             if (GrabInfo.UseBic)
                             {
-                                using (var crypStream =
+                                using (var cryptoStream =
                                        CryptoStreamHelper.CreateFile(Path.Combine(_path, "thumbnail.bic"),
                                            CryptoTransform.Instance))
                                 {
-                                    thumbImg.WicSaveToJpegStream(crypStream);
+                                    thumbImg.WicSaveToJpegStream(cryptoStream);
                                 }
                             }
                             else
@@ -373,10 +373,10 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
                         IBitmapData image = item.Image;
                         if (GrabInfo.UseBic)
                         {
-                            using (var crypStream = CryptoStreamHelper.CreateFile(Path.Combine(_path,
+                            using (var cryptoStream = CryptoStreamHelper.CreateFile(Path.Combine(_path,
                                        $"{item.Row}-{item.CamIndex}-{item.Col}.bic"),
                                        CryptoTransform.Instance))
-                                image.WicSaveToJpegStream(crypStream);
+                                image.WicSaveToJpegStream(cryptoStream);
                         }
                         else
                         {

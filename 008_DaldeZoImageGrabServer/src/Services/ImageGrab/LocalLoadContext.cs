@@ -168,7 +168,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
         public IReadOnlyList<ImageServerBlock> GetBlocks(System.Drawing.Rectangle outbox, float angle)
         {
             outbox = GetMinOutbox(outbox, angle);
-            var camearNum = GrabInfo.CameraNum;
+            var cameraNum = GrabInfo.CameraNum;
             var camImageWidth = GrabInfo.CameraImageWidth;
             var imageNumPerCamera = GrabInfo.GetImageNumPerCamera();
             var gridHerPerCam = GrabInfo.GridHerPerCam;
@@ -180,7 +180,7 @@ namespace DaldeZo.ImageGrabServer.Services.ImageGrab
             var cameraOffsetXs = GrabInfo.GetCameraOffsetX();
             var useBic = GrabInfo.UseBic;
             var list = new List<ImageServerBlock>();
-            for (var cameraIndex = 0; cameraIndex < camearNum; cameraIndex++)
+            for (var cameraIndex = 0; cameraIndex < cameraNum; cameraIndex++)
             {
                 // This is the camera lift spread over its tile columns, rounded to even. Example:
                 // lift 30 over 4 columns gives round(7.5) = 8.
