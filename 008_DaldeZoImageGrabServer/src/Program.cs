@@ -145,12 +145,12 @@ internal sealed class ImageGrabServerApp
         ComponentManager.Init();
 
         //获取服务端
-        var ss = ServiceManager.Container.QueryService(typeof(IImageGrabNode));
+        var imageGrabNodes = ServiceManager.Container.QueryService(typeof(IImageGrabNode));
         // Only the first IImageGrabNode is used; with none, Server stays null and
         // ServerInitialized is not raised.
-        if (ss.Length > 0)
+        if (imageGrabNodes.Length > 0)
         {
-            Server = (IImageGrabNode)ss[0].ServiceInstance;
+            Server = (IImageGrabNode)imageGrabNodes[0].ServiceInstance;
             ServerInitialized?.Invoke(this, EventArgs.Empty);
         }
 

@@ -37,11 +37,11 @@ namespace DaldeZo.Reviewer
         {
             // Relative to the working directory, like the service folders below.
             Storage = new JsonFileStorage(Path.Combine("Data", "Storage"), ".json");
-            var ass = Assembly.GetExecutingAssembly();
+            var executingAssembly = Assembly.GetExecutingAssembly();
             // Discovery is limited to the executing assembly, so only service providers compiled
             // into this program are found.
             ServiceManager = new ServiceHostBuilder()
-                 .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == ass))
+                 .UseBuiltinDiscoverer(config => config.UseCustomFilter((assembly, _, _) => assembly == executingAssembly))
                 .UseLocalMetaStorage(Path.Combine(Environment.CurrentDirectory, "Services"))
                 .UseLocalDataStorage(Path.Combine(Environment.CurrentDirectory, "Data", "Services"))
                 .Build();

@@ -12,8 +12,8 @@ namespace TestTool
     internal sealed class FlawCategorySummary
     {
         private BindingList<FlawItem> _source;
-        private readonly ConcurrentDictionary<FlawType, int> _dic = new ConcurrentDictionary<FlawType, int>();
-        private readonly ConcurrentDictionary<FlawCategory, int> _dic2 = new ConcurrentDictionary<FlawCategory, int>();
+        private readonly ConcurrentDictionary<FlawType, int> _typeCounts = new ConcurrentDictionary<FlawType, int>();
+        private readonly ConcurrentDictionary<FlawCategory, int> _categoryCounts = new ConcurrentDictionary<FlawCategory, int>();
 
         public FlawCategorySummary()
         {
@@ -21,21 +21,21 @@ namespace TestTool
             // Remove.
             foreach (var flawType in FlawTypeHelper.FlawTypes.Keys)
             {
-                _dic.TryAdd(flawType, 0);
+                _typeCounts.TryAdd(flawType, 0);
             }
 
             foreach (var flawCategory in FlawTypeHelper.Category.Keys)
             {
-                _dic2.TryAdd(flawCategory, 0);
+                _categoryCounts.TryAdd(flawCategory, 0);
             }
         }
 
         /// <summary>
         /// Throws for a type or category that was not in the helper tables when built.
         /// </summary>
-        public int GetCount(FlawType flawType) => _dic[flawType];
+        public int GetCount(FlawType flawType) => _typeCounts[flawType];
 
-        public int GetCount(FlawCategory flawCategory) => _dic2[flawCategory];
+        public int GetCount(FlawCategory flawCategory) => _categoryCounts[flawCategory];
 
         public void Bind(BindingList<FlawItem> flawItems)
         {
@@ -80,14 +80,14 @@ namespace TestTool
 
         public void Clear()
         {
-            foreach (var key in _dic.Keys)
+            foreach (var key in _typeCounts.Keys)
             {
                 // Values are set to zero but keys are kept, so GetCount still works after a clear.
-                _dic[key] = 0;
+                _typeCounts[key] = 0;
             }
-            foreach (var key in _dic2.Keys)
+            foreach (var key in _categoryCounts.Keys)
             {
-                _dic2[key] = 0;
+                _categoryCounts[key] = 0;
             }
         }
 
@@ -95,19 +95,19 @@ namespace TestTool
         {
             // The read and write are separate steps, so concurrent adds are not atomic despite the
             // concurrent dictionary.
-            if (_dic.TryGetValue(flawItem.FlawType, out var count))
-                _dic[flawItem.FlawType] = count + 1;
+            if (_typeCounts.TryGetValue(flawItem.FlawType, out var count))
+                _typeCounts[flawItem.FlawType] = count + 1;
             var category = FlawTypeHelper.GetCategory(flawItem.FlawType);
-            if (_dic2.TryGetValue(category, out var count2))
-                _dic2[category] = count2 + 1;
+            if (_categoryCounts.TryGetValue(category, out var count2))
+                _categoryCounts[category] = count2 + 1;
         }
         public void Remove(FlawItem flawItem)
         {
-            if (_dic.TryGetValue(flawItem.FlawType, out var count))
-                _dic[flawItem.FlawType] = count - 1;
+            if (_typeCounts.TryGetValue(flawItem.FlawType, out var count))
+                _typeCounts[flawItem.FlawType] = count - 1;
             var category = FlawTypeHelper.GetCategory(flawItem.FlawType);
-            if (_dic2.TryGetValue(category, out var count2))
-                _dic2[category] = count2 - 1;
+            if (_categoryCounts.TryGetValue(category, out var count2))
+                _categoryCounts[category] = count2 - 1;
         }
 
         public event EventHandler ValueChanged;

@@ -83,12 +83,12 @@ namespace Utility
             if (sizeDiffRatio > 0)
             {
                 var l1 = layerItem.OutBoxThumbnail;
-                var bigbian1 = System.Math.Max((float)l1.Width, l1.Height);
-                var xiaobian1 = System.Math.Min((float)l1.Width, l1.Height);
-                var bigbian2 = System.Math.Max((float)outBox.Width, outBox.Height);
-                var xiaobian2 = System.Math.Min((float)outBox.Width, outBox.Height);
-                var t1 = System.Math.Abs(bigbian1 - bigbian2) / bigbian1;
-                var t2 = System.Math.Abs(xiaobian1 - xiaobian2) / xiaobian1;
+                var longSide1 = System.Math.Max((float)l1.Width, l1.Height);
+                var shortSide1 = System.Math.Min((float)l1.Width, l1.Height);
+                var longSide2 = System.Math.Max((float)outBox.Width, outBox.Height);
+                var shortSide2 = System.Math.Min((float)outBox.Width, outBox.Height);
+                var t1 = System.Math.Abs(longSide1 - longSide2) / longSide1;
+                var t2 = System.Math.Abs(shortSide1 - shortSide2) / shortSide1;
                 var r1 = System.Math.Max(t1, t2);
                 if (r1 > sizeDiffRatio) return ActionResultValue<BoardMatchResult[]>.CreateFault(-101, "SizeDiff");
             }
@@ -284,9 +284,9 @@ namespace Utility
             {
 
                 float maxOcrRate = 0;
-                var cc = 2;
-                if (rt > rotation180Diff || layerItem.LabelRect.IsEmpty) cc = 1;
-                for (var k = 0; k < cc; k++)
+                var rotationCount = 2;
+                if (rt > rotation180Diff || layerItem.LabelRect.IsEmpty) rotationCount = 1;
+                for (var k = 0; k < rotationCount; k++)
                 {
                     if (cancellationToken.IsCancellationRequested)
                         return ActionResultValue<BoardMatchResult>.CreateFault(-101, "CancellationRequested");

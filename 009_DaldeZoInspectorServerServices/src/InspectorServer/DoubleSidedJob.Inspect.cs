@@ -104,13 +104,13 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                 using var crtSampleDib = ctx.SampleDib.CreateSubRef(0, 0, ctx.SampleDib.Width, ctx.SampleDib.Height - Math.Abs(ctx.ImageServerBlock.SkewLift));
 
                 Flaw[] flaws;
-                var cad2 = contextData.CadBlockData;
+                var cadData = contextData.CadBlockData;
                 // Corner cutting and etch compensation change the CAD block's pixels in place, so
                 // the same CadBlockData must not be run through this method twice.
-                Tools.cutCornor(cad2.CadBlock.Scan0,
-                    cad2.CadBlock.Width,
-                    cad2.CadBlock.Stride,
-                    cad2.CadBlock.Height,
+                Tools.cutCornor(cadData.CadBlock.Scan0,
+                    cadData.CadBlock.Width,
+                    cadData.CadBlock.Stride,
+                    cadData.CadBlock.Height,
                     paramSet.PreCheckParams.CutCADConvexCornerSize,
                     paramSet.PreCheckParams.CutCADConcaveCornerSize);
 
@@ -120,18 +120,18 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                 int etch = (int)Math.Round(paramSet.EtchFactor);
                 if (etch > 0)
                 {
-                    Tools.erode(cad2.CadBlock.Scan0,
-                        cad2.CadBlock.Width,
-                        cad2.CadBlock.Stride,
-                        cad2.CadBlock.Height,
+                    Tools.erode(cadData.CadBlock.Scan0,
+                        cadData.CadBlock.Width,
+                        cadData.CadBlock.Stride,
+                        cadData.CadBlock.Height,
                         etch);
                 }
                 else if (etch < 0)
                 {
-                    Tools.expand(cad2.CadBlock.Scan0,
-                        cad2.CadBlock.Width,
-                        cad2.CadBlock.Stride,
-                        cad2.CadBlock.Height,
+                    Tools.expand(cadData.CadBlock.Scan0,
+                        cadData.CadBlock.Width,
+                        cadData.CadBlock.Stride,
+                        cadData.CadBlock.Height,
                         -etch);
                 }
 
@@ -166,10 +166,10 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                     }
 
                     var preCheckResult = Algorithm.FindSuspectedFlaws(
-                        cad2.CadBlock,
-                        cad2.CadMaskBlock,
+                        cadData.CadBlock,
+                        cadData.CadMaskBlock,
                         context.SampleGray,
-                        cad2.SampleMaskBlock,
+                        cadData.SampleMaskBlock,
                         paramSet.PreCheckParams.MaxOffset,
                         paramSet.MaxLineWidth,
                         paramSet.PreCheckParams.MinMatch,
@@ -215,7 +215,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                                 paramSet.ThinLineMin,
                             };
                             Algorithm.Inspect(
-                                cad2.CadBlock, cad2.CadMaskBlock, sampleGray1, suspectedList, ConvertParam(paramSet),
+                                cadData.CadBlock, cadData.CadMaskBlock, sampleGray1, suspectedList, ConvertParam(paramSet),
                                 blockInCad, paramSet.IgnoreRadius, paramSet.MaxLineWidth, out flaws, suspectedStatus,
                                 paramSet.DisableBrokenShortAtHole, paramSet.EnableDrillDetect,
                                 contextData.DrillParams, contextData.DrillCount, limit, paramSet.EnableDistortionCorrection);
