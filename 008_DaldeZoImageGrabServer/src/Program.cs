@@ -155,17 +155,11 @@ internal sealed class ImageGrabServerApp
         }
 
         //检索服务接口
-        ActionResult<IBoardManagerService> rs = ComponentManager.GetComponent<IBoardManagerService>(
-            "BoardManagerService");
         // Each component lookup may leave its property null when the component is missing; callers
         // must check.
-        BoardManager = rs.Data?.ContextManager;
-        ActionResult<IPerformanceMonitorService> p = ComponentManager.GetComponent<IPerformanceMonitorService>(
-            "PerformanceMonitorService");
-        PerformanceMonitor = p.Data;
-        ActionResult<ICameraArrayService> c = ComponentManager.GetComponent<ICameraArrayService>(
-            "CameraArrayService");
-        CameraArrayService = c.Data;
+        BoardManager = ComponentManager.GetComponent<IBoardManagerService>("BoardManagerService").Data?.ContextManager;
+        PerformanceMonitor = ComponentManager.GetComponent<IPerformanceMonitorService>("PerformanceMonitorService").Data;
+        CameraArrayService = ComponentManager.GetComponent<ICameraArrayService>("CameraArrayService").Data;
         IsInit = true;
     }
 

@@ -101,18 +101,13 @@ namespace DaldeZo.Reviewer
                 }
             }
 
-            var rs = ComponentManager.GetComponent<IPerformanceMonitorService>("PerformanceMonitorService");
             // Data may be null when a dependency is not configured, so each of these properties
             // can be null after Init.
-            PerformanceMonitor = rs.Data;
-            var rs2 = ComponentManager.GetComponent<ICentralProxyService>("ICentralProxyService");
-            CentralProxyService = rs2.Data;
-            var rs3 = ComponentManager.GetComponent<IBoardManagerService>("IBoardManagerService");
-            BoardManagerService = rs3.Data;
-            var rs05 = ComponentManager.GetComponent<IMaterialLib4>("IMaterialLib");
-            MaterialLibService = rs05.Data;
-            var rs06 = ComponentManager.GetComponent<IVrsOutputService>("IVrsOutputService");
-            Vrs = rs06.Data;
+            PerformanceMonitor = ComponentManager.GetComponent<IPerformanceMonitorService>("PerformanceMonitorService").Data;
+            CentralProxyService = ComponentManager.GetComponent<ICentralProxyService>("ICentralProxyService").Data;
+            BoardManagerService = ComponentManager.GetComponent<IBoardManagerService>("IBoardManagerService").Data;
+            MaterialLibService = ComponentManager.GetComponent<IMaterialLib4>("IMaterialLib").Data;
+            Vrs = ComponentManager.GetComponent<IVrsOutputService>("IVrsOutputService").Data;
             IsInit = true;
         }
 

@@ -588,7 +588,7 @@ namespace SysaLix.IKapBoard
             // the garbage collector from freeing it. A failed registration is dropped without
             // notice.
             if (IKapBoard.IKapRegisterCallback(_handle, (uint)@event, Marshal.GetFunctionPointerForDelegate(callBack),
-                param) == 1)
+                param) == SuccessCode)
                 _callbacks.Add(new RegisterEvent(@event, callBack));
         }
 

@@ -73,7 +73,6 @@ namespace DaldeZo.Network.ClientSide
                 for (byte i = 0; i < _sendBuffer[0] + 1; i++)
                 {
                     _sendBuffer[1] = i;
-                    var last = data.Length % _sendBufferLength;
                     var count = total > _sendBufferLength ? _sendBufferLength : total;
                     Buffer.BlockCopy(data, readIndex, _sendBuffer, 2, count);
                     total -= count;

@@ -66,7 +66,6 @@ namespace DaldeZo.Network.ServerSide
             for (byte i = 0; i < buf[0] + 1; i++)
             {
                 buf[1] = i;
-                var last = data.Length % packDataSize;
                 var count = total > packDataSize ? packDataSize : total;
                 Buffer.BlockCopy(data, readIndex, buf, 2, count);
                 total -= count;

@@ -23,8 +23,8 @@ namespace SysaLix.Briterio.Network.ClientSide
         /// <summary>
         /// Payload per chunk is 204,800 bytes minus the two header bytes, which gives 204,798.
         /// </summary>
-        private readonly int _sendBufferLength = 1024 * 200 - 2;
-        private readonly byte[] _sendBuffer = new byte[1024 * 200];
+        private readonly int _sendBufferLength = Const.MaxPackSize - 2;
+        private readonly byte[] _sendBuffer = new byte[Const.MaxPackSize];
         /// <summary>
         /// Reassembly buffer for one incoming message (1 GiB). A message larger than this resets
         /// the buffer and fails the receive.
