@@ -234,9 +234,9 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                             // first moved back by that amount.
                             if (ctx.ImageServerBlock.SkewLift < 0) sampleY -= ctx.ImageServerBlock.SkewLift;
                             var sx2 = sampleX;
-                            // The skew is re-applied per column band: X divided by the block width
-                            // (integer when these are ints) times the lift. For width 1000, lift 5
-                            // and X 2500, Y gains 10.
+                            // The skew is re-applied in proportion to the column: X divided by the
+                            // block width times the lift. For width 1000, lift 5 and X 2500, Y gains
+                            // 12.5.
                             var sy2 = sampleY + (sampleX / ctx.ImageServerBlock.Width) * ctx.ImageServerBlock.SkewLift;
                             flaws[i].SampleX = sx2;
                             flaws[i].SampleY = sy2;
