@@ -895,20 +895,8 @@ namespace SysaLix.Imaging.OpenCvSharp
         {
             // The point pairs map the old positions to the new ones. The transform is built from
             // these float pairs.
-            var points = new[]
-            {
-                new Point2f((float)point1.X, (float)point1.Y),
-                new Point2f((float)point2.X, (float)point2.Y),
-                new Point2f((float)point1.X - ((float)point2.Y - (float)point1.Y),
-                    (float)point1.Y + ((float)point2.X - (float)point1.X)),
-            };
-            var pointsNew = new[]
-            {
-                new Point2f((float)pointNew1.X, (float)pointNew1.Y),
-                new Point2f((float)pointNew2.X, (float)pointNew2.Y),
-                new Point2f((float)pointNew1.X - ((float)pointNew2.Y - (float)pointNew1.Y),
-                    (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
-            };
+            var points = TransformPoints(point1, point2);
+            var pointsNew = TransformPoints(pointNew1, pointNew2);
             var affineMatrix = Cv2.GetAffineTransform(points, pointsNew);
 
             using var srcMat = src.AsMat();
@@ -929,20 +917,8 @@ namespace SysaLix.Imaging.OpenCvSharp
             Imaging.Point pointNew1,
             Imaging.Point pointNew2)
         {
-            var points = new[]
-            {
-                new Point2f((float)point1.X, (float)point1.Y),
-                new Point2f((float)point2.X, (float)point2.Y),
-                new Point2f((float)point1.X - ((float)point2.Y - (float)point1.Y),
-                    (float)point1.Y + ((float)point2.X - (float)point1.X)),
-            };
-            var pointsNew = new[]
-            {
-                new Point2f((float)pointNew1.X, (float)pointNew1.Y),
-                new Point2f((float)pointNew2.X, (float)pointNew2.Y),
-                new Point2f((float)pointNew1.X - ((float)pointNew2.Y - (float)pointNew1.Y),
-                    (float)pointNew1.Y + ((float)pointNew2.X - (float)pointNew1.X))
-            };
+            var points = TransformPoints(point1, point2);
+            var pointsNew = TransformPoints(pointNew1, pointNew2);
             // The warp output takes the size of the caller's destination, not the source.
             var affineMatrix = Cv2.GetAffineTransform(points, pointsNew);
 
@@ -950,6 +926,18 @@ namespace SysaLix.Imaging.OpenCvSharp
             using var dstMat = dst.AsMat();
             Cv2.WarpAffine(srcMat, dstMat, affineMatrix, new Size(dst.Width, dst.Height), InterpolationFlags.Linear);
         }
+
+        /// <summary>
+        /// The pair and a third point: the first moved by the pair's difference turned a quarter
+        /// turn, so the affine transform of two such triples keeps angles and proportions.
+        /// </summary>
+        private static Point2f[] TransformPoints(Imaging.Point point1, Imaging.Point point2) => new[]
+        {
+            new Point2f((float)point1.X, (float)point1.Y),
+            new Point2f((float)point2.X, (float)point2.Y),
+            new Point2f((float)point1.X - ((float)point2.Y - (float)point1.Y),
+                (float)point1.Y + ((float)point2.X - (float)point1.X)),
+        };
 
         #endregion
     }
