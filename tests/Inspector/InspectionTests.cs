@@ -259,6 +259,23 @@ namespace Tests.Inspector
         }
 
         [Fact]
+        public void Flawed_blocks_whose_images_cannot_be_saved_come_back_marked_and_the_task_ends()
+        {
+            using var imageClient = new Client<IImageServer>();
+            Assert.True(_boards.ImageServer(imageClient).LoadBoard(_boards.Board, InspectedBoards.BoardOutbox, 0, out _).Success);
+            using var client = new Client<IInspectorServer>();
+            Assert.True(client.Connect(_boards.InspectorUri).Success);
+            var command = _boards.Command(_boards.Board, InspectedBoards.Params());
+            command.ResultPath = Path.Combine(_boards.Results, "missing");
+            Assert.True(client.Proxy.StartInspect(command).Success);
+
+            var results = PopAll(client.Proxy, command.TaskId);
+            Assert.Equal(new[] { "0-0-1", "1-0-2", "2-0-0" },
+                results.Where(r => r.ErrorMessage?.StartsWith("SaveResultError->") == true).Select(r => r.GetNewId()).OrderBy(k => k));
+            Assert.True(client.Proxy.Clear().Success);
+        }
+
+        [Fact]
         public void A_command_fails_for_an_unknown_material_or_without_an_image_server_and_a_cancelled_task_stops_asking()
         {
             using var client = new Client<IInspectorServer>();

@@ -127,7 +127,10 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                 {
                     var actionResult_connect = proxy.Connect(TaskInfo.ImageServerUri);
                     if (!actionResult_connect.Success)
+                    {
+                        InspectionTaskStatus = InspectionTaskStatus.Error;
                         return actionResult_connect;
+                    }
 
                     if (proxy.Proxy == null)
                     {
@@ -143,7 +146,10 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
                     ActionResult<MaterialContext> actionResult_material =
                         _materialLib.GetMaterialContext(TaskInfo.MaterialName);
                     if (!actionResult_material.Success)
+                    {
+                        InspectionTaskStatus = InspectionTaskStatus.Error;
                         return actionResult_material;
+                    }
                     _material = actionResult_material.Data;
 
                     try
@@ -184,6 +190,7 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
             }
             catch (Exception ex)
             {
+                InspectionTaskStatus = InspectionTaskStatus.Error;
                 return new ActionResult(-1, ex.Message, ex);
             }
         }
@@ -382,61 +389,72 @@ namespace DaldeZo.InspectorServer.Services.InspectorServer
 
                     if (saveBmps)
                     {
-                        var newId = blockResult.GridData.GetNewId();
-                        var sampleBytes = e.SampleJpeg;
-                        if (sampleBytes != null && sampleBytes.Length > 0)
+                        try
                         {
-                            var path = e.ImageServerBlock.UseBic
-                                ? Path.Combine(TaskInfo.ResultPath, newId + ".bic")
-                                : Path.Combine(TaskInfo.ResultPath, newId + ".jpg");
-                            File.WriteAllBytes(path, e.SampleJpeg);
-                        }
-
-                        // A block without an image has no CAD block or masks; only what it has is saved.
-                        using var cadBmp = e.CadBlockData.CadBlock?.AsBitmap();
-                        if (cadBmp != null)
-                        {
-                            var path = Path.Combine(TaskInfo.ResultPath, newId + ".bmp.lz4");
-                            CompressHelper.CompressToFile(path, stream =>
+                            var newId = blockResult.GridData.GetNewId();
+                            var sampleBytes = e.SampleJpeg;
+                            if (sampleBytes != null && sampleBytes.Length > 0)
                             {
-                                using var adapter = cadBmp.CreateAdapter();
-                                BitmapFileEncoder.Instance.Encode(adapter, stream);
-                            }, Lz4Compressor.Instance);
-                        }
+                                var path = e.ImageServerBlock.UseBic
+                                    ? Path.Combine(TaskInfo.ResultPath, newId + ".bic")
+                                    : Path.Combine(TaskInfo.ResultPath, newId + ".jpg");
+                                File.WriteAllBytes(path, e.SampleJpeg);
+                            }
 
-                        using var maskBmp = e.CadBlockData.CadMaskBlock?.AsBitmap();
-                        if (maskBmp != null)
-                        {
-                            var path = Path.Combine(TaskInfo.ResultPath, newId + "_mask.bmp.lz4");
-                            CompressHelper.CompressToFile(path, stream =>
+                            // A block without an image has no CAD block or masks; only what it has is saved.
+                            using var cadBmp = e.CadBlockData.CadBlock?.AsBitmap();
+                            if (cadBmp != null)
                             {
-                                using var adapter = maskBmp.CreateAdapter();
-                                BitmapFileEncoder.Instance.Encode(adapter, stream);
-                            }, Lz4Compressor.Instance);
-                        }
-
-                        using var sampleMaskBmp = e.CadBlockData.SampleMaskBlock?.AsBitmap();
-                        if (sampleMaskBmp != null)
-                        {
-                            var path = Path.Combine(TaskInfo.ResultPath, newId + "_sample_mask.bmp.lz4");
-                            CompressHelper.CompressToFile(path, stream =>
-                            {
-                                using var adapter = sampleMaskBmp.CreateAdapter();
-                                BitmapFileEncoder.Instance.Encode(adapter, stream);
-                            }, Lz4Compressor.Instance);
-                        }
-
-                        using var borderBmp = e.BlockContextResult.SampleGray?.AsBitmap();
-                        {
-                            if (borderBmp != null)
-                            {
-                                var path = Path.Combine(TaskInfo.ResultPath, newId + "_border.bmp.lz4");
+                                var path = Path.Combine(TaskInfo.ResultPath, newId + ".bmp.lz4");
                                 CompressHelper.CompressToFile(path, stream =>
                                 {
-                                    using var adapter = borderBmp.CreateAdapter();
+                                    using var adapter = cadBmp.CreateAdapter();
                                     BitmapFileEncoder.Instance.Encode(adapter, stream);
                                 }, Lz4Compressor.Instance);
                             }
+
+                            using var maskBmp = e.CadBlockData.CadMaskBlock?.AsBitmap();
+                            if (maskBmp != null)
+                            {
+                                var path = Path.Combine(TaskInfo.ResultPath, newId + "_mask.bmp.lz4");
+                                CompressHelper.CompressToFile(path, stream =>
+                                {
+                                    using var adapter = maskBmp.CreateAdapter();
+                                    BitmapFileEncoder.Instance.Encode(adapter, stream);
+                                }, Lz4Compressor.Instance);
+                            }
+
+                            using var sampleMaskBmp = e.CadBlockData.SampleMaskBlock?.AsBitmap();
+                            if (sampleMaskBmp != null)
+                            {
+                                var path = Path.Combine(TaskInfo.ResultPath, newId + "_sample_mask.bmp.lz4");
+                                CompressHelper.CompressToFile(path, stream =>
+                                {
+                                    using var adapter = sampleMaskBmp.CreateAdapter();
+                                    BitmapFileEncoder.Instance.Encode(adapter, stream);
+                                }, Lz4Compressor.Instance);
+                            }
+
+                            using var borderBmp = e.BlockContextResult.SampleGray?.AsBitmap();
+                            {
+                                if (borderBmp != null)
+                                {
+                                    var path = Path.Combine(TaskInfo.ResultPath, newId + "_border.bmp.lz4");
+                                    CompressHelper.CompressToFile(path, stream =>
+                                    {
+                                        using var adapter = borderBmp.CreateAdapter();
+                                        BitmapFileEncoder.Instance.Encode(adapter, stream);
+                                    }, Lz4Compressor.Instance);
+                                }
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // A result whose files could not be written still goes out, marked, so the
+                            // task counts it and can finish.
+                            blockResult.HasError = true;
+                            blockResult.ErrorMessage = "SaveResultError->" + ex.Message;
+                            _serviceContext.OutputMessage($"BlockError->{blockResult.GetNewId()} | {blockResult.ErrorMessage}");
                         }
                     }
 
