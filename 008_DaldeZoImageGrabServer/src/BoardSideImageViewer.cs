@@ -13,6 +13,7 @@ using SysaLix.Imaging.Diagnostics;
 using SysaLix.Imaging.EasyCanvas;
 using SysaLix.Imaging.Files;
 using SysaLix.Imaging.GDI;
+using SysaLix.Imaging.OpenCvSharp;
 
 namespace DaldeZo.ImageGrabServer;
 
@@ -162,6 +163,9 @@ internal partial class BoardSideImageViewer : Form
         (_size, _scale) = GetSafeImageSize(_fullRect.Size, maximumBitmapSize);
 
         var originalData = _bitmapData;
+        // A thumb larger than the canvas can hold is loaded as the reduced preview.
+        if (_size != _fullRect.Size)
+            originalData = _bitmapData.CvResize(_size.Width, _size.Height);
         // The display is always loaded from BGRA_8U data. Any other format is converted into a
         // temporary copy, and the original data keeps its format.
         if (originalData.PixelFormat != PixelFormatInfo.BGRA_8U)
@@ -178,8 +182,8 @@ internal partial class BoardSideImageViewer : Form
         }
         finally
         {
-            // Only the converted temporary copy is disposed here. _bitmapData stays alive because
-            // the pixel readout, save and copy actions still read from it.
+            // Only the resized or converted temporary copy is disposed here. _bitmapData stays
+            // alive because the pixel readout, save and copy actions still read from it.
             if (!ReferenceEquals(originalData, _bitmapData)) originalData.Dispose();
         }
 

@@ -351,6 +351,8 @@ namespace Tests.ImageGrab
             Assert.True(SpinWait.SpinUntil(() => server.Manager.Container.Items.All(i => i.Status == (i == camera ? ServiceState.Stopped : ServiceState.Running)), 10000));
             var failed = server.Component<IImageGrabService>("ImageGrabService").StartGrab();
             Assert.Equal((false, "服务未运行"), (failed.Success, failed.Message));
+            // The camera panel's stop button on the camera that did not start.
+            Assert.False(server.Service<KapLinearCameraService>("KapCamera0").Stop().Success);
             // What the main window's views read each second, before the camera's first grab.
             var monitor = (IBufferMonitor)server.Service<KapLinearCameraService>("KapCamera0");
             monitor.Update();
@@ -566,6 +568,25 @@ namespace Tests.ImageGrab
         }
 
         [Fact]
+        public void Board_side_viewer_loads_a_thumb_wider_than_the_canvas_holds_as_its_reduced_preview()
+        {
+            using var thumb = new BitmapData(16400, 4, PixelFormatInfo.BGR_8U, true);
+            using var viewer = new BoardSideImageViewer();
+            void Set(string name, object value) => typeof(BoardSideImageViewer).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewer, value);
+            Set("_bitmapData", thumb);
+            Set("_fullRect", thumb.GetRectangle());
+            Set("_size", thumb.GetRectangle().Size);
+            var display = Field<SysaLix.EasyCanvas.Overlays.ImageDisplay>(viewer, "_imageDisplay");
+            display.DisplayRange = thumb.GetRectangle();
+            viewer.Show();
+            Application.DoEvents();
+
+            Assert.Equal($"预览 16384x3 ({16384f / 16400:P2})", Field<ToolStripStatusLabel>(viewer, "labelView").Text);
+            Assert.Equal(16384, Field<SharpDX.Direct2D1.Bitmap>(display, "_image2D").PixelSize.Width);
+            viewer.Close();
+        }
+
+        [Fact]
         public void Buffer_viewer_shows_a_cameras_buffer_fill()
         {
             var camera = (IBufferMonitor)_boards.Server.Manager.Container.QueryService(typeof(ILinearCamera))[0].ServiceInstance;
@@ -642,6 +663,10 @@ namespace Tests.ImageGrab
             // Frames queued before the stop drain; then none come.
             while (camera.FetchFrame(out frame, 300).Success) frame.Dispose();
             Assert.False(camera.FetchFrame(out _, 1000).Success);
+            // A fetch that would wait for ever returns: the grab is stopped.
+            var waiting = System.Threading.Tasks.Task.Run(() => camera.FetchFrame(out _, -1));
+            Assert.True(waiting.Wait(5000));
+            Assert.False(waiting.Result.Success);
         }
     }
 }

@@ -182,11 +182,19 @@ internal sealed class KapLinearCameraService : ServiceComponentBase, IConfigurab
             return ActionResultValue.CreateFault(-1, "NotStarted");
         }
 
-        // The timeout is in milliseconds. 0 returns at once and -1 waits indefinitely.
-        if (_imageBuffers.TryTake(out var frameBuffer, timeout))
+        // The timeout is in milliseconds. 0 returns at once and -1 waits until a frame comes or
+        // Stop cancels the grab; frames queued before the stop are still handed out.
+        try
         {
-            cameraFrame = new KapLinearCameraFrame(frameBuffer);
-            return ActionResultValue.OK;
+            if (_imageBuffers.TryTake(out var frameBuffer) || _imageBuffers.TryTake(out frameBuffer, timeout, _cts.Token))
+            {
+                cameraFrame = new KapLinearCameraFrame(frameBuffer);
+                return ActionResultValue.OK;
+            }
+        }
+        catch (OperationCanceledException)
+        {
+            return ActionResultValue.CreateFault(-4, "Stopped");
         }
 
         return ActionResultValue.CreateFault(-3, "Timeout");
@@ -282,6 +290,9 @@ internal sealed class KapLinearCameraService : ServiceComponentBase, IConfigurab
     /// </summary>
     public ActionResultValue Stop()
     {
+        // Without an open board (DoWork failed or has not run) there is no grab to stop.
+        if (_board is null)
+            return ActionResultValue.CreateFault(-1, "服务未运行");
         _context.OutputMessage($"停止连续取图", MessageLevel.Debug);
         _cts?.Cancel();
         return _board.StopGrab();
