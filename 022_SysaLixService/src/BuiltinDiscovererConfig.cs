@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace SysaLix.Service
 {
@@ -20,9 +21,13 @@ namespace SysaLix.Service
         {
         }
 
+        /// <summary>
+        /// Keeps the providers of the assembly that calls this method.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public BuiltinDiscovererConfig CallingAssemblyOnly()
         {
-            this.Filter = new CallingAssemblyOnlyFilter();
+            this.Filter = new CallingAssemblyOnlyFilter(Assembly.GetCallingAssembly());
             return this;
         }
 

@@ -4,18 +4,19 @@ using System.Reflection;
 namespace SysaLix.Service
 {
     /// <summary>
-    /// Accepts only providers whose assembly has the same full name as the one captured at
+    /// Accepts only providers whose assembly has the same full name as the one handed in at
     /// construction.
     /// </summary>
     public class CallingAssemblyOnlyFilter : IServiceFilter
     {
         private readonly Assembly _assembly;
 
-        public CallingAssemblyOnlyFilter()
+        /// <summary>
+        /// Takes the calling assembly from the caller: read here, it would be this library.
+        /// </summary>
+        public CallingAssemblyOnlyFilter(Assembly callingAssembly)
         {
-            // The calling assembly is captured once, when the filter is constructed, and not on
-            // each check.
-            _assembly = Assembly.GetCallingAssembly();
+            _assembly = callingAssembly;
         }
 
         public bool AllowAdd(Assembly assembly, Type providerType, ServiceProviderAttribute attribute)

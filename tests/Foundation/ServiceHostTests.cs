@@ -98,6 +98,13 @@ namespace Tests.Foundation
         }
 
         [Fact]
+        public void DiscoveryLimitedToTheCallingAssemblyFindsItsProviders()
+        {
+            var manager = new ServiceHostBuilder().UseBuiltinDiscoverer(config => config.CallingAssemblyOnly()).Build();
+            Assert.NotNull(manager.Registry.GetProvider("Tests.Counter"));
+        }
+
+        [Fact]
         public void UnknownProviderAndDisabledServiceAreRefused()
         {
             var manager = Build(Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N")));
