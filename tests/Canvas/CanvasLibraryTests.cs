@@ -126,6 +126,16 @@ namespace Tests.Canvas
             Assert.False(low.Selected);
             Click(350, 250);
             Assert.False(high.Selected || low.Selected);
+
+            // At scale 2 an arc's outline (hit by its stroke) lies twice its radius from its
+            // centre on the screen.
+            var arc = new ArcObject { Location = new PointF(170, 20), Radius = 20 };
+            _canvas.Layers.ActiveLayer.Objects.Add(arc);
+            _canvas.SetScale(2, PointF.Empty);
+            _canvas.InRangeMethod = Method.Stroke;
+            _canvas.Invalidate();
+            Click(380, 40);
+            Assert.True(arc.Selected);
         }
 
         [Fact]

@@ -24,15 +24,15 @@ namespace SysaLix.EasyCanvas.Objects
         public override void PaintNormal(PaintContext e)
         {
 
-            // Draws the whole circle of Radius at the local origin in red, besides the arc outline
-            // drawn by the base.
+            // Draws the whole circle of Radius, in view pixels, at the local origin in red, besides
+            // the arc outline drawn by the base.
             using (var brush = e.RenderTarget.CreateSolidColorBrush(Color.Red.ToD2DColor()))
             {
                 e.RenderTarget.DrawEllipse(new D2d.Ellipse()
                 {
                     Point = new SharpDX.Mathematics.Interop.RawVector2(),
-                    RadiusX = Radius,
-                    RadiusY = Radius
+                    RadiusX = Radius * e.ViewPort.Scale,
+                    RadiusY = Radius * e.ViewPort.Scale
                 }, brush);
             }
             base.PaintNormal(e);
@@ -45,6 +45,8 @@ namespace SysaLix.EasyCanvas.Objects
             var start = StartAngle * (float)Math.PI / 180f;
             var end = EndAngle * (float)Math.PI / 180f;
             var sweep = ((EndAngle - StartAngle) % 360f + 360f) % 360f;
+            // Like the other shapes, the arc is built in view pixels.
+            var radius = Radius * viewPort.Scale;
             // Equal angles or a whole turn give the full circle, ended 0.01 degrees short, since
             // an arc back to its own start point draws nothing.
             if (sweep == 0)
@@ -54,13 +56,12 @@ namespace SysaLix.EasyCanvas.Objects
             }
             return factory.CreatePathGeometry().OpenAction(sink =>
             {
-                // Unlike CircleObject, the radius is not multiplied by the view scale here.
-                sink.BeginFigure(new SharpDX.Mathematics.Interop.RawVector2(Radius * (float)Math.Cos(start), Radius * (float)Math.Sin(start)), D2d.FigureBegin.Hollow);
+                sink.BeginFigure(new SharpDX.Mathematics.Interop.RawVector2(radius * (float)Math.Cos(start), radius * (float)Math.Sin(start)), D2d.FigureBegin.Hollow);
                 sink.AddArc(new D2d.ArcSegment()
                 {
                     SweepDirection = D2d.SweepDirection.Clockwise,
-                    Point = new SharpDX.Mathematics.Interop.RawVector2(Radius * (float)Math.Cos(end), Radius * (float)Math.Sin(end)),
-                    Size = new SharpDX.Size2F(Radius, Radius),
+                    Point = new SharpDX.Mathematics.Interop.RawVector2(radius * (float)Math.Cos(end), radius * (float)Math.Sin(end)),
+                    Size = new SharpDX.Size2F(radius, radius),
                     ArcSize = sweep > 180f ? D2d.ArcSize.Large : D2d.ArcSize.Small
                 });
                 sink.EndFigure(D2d.FigureEnd.Open);
