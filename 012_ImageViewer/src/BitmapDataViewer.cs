@@ -245,6 +245,8 @@ namespace ImageViewer
 
         private void UpdateStatusBar()
         {
+            // The empty form (no argument, or a file it could not read) keeps its placeholders.
+            if (_bitmapData is null) return;
             labelFull.Text = $"{_fullRect.Width}x{_fullRect.Height}";
             // Filled only when a downscaled preview is shown, with its size and scale factor.
             labelView.Text = _size == _fullRect.Size ? string.Empty : $"预览 {_size.Width}x{_size.Height} ({_scale:P2})";

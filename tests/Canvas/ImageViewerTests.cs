@@ -237,6 +237,10 @@ namespace Tests.Canvas
             Assert.Equal(new[] { "操作失败" }, messages);
             Assert.True(_form.Visible);
             Assert.Equal("-", Get<ToolStripStatusLabel>("labelFull").Text);
+            // With no image, fit and 1:1 leave the empty form as it is.
+            Get<ToolStripButton>("toolStripButton1").PerformClick();
+            Get<ToolStripButton>("toolStripButton2").PerformClick();
+            Assert.Equal("-", Get<ToolStripStatusLabel>("labelFull").Text);
         }
     }
 }
