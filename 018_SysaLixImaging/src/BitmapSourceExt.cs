@@ -147,7 +147,8 @@ namespace SysaLix.Imaging
                 // buffer is reused for every row.
                 var totalBytes = from.BytesPerPixel * fromRect.Width;
 
-                if (totalBytes < 1073741824)
+                // Rows up to 64 KiB fit on any thread's stack; wider ones use unmanaged memory.
+                if (totalBytes <= 64 * 1024)
                 {
                     //使用数据内联
                     var p = stackalloc byte[totalBytes];

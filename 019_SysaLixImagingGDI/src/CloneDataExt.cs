@@ -71,13 +71,13 @@ namespace SysaLix.Imaging.GDI
                 using (var dst = new GDIBitmapAdapter(bmp))
                 {
                     image.CopyPixelsTo(dst);
-
-                    // The palette is set after the adapter has locked the bitmap; it only affects
-                    // how the saved file shows colors.
-                    if (bmp.PixelFormat == PixelFormat.Format8bppIndexed)
-                        bmp.SetGray8ColorPalette();
                 }
-                // Saved once the adapter has unlocked the bitmap; a locked bitmap saves no pixels.
+
+                // The palette is set and the bitmap saved once the adapter has unlocked it: GDI+
+                // refuses both on a locked bitmap. The palette only affects how the saved file
+                // shows colors.
+                if (bmp.PixelFormat == PixelFormat.Format8bppIndexed)
+                    bmp.SetGray8ColorPalette();
                 bmp.Save(file, format);
             }
         }
