@@ -57,7 +57,11 @@ namespace DaldeZo.Common.MessageBus.ClientSide
                 return true;
             }
 
-            // Anything that is neither a hello nor a broadcast goes to the general Message event.
+            // A reply that a SendWait or ReplyWait caller waits for goes to its wait handle.
+            if (message is ISessionMessage session && _incomingMessagePipe.Push(session))
+                return true;
+
+            // Anything else goes to the general Message event.
             this.Message?.Invoke(this, message);
             return true;
         }

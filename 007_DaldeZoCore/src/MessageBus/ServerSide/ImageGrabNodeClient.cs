@@ -78,6 +78,15 @@ namespace DaldeZo.Core.MessageBus.ServerSide
             }
         }
 
+        /// <summary>
+        /// The node's connection is gone: its WCF channel and keep-alive timer go with it.
+        /// </summary>
+        protected override void OnClientClosed(object sender, EventArgs e)
+        {
+            _wcfClient.KeepAlive -= ClientKeepAlive;
+            _wcfClient.Dispose();
+        }
+
         public ActionResult StartGrab()
         {
             try

@@ -146,6 +146,15 @@ namespace DaldeZo.Core.MessageBus.ServerSide
             catch { }
         }
 
+        /// <summary>
+        /// The node's connection is gone: its WCF channel and keep-alive timer go with it.
+        /// </summary>
+        protected override void OnClientClosed(object sender, EventArgs e)
+        {
+            _wcfClient.KeepAlive -= ClientKeepAlive;
+            _wcfClient.Dispose();
+        }
+
         public ActionResult StartInspect(InspectionCommand command)
         {
             try
@@ -320,6 +329,15 @@ namespace DaldeZo.Core.MessageBus.ServerSide
                 Keep();
             }
             catch { }
+        }
+
+        /// <summary>
+        /// The node's connection is gone: its WCF channel and keep-alive timer go with it.
+        /// </summary>
+        protected override void OnClientClosed(object sender, EventArgs e)
+        {
+            _wcfClient.KeepAlive -= ClientKeepAlive;
+            _wcfClient.Dispose();
         }
 
         public void Keep()
@@ -748,6 +766,15 @@ namespace DaldeZo.Core.MessageBus.ServerSide
                 Keep();
             }
             catch { }
+        }
+
+        /// <summary>
+        /// The node's connection is gone: its WCF channel and keep-alive timer go with it.
+        /// </summary>
+        protected override void OnClientClosed(object sender, EventArgs e)
+        {
+            _wcfClient.KeepAlive -= ClientKeepAlive;
+            _wcfClient.Dispose();
         }
 
         public void Keep()
